@@ -1,0 +1,28 @@
+using Core.Localisation;
+using TensServerObjects;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NoAdsButton : MonoBehaviour
+{
+	[SerializeField]
+	Text m_noAdsText;
+
+
+
+	/// <summary>
+	/// The settings flag picks the alternate label for the no-ads button.
+	/// </summary>
+	void Start()
+	{
+		TensGameSettings tgs = TensGameSettingsManager.Instance.GetGameSettings();
+		if (tgs.noAdsTextChange)
+		{
+			m_noAdsText.text = TextManager.Get ("StartScreen.NoAdsAlt");
+		}
+		else
+		{
+			m_noAdsText.text = TextManager.Get ("StartScreen.NoAds");
+		}
+	}
+}

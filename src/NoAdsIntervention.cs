@@ -1,0 +1,23 @@
+using Core.Localisation;
+using Core.Utils;
+using TensServerObjects;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NoAdsIntervention : BaseBehaviour
+{
+	[SerializeField]
+	Text m_buttonText;
+
+	protected override void Awake()
+	{
+		// Default label key; the settings flag swaps it for the alternate one.
+		string resText = "TimedAdPopup.NoAds";
+
+		TensGameSettings tgs = TensGameSettingsManager.Instance.GetGameSettings();
+		if (tgs.noAdsTextChange) { resText = "TimedAdPopup.NoAdsAlt"; }
+
+		m_buttonText.text = TextManager.Get(resText);
+	}
+
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Linq.Expressions;
+using Kanga;
+
+namespace TensServerObjects
+{
+    /// <summary>
+    /// Friend ids of the player as stored on the server.
+    /// </summary>
+    [Serializable]
+    public class PlayerFriendCollection : ServerObjectDocument
+    {
+        public string[] facebookFriendIds;
+
+        public PlayerFriendCollection()
+        {
+        }
+
+        protected override void AddMappings()
+        {
+            AddMapping("facebook_friend_ids", () => this.facebookFriendIds);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class TensSystems
+{
+    /// <summary>
+    /// The values start at 38, presumably following on from shared system IDs below that.
+    /// MAX_SYSTEMS comes out as 46, one past the last entry.
+    /// </summary>
+    public enum Systems
+    {
+        TENS_SERVER = 38,
+        MENU_MEDIATOR = 39,
+        RATE_APP_MANAGER = 40,
+        GAME_SETTINGS = 41,
+        LEVEL_MANAGER = 42,
+        ADVENTURE_SERVER = 43,
+        FACEBOOK_LOGIN = 44,
+        THEME_MANAGER = 45,
+        MAX_SYSTEMS
+    }
+}
