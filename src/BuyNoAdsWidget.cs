@@ -1,9 +1,9 @@
 using Core.Localisation;
 using Core.Utils;
-using Kanga.Market;
+using Evrario.Market;
 using UnityEngine;
 using UnityEngine.UI;
-using KangaObjects;
+using EvrarioObjects;
 
 public class BuyNoAdsWidget :BaseBehaviour
 {
@@ -28,7 +28,7 @@ public class BuyNoAdsWidget :BaseBehaviour
         }
 
         var noAdsProductClientID = TensProducts.GetNoAdsProductClientID( settings.noAdsProduct );
-        KangaObjects.Product noAdsProduct = MonoSingleton<ProductManager>.Instance.GetProductWithClientID(noAdsProductClientID);
+        EvrarioObjects.Product noAdsProduct = MonoSingleton<ProductManager>.Instance.GetProductWithClientID(noAdsProductClientID);
         // With no product found, the literal text "error" is shown as the price.
         string priceText = noAdsProduct != null ? noAdsProduct.localizedPrice : "error";
 

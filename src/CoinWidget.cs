@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using Core.Audio;
 using Core.Localisation;
 using Core.Utils;
-using Kanga.Market;
-using Kanga.Utils;
+using Evrario.Market;
+using Evrario.Utils;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -82,7 +82,7 @@ public class CoinWidget : BaseBehaviour
         m_coinGOFree = new List<GameObject>();
         m_coinGOUsed = new List<GameObject>();
 
-        KangaEvents.BankFetched += HandleBankFetched;
+        EvrarioEvents.BankFetched += HandleBankFetched;
     }
 
     private void Init(BehaviourType animationType)
@@ -104,7 +104,7 @@ public class CoinWidget : BaseBehaviour
 
         CurrencyEvents.CurrencyUpdated -= HandleCurencyUpdated;
 
-        KangaEvents.BankFetched -= HandleBankFetched;
+        EvrarioEvents.BankFetched -= HandleBankFetched;
 
         foreach (GameObject coin in m_coinGOFree)
         {

@@ -6,7 +6,6 @@ using Core.Ads;
 using Core.Analytics;
 using Evrario;
 using TensServerObjects;
-using TensRequests.Competitions;
 
 /// <summary>
 /// Offers to double seasonal event points after game over by watching an ad, and sends the bonus to

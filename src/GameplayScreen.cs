@@ -10,8 +10,8 @@ using Core.Events;
 using Core.Audio;
 using Core.Localisation;
 using Core.Ads;
-using Kanga;
-using Kanga.Market;
+using Evrario;
+using Evrario.Market;
 using UnityEngine;
 
 public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
@@ -94,7 +94,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 		m_competitionsServer = new CompetitionsServer(this);
 
-		int level = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int level = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		m_collectionButton.SetActive( level < 0 );
 
 		m_gameOverUI.SetActive(false);
@@ -176,7 +176,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	private void TryShowTimedAdPopup()
 	{
-		bool bCanShowTimedPopup = !TensMonoSingleton<Server>.Instance.NetworkLoss;
+		bool bCanShowTimedPopup = !MonoSingleton<Server>.Instance.NetworkLoss;
 		bCanShowTimedPopup &= GameSettingsUtils.CanDisplayTimedAdPopup(m_scoreBar.GetCumulativeGameLength(), m_scoreBar.GetCurrentGameLength(), UnityEngine.PlayerPrefs.GetInt("TurnsCompleted", 0));
 		if(bCanShowTimedPopup)
 		{
@@ -193,7 +193,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			else
 			{
 				string noAdsClientID = TensProducts.GetNoAdsProductClientID(settings.noAdsProduct);
-				KangaObjects.Product noAdsProduct = TensMonoSingleton<ProductManager>.Instance.GetProductWithClientID(noAdsClientID);
+				EvrarioObjects.Product noAdsProduct = MonoSingleton<ProductManager>.Instance.GetProductWithClientID(noAdsClientID);
 
 				bool bCanShowTimedAdPopup = noAdsProduct != null;
 				bCanShowTimedAdPopup &= m_timedAdPopup.activeInHierarchy == false;
@@ -213,9 +213,9 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	private void OnReturnFromNoLifePopUp (int index)
 	{
-		if (TensMonoSingleton<LivesManager>.Instance.GetNumLives() > 1)
+		if (MonoSingleton<LivesManager>.Instance.GetNumLives() > 1)
 		{
-			SendPauseMenuRetryPressedAnalytics(TensMonoSingleton<LevelManager>.Instance.GetLevelNumber());
+			SendPauseMenuRetryPressedAnalytics(MonoSingleton<LevelManager>.Instance.GetLevelNumber());
 			OnRetry();
 		}
 	}
@@ -237,13 +237,13 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		m_timedAdPopup.SetActive(false);
 		m_tray.DisableAllGroups(false);
 
-		string saveGameLength = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber().ToString();
+		string saveGameLength = MonoSingleton<LevelManager>.Instance.GetLevelNumber().ToString();
 		GamePlaySaveManager.SetString("game_time", saveGameLength);
 	}
 
 	public void OnWatchAdInterruptPressed()
 	{
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 		Dispatcher.SendEvent("ad_interrupt_watch_ad");
 
 		ShowTimedAd();
@@ -251,25 +251,25 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	public void ToggleSFXSound(bool isOn)
 	{
-		TensMonoSingleton<AudioManager>.Instance.SetSFXEnable(true, false, true);
+		MonoSingleton<AudioManager>.Instance.SetSFXEnable(true, false, true);
 
 		if(isOn)
 		{
-			TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+			MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 		}
 		else
 		{
-			TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonNegative);
+			MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonNegative);
 		}
 
-		TensMonoSingleton<AudioManager>.Instance.SetSFXEnable(isOn, true, true);
+		MonoSingleton<AudioManager>.Instance.SetSFXEnable(isOn, true, true);
 	}
 
 	// this is the pause menu toggle
 	public void ToggleSFX(bool isOn)
 	{
 		bool bChanged = false;
-		if(TensMonoSingleton<AudioManager>.Instance.SFXEnabled != isOn)
+		if(MonoSingleton<AudioManager>.Instance.SFXEnabled != isOn)
 		{
 			bChanged = true;
 		}
@@ -297,18 +297,18 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		}
 
 		bool audioIsOn = UnityEngine.PlayerPrefs.GetInt(AUDIO_KEY, 1) == 1;
-		TensMonoSingleton<AudioManager>.Instance.SetAudioEnable(audioIsOn, false, true);
-		TensMonoSingleton<AudioManager>.Instance.SetSFXEnable(isOn, true, true);
-		TensMonoSingleton<AudioManager>.Instance.SetMusicEnable(isOn, true, true);
+		MonoSingleton<AudioManager>.Instance.SetAudioEnable(audioIsOn, false, true);
+		MonoSingleton<AudioManager>.Instance.SetSFXEnable(isOn, true, true);
+		MonoSingleton<AudioManager>.Instance.SetMusicEnable(isOn, true, true);
 	}
 
 	protected override void Start() {
 		base.Start();
 		m_ftue.TryBeginFTUE();
 
-		int level = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int level = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		// show resume game dialog.
-		if(TensMonoSingleton<LevelManager>.Instance.GetFTUECompeleted() && s_navigatedToCollectionScreen == false)
+		if(MonoSingleton<LevelManager>.Instance.GetFTUECompeleted() && s_navigatedToCollectionScreen == false)
 		{
 			if (GamePlaySaveManager.GetBool("tray_saved_", level.ToString()) && level < 0)
 			{
@@ -341,7 +341,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	void HandleRestart()
 	{
-		int currentLevel = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int currentLevel = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		// track games since interstitial.
 		if (currentLevel >= 0)
 		{
@@ -404,7 +404,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		float additionalTime = TensGameSettingsManager.Instance.GetGameSettings().everyplaySettings.videoFinishAdditionalTime;
 		yield return new WaitForSeconds(additionalTime);
 
-		bool stoppedRecording = TensMonoSingleton<EveryplayManager>.Instance.StopRecording();
+		bool stoppedRecording = MonoSingleton<EveryplayManager>.Instance.StopRecording();
 		if (stoppedRecording) {
 			if (m_scoreBar.DidAchieveComboLastTurn() || m_scoreBar.DidAchieveMulitLineLastTurn() ) {
 				m_analyticReplayMethodName = m_scoreBar.DidAchieveComboLastTurn() ? "combo" : string.Empty;
@@ -439,19 +439,19 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 #else
 #endif	
 		if (settings.everyplaySettings.enabled && (SystemRam > androidEnableMemory) && !m_processingCompletingVideo) {
-			TensMonoSingleton<EveryplayManager>.Instance.StartRecording();
+			MonoSingleton<EveryplayManager>.Instance.StartRecording();
 			m_everyplayReplayWidget.Hide();
 		}
 	}
 
 	private void HandleDiceDroppedbackToTray() {
-		TensMonoSingleton<EveryplayManager>.Instance.StopRecording();
+		MonoSingleton<EveryplayManager>.Instance.StopRecording();
 	}
 
 	private void HandleSystemBackPressed() {
 		if (m_pauseUI.activeInHierarchy || m_helpUI.activeInHierarchy) {
 			OnResumePressed();
-		} else if (TensMonoSingleton<LevelManager>.Instance.GetFTUECompeleted() && !m_gameOverUI.activeInHierarchy && !PopupBase.IsTherePopupActive() && !m_timedAdPopup.activeInHierarchy) {
+		} else if (MonoSingleton<LevelManager>.Instance.GetFTUECompeleted() && !m_gameOverUI.activeInHierarchy && !PopupBase.IsTherePopupActive() && !m_timedAdPopup.activeInHierarchy) {
 			// dont let the game pause when interstitial is showing.
 			OnPausedPressed();
 		}
@@ -492,7 +492,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 		m_outOfMovesUI.SetActive(false);
 		bool videoAlreadyOfferedForChallenge = false;
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL) {
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL) {
 			videoAlreadyOfferedForChallenge = GamePlaySaveManager.GetInt("video_offered", 0) == 1;
 		} else {
 			videoAlreadyOfferedForChallenge = GamePlaySaveManager.GetInt("expert_video_offered_key", 0) == 1;
@@ -500,7 +500,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 
 		//offer a video ad if its endless mode (level<0) and a video is available and a video hasnt already been offered
-		if (AdsManager.Instance.CanShowUserRequestedAd("game_over_continue") && !videoAlreadyOfferedForChallenge && TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0) {
+		if (AdsManager.Instance.CanShowUserRequestedAd("game_over_continue") && !videoAlreadyOfferedForChallenge && MonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0) {
 			ShowTryAgainScreen();
 		} else {
 			AdsManager.Instance.TryToShowInterstitial("int_before_game_over_popup", () => {
@@ -561,7 +561,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	public void ShowShareMomentOrFeaturedPromotion()
 	{
 		//Endless mode
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0)
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0)
 		{
 			//if we won, and the ad has loaded (or is a video ad)
 			if (m_gameOverLocation == ScoreBar.GameoverLocation.GAME_OVER)
@@ -575,7 +575,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			}
 		}
 
-		bool  bShowCrossPromotion = TensMonoSingleton<CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.FEATURE);
+		bool  bShowCrossPromotion = MonoSingleton<CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.FEATURE);
 		if (m_crossPromoFeatureModel != null && bShowCrossPromotion) {
 			List<CrossPromotion.VisualDependency> visualDependencies = new List<CrossPromotion.VisualDependency>();
 			visualDependencies.Add(new CrossPromotion.VisualDependency(false, m_shareMomentContainer.gameObject));
@@ -601,8 +601,8 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 			ShowDoubleYourCoins();
 			TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
-			KangaObjects.Product subProduct = ProductManager.Instance.GetProduct(ProductManager.Instance.GetSubscriptionProductID());
-			KangaObjects.Product noAdsProduct = ProductManager.Instance.GetNoAdsProduct();
+			EvrarioObjects.Product subProduct = ProductManager.Instance.GetProduct(ProductManager.Instance.GetSubscriptionProductID());
+			EvrarioObjects.Product noAdsProduct = ProductManager.Instance.GetNoAdsProduct();
 			bool hasPurchasedSubscription = InventoryItemManager.Instance.HasPurchasedProduct(subProduct);
 			bool hasPurchasedNoAds = InventoryItemManager.Instance.HasPurchasedProduct(noAdsProduct);
 
@@ -611,7 +611,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		}
 
 		m_noMovesLeftOptions.SetActive(false);
-		m_highscoreObject.SetActive(TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0);
+		m_highscoreObject.SetActive(MonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0);
 		m_options.SetActive(true);
 
 		m_gameOverUI.SetActive(true);
@@ -666,7 +666,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
             if (!settings.undoUsesCoins) {
                 if (SaveDataManager.GetInt("first_undo", 1) == 1 && !ProductManager.Instance.HasPurchasedNoAds()) {
-                    if (TensMonoSingleton<LevelManager>.Instance.GetFTUECompeleted() || TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+                    if (MonoSingleton<LevelManager>.Instance.GetFTUECompeleted() || MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
                         m_pauseUI.SetActive(true);
                         m_pauseAnimator.PlayAnimation(ANIM_UNDOPOPUPIN);
                     } else {
@@ -682,7 +682,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
     }
 
 	public void OnUndoConfirm() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
 		// save an event in pref so we dont show it after any further game resets
 		SaveDataManager.SetInt("first_undo", 0);
@@ -695,7 +695,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	}
 
 	public void OnUndoCancel() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonNegative);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonNegative);
 
 		m_pauseAnimator.PlayAnimation(ANIM_UNDOPOPUPOUT, () => {
 			m_pauseUI.SetActive(false);
@@ -704,7 +704,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	public void OnCollectionScreenPressed() {
 		if (!Counter.IsBombAnimating() && !GridCreator.IsCentreBombAnimating()) {
-			TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+			MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 			ShopScreen shopScreen = TensScreenManager.ReplaceScreen(TensScreenManager.Screen.SHOP_SCREEN) as ShopScreen;
 			shopScreen.SetReplaceOnBackClicked();
 
@@ -715,7 +715,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	private void StartNewLevel() {
 		m_challengeAnimator.gameObject.SetActive(true);
 
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ChallengeStartWithWoosh);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ChallengeStartWithWoosh);
 		m_challengeAnimator.PlayAnimation(ANIM_TARGETSCOREMESSAGEIN);
 
 		m_grid.ReloadGrid();
@@ -727,17 +727,17 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	public void OnNextLevelPressed() {
 		TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
-		if (settings.livesSettings.enabled && TensMonoSingleton<LivesManager>.Instance.GetNumLives() == 0) {
+		if (settings.livesSettings.enabled && MonoSingleton<LivesManager>.Instance.GetNumLives() == 0) {
 			DisplayNoLivesPopup();
 			return;
 		}
 
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
-		TensMonoSingleton<LevelManager>.Instance.SetNextLevel();
+		MonoSingleton<LevelManager>.Instance.SetNextLevel();
 		GridPiece.ResetDiceOnGrid();
 
-		if (TensMonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", StartNewLevel)) {
+		if (MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", StartNewLevel)) {
 			InterstitialStartedShow();
 		}
 		else {
@@ -753,15 +753,15 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	}
 	private IEnumerator OnContinuePressedCoroutine()
 	{
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 		yield return new UnityEngine.WaitForSeconds(0.2f);
 		OnContinuePressedLogic();
 	}
 
 	private void OnContinuePressedLogic() {
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL) {
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL) {
 			GamePlaySaveManager.SetInt("video_offered", 1);
-		} else if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_EXPERT) {
+		} else if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_EXPERT) {
 			GamePlaySaveManager.SetInt("expert_video_offered_key", 1);
 		}
 
@@ -821,7 +821,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		if (!m_buttonPressed) {
 			m_buttonPressed = true;
 
-			TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+			MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 			GameplayEvents.SendGameOverEvent(true, ScoreBar.GameoverLocation.VIDEO_NO_THANKS);
 			Dispatcher.SendEvent("game_over_no_thanks_pressed");
 		}
@@ -830,7 +830,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	public void OnPauseQuitSelected() {
 		Core.Utils.MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			m_pauseAnimator.PlayAnimation(ANIM_QUITCONFIRMATION);
 		} else {
 			OnPauseMenuQuitPressed();
@@ -841,7 +841,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		Core.Utils.MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
 		TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
-		if (settings.livesSettings.enabled && TensMonoSingleton<LivesManager>.Instance.GetNumLives() == 1 && TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+		if (settings.livesSettings.enabled && MonoSingleton<LivesManager>.Instance.GetNumLives() == 1 && MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			DisplayNoLivesPopup();
 			return;
 		}
@@ -853,33 +853,33 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		Core.Utils.MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
 		TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
-		if (settings.livesSettings.enabled && TensMonoSingleton<LivesManager>.Instance.GetNumLives() == 0 && TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+		if (settings.livesSettings.enabled && MonoSingleton<LivesManager>.Instance.GetNumLives() == 0 && MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			DisplayNoLivesPopup();
 			return;
 		}
 
 
-		int currentLevel = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int currentLevel = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		if (currentLevel < 0) {
 			SendGameOverRetryPressedAnalytics();
 		} else {
 			SendAventureFinishAnalytic("adventure_retry", CROSS_PROMOLOCATION);
-			SendAdventureEndAnalyitics("retry", TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() == TensMonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
+			SendAdventureEndAnalyitics("retry", MonoSingleton<LevelManager>.Instance.GetLevelNumber() == MonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
 		}
 
 		OnRetry();
 		Tens.PopupShareMoment.HidePopup();
 		HideCrossPromotion();
 
-		if (TensMonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", InterstitialFinishedShow)) {
-			TensMonoSingleton<UI.FullScreenLoading>.Instance.RequestSent();
+		if (MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", InterstitialFinishedShow)) {
+			MonoSingleton<UI.FullScreenLoading>.Instance.RequestSent();
 			InterstitialStartedShow();
 		}
 	}
 
 	private void InterstitialFinishedShow()
 	{
-		TensMonoSingleton<UI.FullScreenLoading>.Instance.RequestReceived();
+		MonoSingleton<UI.FullScreenLoading>.Instance.RequestReceived();
 	}
 	private void DisplayNoLivesPopup()
 	{
@@ -888,8 +888,8 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	}
 
 	public void OnPauseMenuRetryPressed() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
-		int levelNumber = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		int levelNumber = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		SendPauseMenuRetryPressedAnalytics(levelNumber);
 
 		GameplayEvents.SendGameOverEvent(false, ScoreBar.GameoverLocation.PAUSE_RETRY);
@@ -897,11 +897,11 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		OnRetry();
 		
 		// show interstitial
-		if (TensMonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", 
+		if (MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", 
 			() => {
-				TensMonoSingleton<UI.FullScreenLoading>.Instance.RequestReceived();
+				MonoSingleton<UI.FullScreenLoading>.Instance.RequestReceived();
 			})) {
-			TensMonoSingleton<UI.FullScreenLoading>.Instance.RequestSent();
+			MonoSingleton<UI.FullScreenLoading>.Instance.RequestSent();
 			InterstitialStartedShow();
 		}
 	}
@@ -912,7 +912,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		m_gameOverDoubleTensHalloween.gameObject.SetActive(false);
 
 		//cache a new interstitial if possible for the next time you fail
-		TensMonoSingleton<AdsManager>.Instance.LoadInterstitial();
+		MonoSingleton<AdsManager>.Instance.LoadInterstitial();
 
 		m_buttonPressed = false;
 		m_gameOverUI.SetActive(false);
@@ -920,7 +920,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			m_pauseUI.SetActive(false);
 		});
 
-		int currentLevel = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int currentLevel = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		if (currentLevel == (int)LevelManager.Mode.ENDLESS_NORMAL) {
 			GamePlaySaveManager.SetInt("video_offered", 0);
 		} else if (currentLevel == (int)LevelManager.Mode.ENDLESS_EXPERT) {
@@ -948,8 +948,8 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	public void OnGameOverHomePressed() {
 		OnQuitEvents();
 
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
-		bool adShown = TensMonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", OnQuit);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		bool adShown = MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial", OnQuit);
 		if(adShown) {
 			m_hideAllLayout.SetActive(true);
 			InterstitialStartedShow();
@@ -959,25 +959,25 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			OnQuit();
 		}
 
-		int currentLevel = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int currentLevel = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		if (currentLevel < 0) {
 			SendGameOverHomePressedAnalytics();
 		} else {
 			SendAventureFinishAnalytic("adventure_home", CROSS_PROMOLOCATION);
-			SendAdventureEndAnalyitics("home", TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() == TensMonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
+			SendAdventureEndAnalyitics("home", MonoSingleton<LevelManager>.Instance.GetLevelNumber() == MonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
 		}
 	}
 
 	public void OnPauseMenuQuitPressed() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			// Adventure level didn't complete (only quit option exists)
 			SendAventureFinishAnalytic("adventure_home", "pause");
 			GameplayEvents.SendGameOverEvent(false, ScoreBar.GameoverLocation.PAUSE_QUIT);
 		}
 
-		if(TensMonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial"))
+		if(MonoSingleton<AdsManager>.Instance.TryToShowInterstitial("DefaultInterstitial"))
 		{
 			InterstitialStartedShow();
 		}
@@ -993,7 +993,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 	private void OnQuitEvents()
 	{
-		int currentLevel = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int currentLevel = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		if (currentLevel == (int)LevelManager.Mode.ENDLESS_NORMAL) {
 			GamePlaySaveManager.SetInt("video_offered", 0);
 		} else if (currentLevel == (int)LevelManager.Mode.ENDLESS_EXPERT) {
@@ -1003,7 +1003,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		}
 		SendQuitPressedAnalytics();
 
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			GameplayEvents.SendRestartEvent();
 		}
 	}
@@ -1011,11 +1011,11 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	private void OnQuit() {
 		HideCrossPromotion();
 
-		int level = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber();
+		int level = MonoSingleton<LevelManager>.Instance.GetLevelNumber();
 		if (level >= 0) {
 			TensScreenManager.ReplaceScreen(TensScreenManager.Screen.CHALLENGER_SCREEN);
-		} else if (TensMonoSingleton<ScreenManager>.Instance.GetScreenStackCount() > 1)	{
-			TensMonoSingleton<ScreenManager>.Instance.PopScreen();
+		} else if (MonoSingleton<ScreenManager>.Instance.GetScreenStackCount() > 1)	{
+			MonoSingleton<ScreenManager>.Instance.PopScreen();
 		} else {
 			TensScreenManager.ReplaceScreen(TensScreenManager.Screen.START_SCREEN);
 		}
@@ -1030,7 +1030,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 			m_pauseAnimator.PlayAnimation(ANIM_POPUPIN);
 
-			TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+			MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 			SendPausePressedAnalytics();
 		}
 	}
@@ -1038,12 +1038,12 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	private IEnumerator PausePopUpToggleSFX () {
 		yield return null;
 
-		bool isSFXOn = TensMonoSingleton<AudioManager>.Instance.SFXEnabled;
+		bool isSFXOn = MonoSingleton<AudioManager>.Instance.SFXEnabled;
 		ToggleSFX(isSFXOn);
 	}
 
 	public void OnResumePressed() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonNegative);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonNegative);
 
 		if (m_helpUI.activeInHierarchy) {
 			m_tray.DisableAllGroups(false);
@@ -1052,7 +1052,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 				m_helpUI.SetActive(false);
 			});
 
-			TensMonoSingleton<AdsManager>.Instance.EnableBannerAds(true);
+			MonoSingleton<AdsManager>.Instance.EnableBannerAds(true);
 		} else if (m_pauseUI.activeInHierarchy) {
 			m_pauseAnimator.PlayAnimation(ANIM_POPUPOUT, () => {
 				m_pauseUI.SetActive(false);
@@ -1061,7 +1061,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	}
 
 	public void OnPurchaseNoAds() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 
 		bool canReachInternet = UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable;
 		if (!canReachInternet) {
@@ -1069,13 +1069,13 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			return;
 		}
 
-		TensMonoSingleton<ProductManager>.Instance.BuyNoAds(NoAdsFinished);
+		MonoSingleton<ProductManager>.Instance.BuyNoAds(NoAdsFinished);
 	}
 
 	void OnApplicationPause(bool paused) {
 
 		if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && !paused && !m_interstitialPlaying && !m_pauseUI.activeInHierarchy && 
-			!m_gameOverUI.activeInHierarchy && TensMonoSingleton<LevelManager>.Instance.GetFTUECompeleted()) {
+			!m_gameOverUI.activeInHierarchy && MonoSingleton<LevelManager>.Instance.GetFTUECompeleted()) {
             OnPausedPressed();
 		}
 
@@ -1085,7 +1085,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		}
 	}
 
-	void NoAdsFinished(KangaObjects.Product product, ProductManager.PurchaseResult result) {
+	void NoAdsFinished(EvrarioObjects.Product product, ProductManager.PurchaseResult result) {
 		if (result == ProductManager.PurchaseResult.SUCCESS) {
 			AdsManager.Instance.OnPurchasedNoAds();
 			if (m_timedAdPopup.activeInHierarchy) {
@@ -1094,7 +1094,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			} else if (m_gameOverLocation == ScoreBar.GameoverLocation.CHALLENGE_COMPLETE) {
 				Dispatcher.SendEvent("no_ads_purchased", "location", "challenge_complete");
 			} else if (m_gameOverLocation == ScoreBar.GameoverLocation.GAME_OVER || m_gameOverLocation == ScoreBar.GameoverLocation.VIDEO_NO_THANKS) {
-				if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0) {
+				if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0) {
 					Dispatcher.SendEvent("no_ads_purchased", "location", "endless_failed");
 				} else {
 					Dispatcher.SendEvent("no_ads_purchased", "location", "challenge_failed");
@@ -1116,10 +1116,10 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 			m_helpAnimator.PlayAnimation(ANIM_HELPIN);
 
-			TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+			MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
 			SendHelpPressedAnalytics();
 
-			TensMonoSingleton<AdsManager>.Instance.EnableBannerAds(false);
+			MonoSingleton<AdsManager>.Instance.EnableBannerAds(false);
 		}
 	}
 
@@ -1147,7 +1147,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	void SendAdventureEndAnalyitics(string action, bool win) {
 		Dispatcher.Param[] analyticParams = new Dispatcher.Param[2];
 		analyticParams[0] = new Dispatcher.Param { name = "action", value = action };
-		analyticParams[1] = new Dispatcher.Param { name = "level_number", value = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() };
+		analyticParams[1] = new Dispatcher.Param { name = "level_number", value = MonoSingleton<LevelManager>.Instance.GetLevelNumber() };
 		if (win) {
 			Dispatcher.SendEvent("adventure_complete_next", analyticParams);
 		} else {
@@ -1183,29 +1183,29 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		Dispatcher.Param[] analyticParams = new Dispatcher.Param[5];
 
 		// We send this again because the level number might have updated now
-		analyticParams[0] = new Dispatcher.Param { name = "level_number", value = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() };
-		analyticParams[1] = new Dispatcher.Param { name = "level_id", value = TensMonoSingleton<LevelManager>.Instance.GetLevelNumber().ToString() };
+		analyticParams[0] = new Dispatcher.Param { name = "level_number", value = MonoSingleton<LevelManager>.Instance.GetLevelNumber() };
+		analyticParams[1] = new Dispatcher.Param { name = "level_id", value = MonoSingleton<LevelManager>.Instance.GetLevelNumber().ToString() };
 
 		int numberstars = 0;
-		if (TensMonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
+		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			numberstars = m_scoreBar.GetCurrentStarsEarned();
 		}
 
 		analyticParams[2] = new Dispatcher.Param { name = "stars", value = numberstars };
 		analyticParams[3] = new Dispatcher.Param { name = "cause", value = cause };
-		analyticParams[4] = new Dispatcher.Param { name = "high_stars", value = LevelTile.GetNumberStars(TensMonoSingleton<LevelManager>.Instance.GetLevelNumber(), TensMonoSingleton<LevelManager>.Instance.GetCurrentLevel()) };
+		analyticParams[4] = new Dispatcher.Param { name = "high_stars", value = LevelTile.GetNumberStars(MonoSingleton<LevelManager>.Instance.GetLevelNumber(), MonoSingleton<LevelManager>.Instance.GetCurrentLevel()) };
 
 		Dispatcher.SendEvent(eventName, analyticParams);
 	}
 
 	public void OnShowEveryplayRecording() {
-		TensMonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
-		TensMonoSingleton<EveryplayManager>.Instance.ShowRecording();
-		TensMonoSingleton<EveryplayManager>.Instance.SendReplayPressedAnalyticEvent(m_analyticReplayMethodName);
+		MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
+		MonoSingleton<EveryplayManager>.Instance.ShowRecording();
+		MonoSingleton<EveryplayManager>.Instance.SendReplayPressedAnalyticEvent(m_analyticReplayMethodName);
 	}
 
 	public void HandleEveryplayVideoCompletedUpload(int videoID) {
-		TensMonoSingleton<EveryplayManager>.Instance.SendUploadAnalyticEvent(m_analyticReplayMethodName, videoID);
+		MonoSingleton<EveryplayManager>.Instance.SendUploadAnalyticEvent(m_analyticReplayMethodName, videoID);
 	}
 
 	#region CompetitionsServer.delegate
@@ -1218,7 +1218,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	{
 	}
 
-	public void GetCompetitionsSuccess(Kanga.ResponseObjectHandler objHandler)
+	public void GetCompetitionsSuccess(Evrario.ResponseObjectHandler objHandler)
 	{
 	}
 

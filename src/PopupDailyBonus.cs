@@ -9,9 +9,8 @@ using Core.Ads;
 using Core.Utils;
 using Core.Analytics;
 using Core.Localisation;
-using Kanga;
-using KangaObjects = Kanga.Objects;
-using Kanga.Market;
+using Evrario;
+using Evrario.Market;
 
 
 // <summary>
@@ -405,7 +404,7 @@ public class PopupDailyBonus : PopupBase
         }
     }
 
-    private KangaObjects.Product DiceProduct(int diceNum)
+    private EvrarioObjects.Product DiceProduct(int diceNum)
     {
         string productId;
         // The stored order is used only if all three entries are in the range 1 to

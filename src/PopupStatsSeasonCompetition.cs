@@ -6,7 +6,6 @@ using Core.Audio;
 using Core.Localisation;
 using Core.Utils;
 using Evrario.Market;
-using TensRequests.Competitions;
 using TensServerObjects;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Core.Ads;
 using Core.Audio;
 using Core.Utils;
-using TensRequests.Competitions;
 using TensServerObjects;
 using UnityEngine;
 

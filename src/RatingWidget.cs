@@ -4,8 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Core.Localisation;
-using KangaObjects;
-using Kanga;
+using EvrarioObjects;
+using Evrario;
 using Core.Utils;
 using Core.Analytics;
 
@@ -122,11 +122,11 @@ public class RatingWidget : BaseBehaviour
             MonoSingleton<RateAppManager>.Instance.GoToRateUsPage();
 
             ShopDiceSkin skin = MonoSingleton<ThemeManager>.Instance.GetRateUsDiceSkin();
-            InventoryItem inventoryItem = MonoSingleton<Kanga.Market.InventoryItemManager>.Instance.GetInventoryItemWithClientID("Dice Skin 0 Colour Dot");
+            InventoryItem inventoryItem = MonoSingleton<Evrario.Market.InventoryItemManager>.Instance.GetInventoryItemWithClientID("Dice Skin 0 Colour Dot");
 
             // The skin is granted only when its inventory item exists and is not owned yet, so
             // confirming again gives nothing twice.
-            if (inventoryItem != null && !MonoSingleton<Kanga.Market.InventoryItemManager>.Instance.GetPlayerOwnsInventoryItem(inventoryItem))
+            if (inventoryItem != null && !MonoSingleton<Evrario.Market.InventoryItemManager>.Instance.GetPlayerOwnsInventoryItem(inventoryItem))
             {
                 MonoSingleton<MutationHistoryManager>.Instance.DoInventoryTransaction(inventoryItem.code);
 

@@ -1,6 +1,6 @@
 using Core.Localisation;
 using Core.Utils;
-using KangaObjects;
+using EvrarioObjects;
 using TensServerObjects;
 using UnityEngine;
 using UnityEngine.UI;

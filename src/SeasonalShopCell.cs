@@ -4,7 +4,6 @@ using EvrarioObjects;
 using Core.Utils;
 using Evrario.Market;
 using TensServerObjects;
-using TensRequests.Competitions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,7 @@
 using Core.Localisation;
 using Core.Utils;
-using Kanga;
-using KangaObjects;
+using Evrario;
+using EvrarioObjects;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,20 +29,20 @@ public class ShopItemCell : BaseBehaviour
     private const string ANIM_SOFTCURRENCY = "SoftCurrency";
 
     private ShopDiceSkin m_diceSkin;
-    private Action<KangaObjects.Product, int, ShopDiceSkin> m_clickCallback;
+    private Action<EvrarioObjects.Product, int, ShopDiceSkin> m_clickCallback;
 
     private int m_index;
     private bool m_isLocked;
     private bool m_isEquipped;
     string m_description;
 
-    private KangaObjects.Product m_product;
+    private EvrarioObjects.Product m_product;
 
-    public void Configure(KangaObjects.Product product,
+    public void Configure(EvrarioObjects.Product product,
         ShopDiceSkin diceSkin,
         int index,
         bool purchased,
-        Action<KangaObjects.Product, int, ShopDiceSkin> clickCallback)
+        Action<EvrarioObjects.Product, int, ShopDiceSkin> clickCallback)
     {
         m_index = index;
         m_diceSkin = diceSkin;

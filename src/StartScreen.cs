@@ -16,11 +16,9 @@ using Core.Utils;
 
 using Facebook.Unity;
 
-using KangaObjects;
-using Kanga;
-using Kanga.Content;
-using Kanga.MarketEvents;
-using Kanga.Market;
+using EvrarioObjects;
+using Evrario;
+using Evrario.Market;
 using UI;
 
 using Application = UnityEngine.Application;

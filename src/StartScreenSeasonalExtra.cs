@@ -1,6 +1,6 @@
 using Core.Audio;
 using Core.Utils;
-using Kanga.Market;
+using Evrario.Market;
 using TensServerObjects;
 using UnityEngine;
 
@@ -118,7 +118,7 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
             int personalTarget = settings.christmasSettings.GetPersonalTarget(daysRemainingOnJoin);
             if (!PopupBase.IsTherePopupActive() && individualScore >= personalTarget)
             {
-                KangaObjects.Product personalTensGoalProduct = MonoSingleton<ThemeManager>.Instance.GetProductFromDiceSkin(m_personalTensGoalDiceSkin);
+                EvrarioObjects.Product personalTensGoalProduct = MonoSingleton<ThemeManager>.Instance.GetProductFromDiceSkin(m_personalTensGoalDiceSkin);
                 // Skipping an already owned product keeps the unlock and its analytics event from
                 // repeating on every enable.
                 if (personalTensGoalProduct != null && !MonoSingleton<InventoryItemManager>.Instance.HasPurchasedProduct(personalTensGoalProduct))
@@ -266,7 +266,7 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
 
     #region Server Callback (CompetitionsServer.IDelegate)
 
-    public void GetCompetitionsSuccess(Kanga.ResponseObjectHandler objHandler)
+    public void GetCompetitionsSuccess(Evrario.ResponseObjectHandler objHandler)
     {
         bool seenResults = SaveDataManager.GetBool("xmas_competition_seen_results", false);
         if (!seenResults)

@@ -10,7 +10,6 @@ using Facebook.Unity;
 using Core.Facebook;
 using Core.Ads;
 using Evrario;
-using TensSystems;
 using Core.AssetBundleRunTimeRestoration;
 using Core.SmartReward;
 using EvrarioObjects;

@@ -3,7 +3,6 @@ using Core.Utils;
 using UnityEngine;
 using Evrario.Market;
 using EvrarioObjects;
-using TensRequests.Competitions;
 
 public class TensProducts : Products
 {

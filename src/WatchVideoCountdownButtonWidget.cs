@@ -2,7 +2,7 @@ using Core.Analytics;
 using Core.Ads;
 using Core.Audio;
 using Core.Utils;
-using Kanga.Market;
+using Evrario.Market;
 using TensServerObjects;
 using UI;
 using UnityEngine;

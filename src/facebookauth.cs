@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Kanga;
+using Evrario;
 
 /// <summary>
 /// Facebook login flow: gets permissions, authenticates with the game server and decides whether to
@@ -259,7 +259,7 @@ public static class FacebookAuth
             Authenticate(businessId, (Hashtable error) =>
             {
                 LoginCheckErrorCode(businessId, error, result, failCallback, successCallback, silent);
-            }, (Kanga.ResponseObjectHandler responseHandler) =>
+            }, (Evrario.ResponseObjectHandler responseHandler) =>
             {
                 // Analytics starts with the auth player id only after the server accepted the
                 // Facebook login.
@@ -269,7 +269,7 @@ public static class FacebookAuth
         });
     }
 
-    private static void Authenticate(string fbBusinessId, Action<Hashtable> failCallback, Action<Kanga.ResponseObjectHandler> sucessCallback)
+    private static void Authenticate(string fbBusinessId, Action<Hashtable> failCallback, Action<Evrario.ResponseObjectHandler> sucessCallback)
     {
         Facebook.Unity.AccessToken fbToken = Facebook.Unity.AccessToken.CurrentAccessToken;
         string playerID = TensServer.Instance.AuthDetails.authPlayerId;
@@ -278,9 +278,9 @@ public static class FacebookAuth
         string gameEditionID = TensServer.Instance.AuthDetails.authGameEditionId;
         string gameEditionVersion = TensServer.Instance.AuthDetails.authGameEditionVersion;
         string language = Core.Utils.MonoSingleton<Core.Utils.DeviceSettingsManager>.Instance.Settings.GetLanguageCode();
-        KangaRequests.Users.FBAuthOptions options = new KangaRequests.Users.FBAuthOptions(playerID, fbToken.UserId, fbBusinessId, fbToken.TokenString,
+        EvrarioRequests.Users.FBAuthOptions options = new EvrarioRequests.Users.FBAuthOptions(playerID, fbToken.UserId, fbBusinessId, fbToken.TokenString,
             installID, language, gameID, gameEditionID, gameEditionVersion);
-        KangaRequests.Users.FacebookaAuthenticate(options, failCallback, sucessCallback, null);
+        EvrarioRequests.Users.FacebookaAuthenticate(options, failCallback, sucessCallback, null);
         // Stamping here makes the daily refresh in UpdateFacebookData wait a full day after each
         // login.
         Core.Utils.SaveDataManager.SetLong("fb_last_info_stamp", Core.Utils.Date.GetEpochTimeMills());
@@ -290,10 +290,10 @@ public static class FacebookAuth
     /// Compares the server's player with the local one; a different id means the Facebook account
     /// belongs to another player.
     /// </summary>
-    public static void LoginCheckIfNeedToSwapUsers(Kanga.ResponseObjectHandler responseHandler, Action failCallback, Action<LoginType> successCallback, Action swapPopupCallback, bool silent)
+    public static void LoginCheckIfNeedToSwapUsers(Evrario.ResponseObjectHandler responseHandler, Action failCallback, Action<LoginType> successCallback, Action swapPopupCallback, bool silent)
     {
-        KangaObjects.Player loggedInPlayer = responseHandler.GetHitFromIndex<KangaObjects.Player>(0);
-        KangaObjects.Player currentPlayer = Core.Utils.MonoSingleton<PlayerHandler>.Instance.GetPlayer();
+        EvrarioObjects.Player loggedInPlayer = responseHandler.GetHitFromIndex<EvrarioObjects.Player>(0);
+        EvrarioObjects.Player currentPlayer = Core.Utils.MonoSingleton<PlayerHandler>.Instance.GetPlayer();
         if (loggedInPlayer.objectID != currentPlayer.objectID)
         {
             // A silent login swaps without asking; otherwise the player must confirm in a popup.
@@ -322,13 +322,13 @@ public static class FacebookAuth
     /// Saves the new auth, replaces the local player, then reloads save data from the server before
     /// resetting screens to the first one.
     /// </summary>
-    private static void SwapAccount(Kanga.ResponseObjectHandler responseHandler)
+    private static void SwapAccount(Evrario.ResponseObjectHandler responseHandler)
     {
         TensServer.Instance.AuthDetails.SaveAuth(responseHandler);
         PlayerHandler playerHandler = Core.Utils.MonoSingleton<PlayerHandler>.Instance;
-        KangaObjects.Player player = responseHandler.GetHitFromIndex<KangaObjects.Player>(0);
+        EvrarioObjects.Player player = responseHandler.GetHitFromIndex<EvrarioObjects.Player>(0);
         playerHandler.SetPlayer(player);
-        Kanga.Utils.KangaEvents.SendPlayerSwappedAccountEvent(player);
+        Evrario.Utils.EvrarioEvents.SendPlayerSwappedAccountEvent(player);
 		Core.Utils.MonoSingleton<UI.FullScreenLoading>.Instance.RequestSent();
         TensSaveManager.Instance.LoadFromServer(() => 
             {
@@ -361,7 +361,7 @@ public static class FacebookAuth
                     // give "Ann Lee".
                     string name = (string) graphResult.ResultDictionary["first_name"] + " " + (string) graphResult.ResultDictionary["last_name"];
 
-                    KangaRequests.Users.UpdateOptions options = new KangaRequests.Users.UpdateOptions(null, fbTokenString, fbBusinessId, name, fbUserId, null, null, null);
+                    EvrarioRequests.Users.UpdateOptions options = new EvrarioRequests.Users.UpdateOptions(null, fbTokenString, fbBusinessId, name, fbUserId, null, null, null);
                     UpdatePlayer(options, failCallback, successCallback, silent);
                 }
                 else
@@ -384,17 +384,17 @@ public static class FacebookAuth
     /// A failed update logs out of Facebook so the local player is not left logged in without a
     /// server link.
     /// </summary>
-    private static void UpdatePlayer(KangaRequests.Users.UpdateOptions options, Action failCallback, Action<LoginType> successCallback, bool silent)
+    private static void UpdatePlayer(EvrarioRequests.Users.UpdateOptions options, Action failCallback, Action<LoginType> successCallback, bool silent)
     {
-        KangaRequests.Users.UpdateUser(options, (Hashtable errorResponse) =>
+        EvrarioRequests.Users.UpdateUser(options, (Hashtable errorResponse) =>
             {
                 Facebook.Unity.FB.LogOut();
                 failCallback();
-            }, (Kanga.ResponseObjectHandler objectHanlder) =>
+            }, (Evrario.ResponseObjectHandler objectHanlder) =>
             {
                 GrabFacebookPhoto();
                 GrabFacebookCover();
-                Core.Utils.MonoSingleton<PlayerHandler>.Instance.SetPlayer(objectHanlder.GetHitFromIndex<KangaObjects.Player>(0));
+                Core.Utils.MonoSingleton<PlayerHandler>.Instance.SetPlayer(objectHanlder.GetHitFromIndex<EvrarioObjects.Player>(0));
                 successCallback(LoginType.MERGE);
             }, null);
         Core.Utils.SaveDataManager.SetLong("fb_last_info_stamp", Core.Utils.Date.GetEpochTimeMills());
@@ -466,7 +466,7 @@ public static class FacebookAuth
     /// Button 0 accepts the swap; any other button logs out and reports failure. The popup flag is
     /// cleared either way.
     /// </summary>
-    private static void SwapAccountResponse(int button, Kanga.ResponseObjectHandler responseHandler, Action failCallback)
+    private static void SwapAccountResponse(int button, Evrario.ResponseObjectHandler responseHandler, Action failCallback)
     {
         if (button == 0)
         {
@@ -483,7 +483,7 @@ public static class FacebookAuth
         IsSwapAccountPopupPresent = false;
     }
 
-    private static void SwapAccountPopup(Kanga.ResponseObjectHandler responseHandler, Action failCallback)
+    private static void SwapAccountPopup(Evrario.ResponseObjectHandler responseHandler, Action failCallback)
     {
         string title = Core.Localisation.TextManager.Get("FacebookConnect.Swap");
         string info = Core.Localisation.TextManager.Get("FacebookConnect.Swap2");
@@ -508,15 +508,15 @@ public static class FacebookAuth
         }
     }
 
-    public static void GrabFacebookPhoto(Action<Hashtable> failCallback = null, Action<Kanga.ResponseObjectHandler> successCallback = null, Action<UnityEngine.Texture2D> textureLoadedCallback = null)
+    public static void GrabFacebookPhoto(Action<Hashtable> failCallback = null, Action<Evrario.ResponseObjectHandler> successCallback = null, Action<UnityEngine.Texture2D> textureLoadedCallback = null)
     {
     }
 
-    public static void GrabFacebookCover(Action<Hashtable> failCallback = null, Action<Kanga.ResponseObjectHandler> successCallback = null, Action<UnityEngine.Texture2D> textureLoadedCallback = null)
+    public static void GrabFacebookCover(Action<Hashtable> failCallback = null, Action<Evrario.ResponseObjectHandler> successCallback = null, Action<UnityEngine.Texture2D> textureLoadedCallback = null)
     {
     }
 
-    public static void GrabImageGeneric(string arg, UnityEngine.Texture2D texture, Action<Hashtable> failCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<UnityEngine.Texture2D> textureLoadedCallback)
+    public static void GrabImageGeneric(string arg, UnityEngine.Texture2D texture, Action<Hashtable> failCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<UnityEngine.Texture2D> textureLoadedCallback)
     {
         if (textureLoadedCallback != null)
         {
@@ -543,8 +543,8 @@ public static class FacebookAuth
                 {
                     string fbBusinessID = graphResult.ResultDictionary["token_for_business"] as string;
 
-                    KangaRequests.Users.UpdateOptions options = new KangaRequests.Users.UpdateOptions(null, Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, fbBusinessID, null, Facebook.Unity.AccessToken.CurrentAccessToken.UserId, null, null, null);
-                    KangaRequests.Users.UpdateUser(options, null, null, null);
+                    EvrarioRequests.Users.UpdateOptions options = new EvrarioRequests.Users.UpdateOptions(null, Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, fbBusinessID, null, Facebook.Unity.AccessToken.CurrentAccessToken.UserId, null, null, null);
+                    EvrarioRequests.Users.UpdateUser(options, null, null, null);
                     // The stamp is written only after the Graph reply, so a call that never
                     // answers leaves the refresh due next time.
                     Core.Utils.SaveDataManager.SetLong("fb_last_info_stamp", Core.Utils.Date.GetEpochTimeMills());

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Kanga;
+using Evrario;
 
 namespace TensRequests
 {
@@ -11,9 +11,9 @@ namespace TensRequests
 	{
 		#region requests
 
-		public static void RequestAdventureProgress(KangaRequests.BaseOptions options, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void RequestAdventureProgress(EvrarioRequests.BaseOptions options, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "GET",
 				endpoint = "/tens/adventure-progress"
@@ -30,9 +30,9 @@ namespace TensRequests
 		/// PUT sends the level, its best star count and its high score together, so all three must
 		/// be known when saving.
 		/// </summary>
-		public static void UpdateAdventureProgress(UpdateAdventureProgressOptions options, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void UpdateAdventureProgress(UpdateAdventureProgressOptions options, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "PUT",
 				endpoint = "/tens/adventure-progress"
@@ -51,7 +51,7 @@ namespace TensRequests
 		/// <summary>
 		/// Arguments for saving progress on one level.
 		/// </summary>
-		public class UpdateAdventureProgressOptions : KangaRequests.BaseOptions
+		public class UpdateAdventureProgressOptions : EvrarioRequests.BaseOptions
 		{
 			private int m_levelId;
 			private int m_maxStars;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Kanga;
+using Evrario;
 
 namespace TensRequests
 {
@@ -12,9 +12,9 @@ namespace TensRequests
 	{
 		#region requests
 
-		public static void GetCompetitions(KangaRequests.BaseOptions options, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void GetCompetitions(EvrarioRequests.BaseOptions options, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "GET",
 				endpoint = "competitions"
@@ -31,9 +31,9 @@ namespace TensRequests
 		/// Sets the cache timeout to 10 before queuing, overriding whatever the caller passed for
 		/// this request.
 		/// </summary>
-		public static void GetCompetition(GetCompetitionOptions options, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void GetCompetition(GetCompetitionOptions options, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "GET",
 				endpoint = "competitions",
@@ -51,9 +51,9 @@ namespace TensRequests
 		/// <summary>
 		/// PUT of a team score to one competition, using the caller's cache timeout.
 		/// </summary>
-		public static void SendCompetitonTensScore(SendCompetitonTensScoreOptions options, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void SendCompetitonTensScore(SendCompetitonTensScoreOptions options, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "PUT",
 				endpoint = "competitions",
@@ -73,7 +73,7 @@ namespace TensRequests
 		/// <summary>
 		/// Carries only the competition id, which goes into the path rather than the arguments.
 		/// </summary>
-		public class GetCompetitionOptions : KangaRequests.BaseOptions
+		public class GetCompetitionOptions : EvrarioRequests.BaseOptions
 		{
 			private string m_competitionID;
 
@@ -97,7 +97,7 @@ namespace TensRequests
 		/// Arguments for a score submission; the competition id goes into the path, the team id and
 		/// score into the arguments.
 		/// </summary>
-		public class SendCompetitonTensScoreOptions : KangaRequests.BaseOptions
+		public class SendCompetitonTensScoreOptions : EvrarioRequests.BaseOptions
 		{
 			private string m_competitionID;
 			private string m_teamID;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Kanga;
+using Evrario;
 
 namespace TensRequests
 {
@@ -9,9 +9,9 @@ namespace TensRequests
 	/// </summary>
 	public static class Levels
 	{
-		public static void RequestLevels(KangaRequests.BaseOptions options, Kanga.CacheSearchCriteria cacheSearch, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void RequestLevels(EvrarioRequests.BaseOptions options, Evrario.CacheSearchCriteria cacheSearch, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "GET",
 				endpoint = "/tens/levels-new",
@@ -32,9 +32,9 @@ namespace TensRequests
 		/// Served only from cache, with no group id and a zero cache timeout, so it returns only
 		/// templates already stored.
 		/// </summary>
-		public static void RequestLevelTemplates(Kanga.CacheSearchCriteria cacheSearch, Action<Hashtable> errorCallback, Action<Kanga.ResponseObjectHandler> successCallback, Action<Kanga.ResponseObjectHandler> cacheCallback)
+		public static void RequestLevelTemplates(Evrario.CacheSearchCriteria cacheSearch, Action<Hashtable> errorCallback, Action<Evrario.ResponseObjectHandler> successCallback, Action<Evrario.ResponseObjectHandler> cacheCallback)
 		{
-			Kanga.Request request = new Kanga.Request()
+			Evrario.Request request = new Evrario.Request()
 			{
 				method = "GET",
 				endpoint = "/tens/level-templates",

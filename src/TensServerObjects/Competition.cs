@@ -1,4 +1,4 @@
-using Kanga;
+using Evrario;
 using System;
 using System.Linq.Expressions;
 

@@ -1,4 +1,4 @@
-using Kanga;
+using Evrario;
 using System.Linq.Expressions;
 
 namespace TensServerObjects

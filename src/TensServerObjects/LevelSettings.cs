@@ -1,8 +1,8 @@
 using System;
-using Kanga;
+using Evrario;
 using System.Linq.Expressions;
 using Core.Debugging;
-using KangaObjects;
+using EvrarioObjects;
 
 namespace TensServerObjects
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq.Expressions;
-using Kanga;
+using Evrario;
 
 namespace TensServerObjects
 {

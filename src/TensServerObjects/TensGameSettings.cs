@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using Kanga;
+using Evrario;
 
 namespace TensServerObjects
 {
@@ -11,7 +11,7 @@ namespace TensServerObjects
 	/// default value.
 	/// </summary>
 	[Serializable]
-	public class TensGameSettings : KangaObjects.GameSettings
+	public class TensGameSettings : EvrarioObjects.GameSettings
 	{
 		public int maxGamesBetweenInterstitials;
 		public int maxChallengesBetweenInterstitials;
@@ -233,10 +233,10 @@ namespace TensServerObjects
 
 			AddMapping<IntersitialLocation[]>("interstitialLocations", () => interstitialLocations);
 
-			// These two fields are inherited from KangaObjects.GameSettings and are mapped here
+			// These two fields are inherited from EvrarioObjects.GameSettings and are mapped here
 			// under these keys.
-			AddMapping<KangaObjects.PushNotificationInfo[]>("pushNotificationInfos", () => pushNotificationInfos);
-			AddMapping<KangaObjects.PushNotificationInfo[]>("inProgressPushNotificationInfos", () => inProgressPushNotificationInfos);
+			AddMapping<EvrarioObjects.PushNotificationInfo[]>("pushNotificationInfos", () => pushNotificationInfos);
+			AddMapping<EvrarioObjects.PushNotificationInfo[]>("inProgressPushNotificationInfos", () => inProgressPushNotificationInfos);
 
 			AddMapping<bool>("homeOnlyThreeStars", () => homeOnlyThreeStars);
 
