@@ -26,7 +26,7 @@ public class AdventureServer : BaseServer
 
     public void GetAdventureFriends()
     {
-        AdventureProgress.RequestAdventureProgress(new BaseOptions() { cacheTimeOut = 5000, requestGroupId = GetRequestGroup() }, FriendsFailedCallback, FriendsSuccessCallback);
+        AdventureProgress.RequestAdventureProgress(new BaseOptions() { cacheTimeOut = 5000, requestGroupId = GetRequestGroup() }, FriendsFailedCallback, FriendsSuccessCallback, null);
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public class AdventureServer : BaseServer
     /// </summary>
     public void UpdateAdventureData(int level, int stars, int highScore)
     {
-        AdventureProgress.RequestAdventureProgress(new AdventureProgress.UpdateAdventureProgressOptions(level, stars, highScore) { cacheTimeOut = 5000, requestGroupId = GetRequestGroup() }, UpdateFailedCallback, UpdateSuccessCallback);
+        AdventureProgress.UpdateAdventureProgress(new AdventureProgress.UpdateAdventureProgressOptions(level, stars, highScore) { cacheTimeOut = 5000, requestGroupId = GetRequestGroup() }, UpdateFailedCallback, UpdateSuccessCallback, null);
     }
 
     public void UpdateSuccessCallback(ResponseObjectHandler objHandler)

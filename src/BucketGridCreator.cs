@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GridEnd;
 
 public class BucketGridCreator : BucketBase {
 	private const string BUCKET_KEY = "BUCKET_GRID_CREATOR";

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using TensServerObjects;
 using UI;
 using UnityEngine;
+using Application = UnityEngine.Application;
 using UnityEngine.UI;
 
 public class ChallengeScreen : UI.Screen
@@ -376,7 +377,7 @@ public class ChallengeScreen : UI.Screen
     {
         if (m_middleChunk != null)
         {
-            m_middleChunk.Configure(m_levels, m_middleLevelChunkIndex, OnLevelClicked);
+            m_middleChunk.Configure(m_levels, m_middleLevelChunkIndex, OnLevelClicked, TransitionToNextPlayable);
             m_middleChunk.UpdateWithFriends(m_friendsOnMap);
         }
     }
@@ -385,7 +386,7 @@ public class ChallengeScreen : UI.Screen
     {
         if (m_topChunk != null)
         {
-            m_topChunk.Configure(m_levels, m_middleLevelChunkIndex + 1, OnLevelClicked);
+            m_topChunk.Configure(m_levels, m_middleLevelChunkIndex + 1, OnLevelClicked, TransitionToNextPlayable);
             m_topChunk.UpdateWithFriends(m_friendsOnMap);
             m_topChunk.transform.SetAsFirstSibling();
         }
@@ -395,7 +396,7 @@ public class ChallengeScreen : UI.Screen
     {
         if (m_bottomChunk != null)
         {
-            m_bottomChunk.Configure(m_levels, m_middleLevelChunkIndex - 1, OnLevelClicked);
+            m_bottomChunk.Configure(m_levels, m_middleLevelChunkIndex - 1, OnLevelClicked, TransitionToNextPlayable);
             m_bottomChunk.UpdateWithFriends(m_friendsOnMap);
             m_bottomChunk.transform.SetAsLastSibling();
         }

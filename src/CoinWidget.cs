@@ -8,6 +8,7 @@ using Evrario.Market;
 using Evrario.Utils;
 using UI;
 using UnityEngine;
+using Application = UnityEngine.Application;
 using UnityEngine.UI;
 using Core.Events;
 

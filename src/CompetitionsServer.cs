@@ -34,7 +34,7 @@ public class CompetitionsServer : BaseServer
 	public void GetCompetitions()
 	{
 		BaseOptions options = new BaseOptions();
-		Competitions.GetCompetitions(options, GetCompetitionsFailCallback, GetCompetitionsSuccessCallback);
+		Competitions.GetCompetitions(options, GetCompetitionsFailCallback, GetCompetitionsSuccessCallback, null);
 	}
 	
 	/// <summary>
@@ -51,7 +51,7 @@ public class CompetitionsServer : BaseServer
 
 	public void GetCompetition(Competitions.GetCompetitionOptions options)
 	{
-		Competitions.GetCompetition(options, GetCompetitionFailCallback, GetCompetitionSuccessCallback);
+		Competitions.GetCompetition(options, GetCompetitionFailCallback, GetCompetitionSuccessCallback, null);
 	}
 	
 	/// <summary>
@@ -69,7 +69,7 @@ public class CompetitionsServer : BaseServer
 
 	public void SendCompetitionTensScore(Competitions.SendCompetitonTensScoreOptions options)
 	{
-		Competitions.SendCompetitonTensScore(options, SendCompetitionTensScoreFailCallback, SendCompetitionTensScoreSuccessCallback);
+		Competitions.SendCompetitonTensScore(options, SendCompetitionTensScoreFailCallback, SendCompetitionTensScoreSuccessCallback, null);
 	}
 
 	/// <summary>

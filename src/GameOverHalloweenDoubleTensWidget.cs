@@ -97,7 +97,7 @@ public class GameOverHalloweenDoubleTensWidget : RequestBaseBehaviour, Competiti
         // The score is sent to the server only when both the competition and team ids are stored.
         if (!string.IsNullOrEmpty(competitionId) && !string.IsNullOrEmpty(teamId))
         {
-            SendCompetitonTensScoreOptions options = new SendCompetitonTensScoreOptions(competitionId, teamId, m_tens);
+            TensRequests.Competitions.SendCompetitonTensScoreOptions options = new TensRequests.Competitions.SendCompetitonTensScoreOptions(competitionId, teamId, m_tens);
             m_competitionsServer.SendCompetitionTensScore(options);
         }
     }

@@ -7,6 +7,7 @@ using Core.Analytics;
 using System.Collections.Generic;
 using TensServerObjects;
 using Core.Events;
+using GeneralEvents = Core.Events.GeneralEvents;
 using Core.Audio;
 using Core.Localisation;
 using Core.Ads;

@@ -541,7 +541,7 @@ public class GridCreator : BaseBehaviour
     void LoadGrid()
     {
         string json = GamePlaySaveManager.GetString("grid_state",
-            LevelManager.Instance.GetLevelNumber().ToString() + m_currentUndo);
+            LevelManager.Instance.GetLevelNumber().ToString() + m_currentUndo, string.Empty);
 
         if (!string.IsNullOrEmpty(json))
         {

@@ -10,6 +10,7 @@ using EvrarioObjects;
 using Stores;
 using UI;
 using UnityEngine;
+using Application = UnityEngine.Application;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TensServerObjects;
 using UnityEngine;
+using Application = UnityEngine.Application;
 using UnityEngine.UI;
 using Core.Audio;
 using Core.Ads;
@@ -462,10 +463,10 @@ public class PopupDailyBonus : PopupBase
         // Now show the week's bonus values
         DailyBonusTickBox dayTickBox = m_tickBoxes[7].GetComponent<DailyBonusTickBox>();
         dayTickBox.AnimateTick();
-        dayTickBox.EnableTodayGroup(true, animate:true);
+        dayTickBox.EnableTodayGroup(true, true);
 
         DailyBonusTickBox tomorrowTickBox = m_tickBoxes[8].GetComponent<DailyBonusTickBox>();
-        tomorrowTickBox.EnableTomorrowGroup(true, animate:true);
+        tomorrowTickBox.EnableTomorrowGroup(true, true);
     }
 
 

@@ -8,6 +8,7 @@ using Evrario.Market;
 using EvrarioObjects;
 using TensServerObjects;
 using UnityEngine;
+using Application = UnityEngine.Application;
 using UnityEngine.UI;
 
 /// <summary>

@@ -211,7 +211,7 @@ public class PopupStatsSeasonCompetition : PopupBase, CompetitionsServer.IDelega
                 m_competitionsServer = new CompetitionsServer(this);
             }
             
-            GetCompetitionOptions options = new GetCompetitionOptions(competitionID);
+            TensRequests.Competitions.GetCompetitionOptions options = new TensRequests.Competitions.GetCompetitionOptions(competitionID);
             m_competitionsServer.GetCompetition(options);
         }
     }

@@ -118,7 +118,7 @@ public class SeasonalShopCell : MonoBehaviour, CompetitionsServer.IDelegate
             if (m_competitionsServer == null)
                 m_competitionsServer = new CompetitionsServer(this);
         
-            GetCompetitionOptions options = new GetCompetitionOptions(id);          
+            TensRequests.Competitions.GetCompetitionOptions options = new TensRequests.Competitions.GetCompetitionOptions(id);          
             m_competitionsServer.GetCompetition(options); 
         }
     }

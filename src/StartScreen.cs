@@ -155,7 +155,7 @@ public class StartScreen : UI.Screen
 
         if (m_startScreenSeasonalExtra != null)
         {
-            m_startScreenSeasonalExtra.CheckForSeasonalPopup();
+            m_startScreenSeasonalExtra.CheckForSeasonalPopup(null);
         }
 
         // The secondary button's label switches with adventureButtonProminent, matching the
@@ -211,7 +211,7 @@ public class StartScreen : UI.Screen
         // widget from being created.
         if (!m_coinWidgetCreated)
         {
-            CoinWidget coinWidget = CoinWidget.CreateWidget(m_coinWidgetContainer, CoinWidget.BehaviourType.START_SCREEN);
+            CoinWidget.CreateWidget(m_coinWidgetContainer, CoinWidget.BehaviourType.START_SCREEN);
 
             m_coinWidgetCreated = true;
         }

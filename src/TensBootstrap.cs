@@ -39,7 +39,7 @@ public class TensBootstrap : Core.Bootstrap
 
 	protected override void InitDebugger()
 	{
-		Debugger.Init(typeof(Systems), null );
+		Debugger.Init(typeof(TensSystems.Systems), null );
 	}
 
 	protected override void InitServer()

@@ -79,11 +79,11 @@ public class TensSaveManager : EvrarioSaveDataManager
 
         base.ProcessMigrationDataToMarket();
 
-        int savedBankCurrency = SaveDataManager.GetInt("bank_currency_ammount", "0");
+        int savedBankCurrency = SaveDataManager.GetInt("bank_currency_ammount", 0);
 		if(savedBankCurrency >= 0)
         {
             MonoSingleton<MutationHistoryManager>.Instance.DoBankTransaction("coin", savedBankCurrency, "Data migration");
-            SaveDataManager.SetInt("bank_currency_ammount", "0");
+            SaveDataManager.SetInt("bank_currency_ammount", 0);
         }
 
         #endregion //Migrate Saved Coins to Bank
@@ -168,7 +168,7 @@ public class TensSaveManager : EvrarioSaveDataManager
             }
         }
 
-        Application.RequestAdvertisingIdentifierAsync(
+        UnityEngine.Application.RequestAdvertisingIdentifierAsync(
 		(string advertisingId, bool trackingEnabled, string error) =>
 		{
 			HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256( System.Text.Encoding.ASCII.GetBytes(advertisingId));

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Evrario;
 using TensServerObjects;
-using Stores.AMAG;
 using Core.Utils;
 using Core.Save;
 using Core.Localisation;
@@ -99,7 +98,7 @@ public class TensServer : Evrario.Server
         string updateBody = TextManager.Get("UpdatePopup.Body");
         string updateButton = TextManager.Get("UpdatePopup.Button");
         var popup = PopupBase.ShowPopup<PopupYesNo>("Prefabs/PopUps/PopupYesNo", delegate (int button) {
-                Application.OpenURL("https://store-redirect.example/index.html");
+                UnityEngine.Application.OpenURL("https://store-redirect.example/index.html");
         });
         popup.Init(updateTitle, updateBody, updateButton);
         popup.HideNoButton();

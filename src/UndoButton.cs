@@ -270,7 +270,7 @@ public class UndoButton : BaseBehaviour
 
 	private void CoinShopCallback(int button)
 	{
-		if (button == (int)PopupCoinShop.Button.COIN_PURCHASED || button == (int)PopupCoinShop.Button.OUT_OF_COINS_GOTO_SHOP)
+		if (button == PopupCoinShop.PURCHASED || button == PopupCoinShop.WATCHED_AD)
 		{
 			// The retry opens the shop again if the balance is still too low.
 			UndoWithCoins();

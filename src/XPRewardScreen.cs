@@ -11,6 +11,7 @@ using Evrario.Market;
 using EvrarioObjects;
 using UI;
 using UnityEngine;
+using Application = UnityEngine.Application;
 using UnityEngine.UI;
 
 

@@ -155,6 +155,12 @@ namespace TensServerObjects
 		public IOSIngameRatingSettings iOSIngameRatingSettings;
 
 		/// <summary>
+		/// Competition team criteria, in the order of PopupSeasonCompetition.TeamType (GREEN left, RED
+		/// right, NONE); BOTH names no single team.
+		/// </summary>
+		public enum CriteriaType { GREEN, RED, NONE, BOTH }
+
+		/// <summary>
 		/// Keys are the server's names and can differ from the field names, as with noAdsProductID,
 		/// dailyBonusProbabilities, softCurrencyOptions and freeCoinsForWatchVideo. Renaming a key
 		/// here breaks the link to the delivered data, while renaming a field does not.

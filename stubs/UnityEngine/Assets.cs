@@ -1,0 +1,154 @@
+// Stand-in for the Unity engine (UnityEngine): assets (TextAsset, Sprite, Texture2D, AudioClip, Font),
+// AudioSource, WWW and the Android Java bridge. Nothing is drawn, played or fetched.
+using System;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; private set; }
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; protected set; } = 2;
+        public int height { get; protected set; } = 2;
+    }
+
+    public enum TextureFormat
+    {
+        RGB24 = 3,
+        RGBA32 = 4
+    }
+
+    /// <summary>A texture of the given size; no pixels are kept.</summary>
+    public class Texture2D : Texture
+    {
+        public Texture2D() : this(2, 2)
+        {
+        }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height)
+        {
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
+
+        public void Apply()
+        {
+        }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture };
+        }
+    }
+
+    public class Font : Object
+    {
+    }
+
+    public class AudioClip : Object
+    {
+    }
+
+    /// <summary>Plays nothing; it keeps what it was told.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+        }
+    }
+
+    /// <summary>No network here: a download is done at once and gives a blank texture.</summary>
+    public class WWW : CustomYieldInstruction
+    {
+        public WWW(string url)
+        {
+            this.url = url;
+        }
+
+        public string url { get; private set; }
+        public bool isDone { get { return true; } }
+        public string error { get { return null; } }
+        public Texture2D texture { get { return new Texture2D(2, 2); } }
+
+        public override bool keepWaiting
+        {
+            get { return false; }
+        }
+
+        public static string EscapeURL(string s)
+        {
+            return Uri.EscapeDataString(s).Replace("%20", "+");
+        }
+    }
+
+    /// <summary>The Java bridge of an Android build: calls are logged and return the type's default.</summary>
+    public class AndroidJavaObject
+    {
+        private readonly string m_className;
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            m_className = className;
+        }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            Debug.Log("AndroidJavaObject " + m_className + "." + methodName);
+            return default(T);
+        }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            object value = typeof(T) == typeof(AndroidJavaObject) ? new AndroidJavaObject(m_className + "." + fieldName) : null;
+            return value == null ? default(T) : (T)value;
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className)
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine's TextMesh Pro package (TMPro): text components that hold their text.
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [UnityEngine.SerializeField] private string m_text = "";
+
+        public string text { get { return m_text; } set { m_text = value ?? ""; } }
+
+        public void SetText(string sourceText)
+        {
+            text = sourceText;
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+}
