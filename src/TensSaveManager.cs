@@ -171,7 +171,7 @@ public class TensSaveManager : EvrarioSaveDataManager
         UnityEngine.Application.RequestAdvertisingIdentifierAsync(
 		(string advertisingId, bool trackingEnabled, string error) =>
 		{
-			HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256( System.Text.Encoding.ASCII.GetBytes(advertisingId));
+			System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256( System.Text.Encoding.ASCII.GetBytes(advertisingId));
 
 		            for ( int i = 0; i < productNames.Length; i++ )
 		            {

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Core.Ads;
+using Core.Utils;
+using Evrario;
+using Evrario.Market;
+using Evrario.Utils;
+using EvrarioObjects;
+using UnityEngine;
+using Xunit;
+
+namespace Tens.Tests
+{
+    public class MarketTests
+    {
+        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "tens_market_" + Guid.NewGuid().ToString("N"));
+
+        public MarketTests()
+        {
+            EngineLoop.Reset(m_dataPath);
+        }
+
+        /// <summary>
+        /// The boot steps that the market needs, in TensBootstrap's order, then the fetches.
+        /// </summary>
+        private static void BootMarket()
+        {
+            TensServer.Instance.BootStrap();
+            TensGameSettingsManager.Instance.Touch();
+            TensSaveManager.Instance.Touch();
+            MonoSingleton<ProductManager>.Instance.RegisterProducts(new TensProducts());
+            MonoSingleton<MutationHistoryManager>.Instance.Touch();
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Bootstrap.m_prefabThemeManager"));
+            EngineLoop.RunUntilIdle(300);
+        }
+
+        private static int Coins()
+        {
+            return MonoSingleton<BankManager>.Instance.GetCurrencyBalance(TensCurrencies.CURRENCY_COINS);
+        }
+
+        private static ShopItemCell CellFor(ShopScreen shop, string clientID)
+        {
+            FieldInfo product = typeof(ShopItemCell).GetField("m_product", BindingFlags.NonPublic | BindingFlags.Instance);
+            return Array.Find(shop.GetComponentsInChildren<ShopItemCell>(), cell => ((Product)product.GetValue(cell)).clientID == clientID);
+        }
+
+        [Fact]
+        public void StartingCoinsGiveTheGiftOnceOnly()
+        {
+            TensServer.Instance.BootStrap();
+            TensGameSettingsManager.Instance.Touch();
+            TensSaveManager.Instance.Touch();
+            MonoSingleton<StartingCoins>.Instance.Touch();
+            EngineLoop.RunUntilIdle(200);
+            int gift = TensGameSettingsManager.Instance.GetGameSettings().softCurrencySettings.giftedCoins;
+            Assert.True(gift > 0);
+            Assert.Equal(gift, Coins());
+
+            // Later settings updates, and an offline start, give nothing more.
+            MonoSingleton<StartingCoins>.Instance.Touch();
+            EvrarioEvents.SendGameSettingsUpdatedEvent();
+            EngineLoop.Reset(m_dataPath);
+            UnityEngine.Application.internetReachability = NetworkReachability.NotReachable;
+            TensSaveManager.Instance.Touch();
+            MonoSingleton<StartingCoins>.Instance.Touch();
+            EngineLoop.Frame();
+
+            Assert.Equal(gift, Coins());
+        }
+
+        [Fact]
+        public void ShopBuysACoinSkinOrOpensTheCoinShop()
+        {
+            BootMarket();
+            MonoSingleton<MutationHistoryManager>.Instance.DoBankTransaction(TensCurrencies.CURRENCY_COINS, 600 - Coins(), "Test");
+            ShopScreen shop = (ShopScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
+
+            CellFor(shop, "Dice Skin 2 Two").OnClick();
+            EngineLoop.RunUntilIdle(100);
+
+            Product two = MonoSingleton<ProductManager>.Instance.GetProductFromProductCode("tens_dice_two");
+            Assert.Equal(100, Coins());
+            Assert.True(MonoSingleton<InventoryItemManager>.Instance.HasPurchasedProduct(two));
+            Assert.Equal("Dice Skin 2 Two", MonoSingleton<ThemeManager>.Instance.GetCurrentDiceSkin().name);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PopupCoinShop>());
+
+            CellFor(shop, "Dice Skin 3 Three").OnClick();
+            EngineLoop.RunUntilIdle(100);
+
+            Product three = MonoSingleton<ProductManager>.Instance.GetProductFromProductCode("tens_dice_three");
+            Assert.Equal(100, Coins());
+            Assert.False(MonoSingleton<InventoryItemManager>.Instance.HasPurchasedProduct(three));
+            Assert.Equal("Dice Skin 2 Two", MonoSingleton<ThemeManager>.Instance.GetCurrentDiceSkin().name);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupCoinShop>());
+        }
+
+        [Fact]
+        public void NoAdsPurchaseIsUnpaidAndAdsStayOn()
+        {
+            BootMarket();
+            ShopScreen shop = (ShopScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
+
+            shop.OnPurchaseNoAds();
+            EngineLoop.RunUntilIdle(100);
+
+            Assert.False(MonoSingleton<ProductManager>.Instance.HasPurchasedNoAds());
+            Assert.True(MonoSingleton<AdsManager>.Instance.GetAdsEnabled());
+        }
+
+        [Fact]
+        public void MigrationGrantsTheDefaultDiceOnce()
+        {
+            BootMarket();
+            Product defaultDice = MonoSingleton<ProductManager>.Instance.GetProductFromProductCode("tens_dice_default");
+            Assert.True(MonoSingleton<InventoryItemManager>.Instance.HasPurchasedProduct(defaultDice));
+
+            MarketEvents.SendProductsFetched();
+
+            Assert.Equal(1, MonoSingleton<InventoryItemManager>.Instance.GetQuantityOwned("inventory_dice_default"));
+        }
+    }
+}
