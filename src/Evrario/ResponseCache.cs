@@ -10,7 +10,7 @@ namespace Evrario
     /// Earlier GET answers by request key, with the time they arrived. Answers of requests marked
     /// cacheToDisk are also written to a file and read back on the next run.
     /// </summary>
-    public class ResponseCache
+    internal class ResponseCache
     {
         private const string CACHE_FILE = "evrario_response_cache.json";
 

@@ -37,11 +37,6 @@ namespace Evrario
             }
         }
 
-        public int GetHitCount()
-        {
-            return m_hits.Count;
-        }
-
         /// <summary>
         /// The ids of the hits, in the server's order.
         /// </summary>

@@ -62,7 +62,7 @@ namespace Evrario
         /// numbers, bools, strings, enums, arrays and lists, string-keyed dictionaries, nested
         /// server objects and raw Hashtables.
         /// </summary>
-        public static object ConvertValue(object value, Type type)
+        private static object ConvertValue(object value, Type type)
         {
             if (value == null || type.IsInstanceOfType(value) && !type.IsArray)
             {

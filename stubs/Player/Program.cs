@@ -90,7 +90,7 @@ public static class Program
             Text text = go.GetComponent<Text>();
             TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
             string value = text != null ? text.text : tmp != null ? tmp.text : null;
-            if (value != null)
+            if (!string.IsNullOrEmpty(value))
             {
                 Console.WriteLine(PathOf(go.transform) + ": " + value.Replace("\n", "\\n"));
             }
@@ -147,7 +147,7 @@ public static class Program
             Console.WriteLine("no game on screen");
             return;
         }
-        DiceGroup group = tray.GetDiceGroups()[slot];
+        DiceGroup group = ((DiceGroup[])typeof(DiceGroupTray).GetField("m_groups", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray))[slot];
         if (group == null)
         {
             Console.WriteLine("tray slot " + slot + " is empty");

@@ -69,7 +69,7 @@ namespace UnityEngine
     }
 
     /// <summary>Builds the placeholders and fills their serialized fields before Awake: an empty field of a
-    /// component type of the game reuses the one in the placeholder being built, else gets a child named after the field
+    /// component type of the game (not a widget of the engine or of UI) reuses the one in the placeholder being built, else gets a child named after the field
     /// carrying it; a GameObject field gets an empty child; a field named for a prefab or model
     /// (`...Prefab...`, `...Model`) gets its own inactive placeholder; sprites, textures, clips, fonts get
     /// blank objects; arrays and lists stay empty (null elements given by Fields.json follow the same rule).
@@ -341,7 +341,7 @@ namespace UnityEngine
                 GameObject prefab = Prefab(owner + "." + field, ft, true);
                 return ft == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(ft);
             }
-            if (isObject && root != null && typeof(Component).IsAssignableFrom(ft) && !IsEngineType(ft))
+            if (isObject && root != null && typeof(Component).IsAssignableFrom(ft) && !IsEngineType(ft) && ft.Namespace != "UI")
             {
                 Component existing = root.GetComponentInChildren(ft, true);
                 if (existing != null)
