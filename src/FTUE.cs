@@ -31,6 +31,7 @@ public class FTUE : BaseBehaviour
 
     [SerializeField] GridCreator m_grid;
     [SerializeField] GameObject m_hand;
+    [SerializeField] GameObject m_messagePanel;
     [SerializeField] Text m_message;
     [SerializeField] GameObject m_upgradeMessage;
     [SerializeField] float m_freezeTime = 1.5f;
@@ -40,6 +41,7 @@ public class FTUE : BaseBehaviour
     List<string> m_pendingBlockTutorials = new List<string>();
     Step[] m_steps;
     int m_step;
+    bool m_upgradeRequired;
     bool m_rotateTutorialActive;
     Transform m_rotateCell;
 
@@ -56,6 +58,8 @@ public class FTUE : BaseBehaviour
         base.Awake();
         s_freezeGameplay = false;
         CloseMessage();
+        // The grid may have asked for the upgrade message before this woke.
+        m_upgradeMessage.SetActive(m_upgradeRequired);
 
         GameplayEvents.Restart += HandleRestart;
         GameplayEvents.DicePickedUp += HideMessage;
@@ -311,11 +315,13 @@ public class FTUE : BaseBehaviour
     /// </summary>
     public void ShowUpgradeMessage()
     {
+        m_upgradeRequired = true;
         m_upgradeMessage.SetActive(true);
     }
 
     public void OnUpgradeMessageClosed()
     {
+        m_upgradeRequired = false;
         m_upgradeMessage.SetActive(false);
     }
 
@@ -353,7 +359,7 @@ public class FTUE : BaseBehaviour
 
     void ShowMessage(string textKey, Transform handTarget)
     {
-        m_message.gameObject.SetActive(true);
+        m_messagePanel.SetActive(true);
         m_message.text = TextManager.Get(textKey);
         m_hand.SetActive(handTarget != null);
         if (handTarget != null)
@@ -375,7 +381,7 @@ public class FTUE : BaseBehaviour
 
     void CloseMessage()
     {
-        m_message.gameObject.SetActive(false);
+        m_messagePanel.SetActive(false);
         m_hand.SetActive(false);
     }
 }

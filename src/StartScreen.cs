@@ -130,6 +130,8 @@ public class StartScreen : UI.Screen
             m_ratingWidget = Instantiate(m_ratingWidgetPrefab, m_canvasTransform, false);
             m_ratingWidget.gameObject.SetActive(false);
         }
+        m_rankingWidget = Instantiate(m_rankingWidgetPrefab, m_canvasTransform, false);
+        m_rankingWidget.gameObject.SetActive(false);
 
         m_animator = GetComponent<UIAnimator>();
 

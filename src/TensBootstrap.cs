@@ -197,6 +197,7 @@ public class TensBootstrap : Core.Bootstrap
 
         int xmasCompetitionSessionsSinceStats = SaveDataManager.GetInt( "xmas_competition_sessions_since_stats", 0 );
         SaveDataManager.SetInt( "xmas_competition_sessions_since_stats", xmasCompetitionSessionsSinceStats + 1 );
+        PopupDailyBonus.RecordBoot();
 
         if ( !SaveDataManager.GetBool("bank_currency_gift_registration", false ) )
         {

@@ -69,7 +69,8 @@ namespace UnityEngine
     }
 
     /// <summary>Builds the placeholders and fills their serialized fields before Awake: an empty field of a
-    /// component type of the game (not a widget of the engine or of UI) reuses the one in the placeholder being built, else gets a child named after the field
+    /// component type of the game reuses the one in the placeholder being built (a widget of the engine or of UI only
+    /// the one on the field's own object), else gets a child named after the field
     /// carrying it; a GameObject field gets an empty child; a field named for a prefab or model
     /// (`...Prefab...`, `...Model`) gets its own inactive placeholder; sprites, textures, clips, fonts get
     /// blank objects; arrays and lists stay empty (null elements given by Fields.json follow the same rule).
@@ -187,6 +188,24 @@ namespace UnityEngine
             {
                 foreach (string n in typeNames)
                 {
+                    int slash = n.IndexOf('/');
+                    if (slash > 0 || n == "inactive")
+                    {
+                        // `Child/Type` puts the component on a child of that name; `inactive` starts the object off.
+                        if (slash > 0)
+                        {
+                            Transform found = go.transform.Find(n.Substring(0, slash));
+                            GameObject child = found != null ? found.gameObject : new GameObject(true, n.Substring(0, slash));
+                            child.transform.SetParent(go.transform, false);
+                            child.m_asset = true;
+                            child.m_placeholder = false;
+                            Component c = child.AddComponent(FindType(n.Substring(slash + 1)));
+                            child.m_placeholder = true;
+                            Wire(c);
+                            child.m_asset = false;
+                        }
+                        continue;
+                    }
                     Type t = FindType(n);
                     if (t == null)
                     {
@@ -220,6 +239,10 @@ namespace UnityEngine
                 Wire(c);
             }
             go.m_asset = wasAsset;
+            if (typeNames != null && Array.IndexOf(typeNames, "inactive") >= 0)
+            {
+                go.SetActive(false);
+            }
             if (go.activeInHierarchy)
             {
                 Lifecycle.Activate(go);
@@ -341,9 +364,10 @@ namespace UnityEngine
                 GameObject prefab = Prefab(owner + "." + field, ft, true);
                 return ft == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(ft);
             }
-            if (isObject && root != null && typeof(Component).IsAssignableFrom(ft) && !IsEngineType(ft) && ft.Namespace != "UI")
+            if (isObject && root != null && typeof(Component).IsAssignableFrom(ft) && !typeof(Transform).IsAssignableFrom(ft))
             {
-                Component existing = root.GetComponentInChildren(ft, true);
+                bool widget = IsEngineType(ft) || ft.Namespace == "UI";
+                Component existing = widget ? (holder != null ? holder.GetComponent(ft) : null) : root.GetComponentInChildren(ft, true);
                 if (existing != null)
                 {
                     return existing;
