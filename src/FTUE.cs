@@ -234,7 +234,8 @@ public class FTUE : BaseBehaviour
     }
 
     /// <summary>
-    /// Records the special block on this cell; its explanation shows when the game starts.
+    /// Records the special block on this cell; its explanation shows when a game starts, one new
+    /// block per game.
     /// </summary>
     public void CheckSeenBlockType(GridPiece piece)
     {
@@ -326,8 +327,8 @@ public class FTUE : BaseBehaviour
     }
 
     /// <summary>
-    /// The new piece only fits at the cell once turned: rotation is unlocked for free and the hand
-    /// shows the rotate button, then the cell.
+    /// The tray's new pair was made for the cell: its rotation is unlocked for free and the hand
+    /// shows the rotate button, then, once the pair is turned, the cell.
     /// </summary>
     void HandleRotateTutorialTriggered(Vector2Int cell)
     {

@@ -184,6 +184,16 @@ namespace Evrario
         }
 
         /// <summary>
+        /// The answer that an earlier run cached for this GET, or null; the server is not asked.
+        /// </summary>
+        public ResponseObjectHandler GetCachedResponse(Request request)
+        {
+            long age;
+            Hashtable cached = m_cache.Get(ResponseCache.GetKey(request), out age);
+            return cached != null ? new ResponseObjectHandler(cached) : null;
+        }
+
+        /// <summary>
         /// Queues a request. A cached answer goes to cacheCallback before the server is asked; a
         /// cached answer younger than cacheTimeOut seconds answers the request without asking. An
         /// onlyUseCache request never asks the server and fails when nothing is cached. Every

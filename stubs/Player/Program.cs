@@ -53,6 +53,8 @@ public static class Program
     /// <summary>The boot scene: one object carrying TensBootstrap, wired as a placeholder.</summary>
     static void Boot()
     {
+        GameObject camera = new GameObject("Main Camera", typeof(Camera));
+        camera.tag = "MainCamera";
         Object.Instantiate(Resources.Load<GameObject>("Scenes/Boot"));
     }
 
@@ -78,7 +80,7 @@ public static class Program
                 EngineLoop.Frames((int)(float.Parse(words[1]) * 30));
                 break;
             default:
-                Console.WriteLine("commands: screen | tap Type.Method [args] | drag SLOT COLUMN ROW | wait SECONDS | quit");
+                Console.WriteLine("commands: screen | tap Type[#N].Method [args] | drag SLOT COLUMN ROW | wait SECONDS | quit");
                 break;
         }
     }
@@ -97,18 +99,22 @@ public static class Program
         }
     }
 
-    /// <summary>Calls a public handler on the topmost active component of the type, as its button would.</summary>
+    /// <summary>Calls a public handler on the topmost active component of the type (or on the N-th, 0-based, for
+    /// `Type#N.Method`), as its button would.</summary>
     static void Tap(string[] words)
     {
         int dot = words[1].LastIndexOf('.');
-        string typeName = words[1].Substring(0, dot);
+        string[] typeAndIndex = words[1].Substring(0, dot).Split('#');
+        string typeName = typeAndIndex[0];
+        int pick = typeAndIndex.Length > 1 ? int.Parse(typeAndIndex[1]) : -1;
         string methodName = words[1].Substring(dot + 1);
         Type type = typeof(TensBootstrap).Assembly.GetType(typeName);
         Component target = null;
+        int seen = 0;
         foreach (GameObject go in ActiveObjectsInOrder())
         {
             Component c = type == null ? null : go.GetComponent(type);
-            if (c != null)
+            if (c != null && (pick < 0 || seen++ == pick))
             {
                 target = c;
             }
@@ -119,15 +125,20 @@ public static class Program
             return;
         }
         int argc = words.Length - 2;
+        // A pointer handler (a Toggle's or Button's OnPointerClick) gets the finger's event.
         MethodInfo method = Array.Find(type.GetMethods(BindingFlags.Public | BindingFlags.Instance),
-            m => m.Name == methodName && m.GetParameters().Length == argc);
+            m => m.Name == methodName && (m.GetParameters().Length == argc || argc == 0 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(PointerEventData)));
         if (method == null)
         {
             Console.WriteLine("no public " + methodName + " with " + argc + " arguments on " + typeName);
             return;
         }
         ParameterInfo[] ps = method.GetParameters();
-        object[] values = new object[argc];
+        object[] values = new object[ps.Length];
+        if (ps.Length > argc)
+        {
+            values[0] = new PointerEventData(EventSystem.current);
+        }
         for (int i = 0; i < argc; i++)
         {
             Type p = ps[i].ParameterType;

@@ -314,7 +314,7 @@ namespace UnityEngine
                 if (value == null || value is Object dead && !Object.IsAlive(dead))
                 {
                     value = !typeof(Object).IsAssignableFrom(ft) ? Serialization.EmptyValue(ft)
-                        : engine && !IsBlankAsset(ft) ? null : Make(ft, f.Name, f.DeclaringType.Name, root, holder);
+                        : engine && !IsBlankAsset(ft) ? null : Make(ft, f.Name, f.DeclaringType.Name, root, holder, target);
                     f.SetValue(target, value);
                 }
                 if (engine || depth > 6)
@@ -336,7 +336,7 @@ namespace UnityEngine
                         }
                         else if (!Object.IsAlive(list[i] as Object) && typeof(Object).IsAssignableFrom(element))
                         {
-                            list[i] = Make(element, f.Name + i, f.DeclaringType.Name, root, holder);
+                            list[i] = Make(element, f.Name + i, f.DeclaringType.Name, root, holder, target);
                         }
                         if (list[i] is ScriptableObject || list[i] != null && Serialization.IsSerializableClass(element))
                         {
@@ -355,8 +355,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The placeholder rule for one empty engine-object field.</summary>
-        private static Object Make(Type ft, string field, string owner, GameObject root, GameObject holder)
+        /// <summary>The placeholder rule for one empty engine-object field; two fields of one owner never share a component.</summary>
+        private static Object Make(Type ft, string field, string owner, GameObject root, GameObject holder, object target)
         {
             bool isObject = ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft);
             if (isObject && IsPrefabName(field))
@@ -368,7 +368,7 @@ namespace UnityEngine
             {
                 bool widget = IsEngineType(ft) || ft.Namespace == "UI";
                 Component existing = widget ? (holder != null ? holder.GetComponent(ft) : null) : root.GetComponentInChildren(ft, true);
-                if (existing != null)
+                if (existing != null && !Serialization.Fields(target.GetType()).Exists(g => ReferenceEquals(g.GetValue(target), existing)))
                 {
                     return existing;
                 }

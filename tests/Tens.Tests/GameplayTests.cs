@@ -129,7 +129,7 @@ namespace Tens.Tests
             Assert.Equal(5, Number(screen, 4, 4));
             Assert.Equal(2, Score(screen));
         }
-    
+
         [Fact]
         public void DropOnAnOccupiedCellGoesBackToTheTray()
         {

@@ -165,6 +165,12 @@ namespace Evrario.Market
                 endpoint = endpoint,
                 cacheToDisk = true
             };
+            // The cached answer fills the lists at once, so the first screen already sees them.
+            ResponseObjectHandler cached = MonoSingleton<Server>.Instance.GetCachedResponse(request);
+            if (cached != null)
+            {
+                received(cached);
+            }
             MonoSingleton<Server>.Instance.QueueRequest(request, string.Empty,
                 error => Debug.LogWarning("Market: " + endpoint + " not fetched (code " + error["code"] + ")"),
                 response =>
@@ -175,7 +181,7 @@ namespace Evrario.Market
                         fetched();
                     }
                 },
-                received, 0, null);
+                null, 0, null);
         }
 
         private static List<T> GetHits<T>(ResponseObjectHandler response) where T : ServerObjectDocument
