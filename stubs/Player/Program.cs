@@ -1,6 +1,6 @@
 // The start: a console stand-in for the Unity player. It does the engine's part and no more: sets the
 // data folder, creates the boot object carrying TensBootstrap as the boot scene would, runs the frame
-// loop and reads one command a line from standard input (screen, tap, drag, wait, quit).
+// loop and reads one command a line from standard input (screen, tap, drag, wait, pause, resume, quit).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,11 +76,15 @@ public static class Program
             case "drag":
                 Drag(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]));
                 break;
+            case "pause":
+            case "resume":
+                EngineLoop.Pause(words[0] == "pause");
+                break;
             case "wait":
                 EngineLoop.Frames((int)(float.Parse(words[1]) * 30));
                 break;
             default:
-                Console.WriteLine("commands: screen | tap Type[#N].Method [args] | drag SLOT COLUMN ROW | wait SECONDS | quit");
+                Console.WriteLine("commands: screen | tap Type[#N].Method [args] | drag SLOT COLUMN ROW | wait SECONDS | pause | resume | quit");
                 break;
         }
     }

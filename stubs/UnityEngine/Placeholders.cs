@@ -188,22 +188,8 @@ namespace UnityEngine
             {
                 foreach (string n in typeNames)
                 {
-                    int slash = n.IndexOf('/');
-                    if (slash > 0 || n == "inactive")
+                    if (n.IndexOf('/') > 0 || n == "inactive")
                     {
-                        // `Child/Type` puts the component on a child of that name; `inactive` starts the object off.
-                        if (slash > 0)
-                        {
-                            Transform found = go.transform.Find(n.Substring(0, slash));
-                            GameObject child = found != null ? found.gameObject : new GameObject(true, n.Substring(0, slash));
-                            child.transform.SetParent(go.transform, false);
-                            child.m_asset = true;
-                            child.m_placeholder = false;
-                            Component c = child.AddComponent(FindType(n.Substring(slash + 1)));
-                            child.m_placeholder = true;
-                            Wire(c);
-                            child.m_asset = false;
-                        }
                         continue;
                     }
                     Type t = FindType(n);
@@ -234,6 +220,20 @@ namespace UnityEngine
                 }
             }
             go.m_placeholder = true;
+            // `Child/Type` puts the component on a child of that name; `inactive` starts the object off.
+            foreach (string n in typeNames ?? new string[0])
+            {
+                int slash = n.IndexOf('/');
+                if (slash > 0)
+                {
+                    Transform found = go.transform.Find(n.Substring(0, slash));
+                    GameObject child = found != null ? found.gameObject : new GameObject(n.Substring(0, slash));
+                    child.transform.SetParent(go.transform, false);
+                    child.m_placeholder = false;
+                    added.Add(child.AddComponent(FindType(n.Substring(slash + 1))));
+                    child.m_placeholder = true;
+                }
+            }
             foreach (Component c in added)
             {
                 Wire(c);

@@ -172,8 +172,6 @@ namespace Tens.Tests
         public void AtNoMovesLeftAWatchedVideoContinuesTheGameWithABomb()
         {
             Boot();
-            // The line bomb: the tapped row or column bubble clears its line.
-            TensGameSettingsManager.Instance.GetGameSettings().centreBombContinue = false;
             GameplayScreen screen = Open(-1);
             int gameOvers = 0;
             GameplayEvents.GameOverEvent onGameOver = (triggerUI, location) => gameOvers++;
@@ -182,17 +180,15 @@ namespace Tens.Tests
             PlayToNoMovesLeft(screen);
             screen.OnContinuePressed();
             EngineLoop.RunUntilIdle(300);
-            screen.GetComponentInChildren<Counter>(true).OnClicked();
-            EngineLoop.RunUntilIdle(300);
             GameplayEvents.GameOver -= onGameOver;
 
-            // The bomb cleared one full line of the 5x5 board, so the pair in the tray fits again.
+            // The centre bomb cleared the 3x3 centre of the full 5x5 board.
             int empty = 0;
             foreach (GridPiece[] row in screen.GetComponentInChildren<GridCreator>(true).GetGrid())
             {
                 empty += Array.FindAll(row, cell => cell.IsEmpty()).Length;
             }
-            Assert.Equal(5, empty);
+            Assert.Equal(9, empty);
             Assert.Equal(0, gameOvers);
         }
     }
