@@ -1,6 +1,5 @@
 using Core.Analytics;
 using Core.Audio;
-using Core.Backend;
 using Core.Events;
 using Core.Utils;
 using Facebook.Unity;
