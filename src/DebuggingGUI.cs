@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Core.Audio;
-using Core.Pooling;
 using Core.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using Evrario;
 using EvrarioObjects;
 using TensServerObjects;
 using Evrario.Market;
-using Evrario.Adventure.Utils;
 using Core;
 using Core.Localisation;
 using Tens;

@@ -9,7 +9,6 @@ using EvrarioObjects;
 using System;
 using TensServerObjects;
 using UI;
-using UI.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using Core.Analytics;
 using Core.Audio;
 using Core.Facebook;
-using Core.PlayerData;
 using Core.Utils;
 using UnityEngine;
 

@@ -10,14 +10,11 @@ using Facebook.Unity;
 using Core.Facebook;
 using Core.Ads;
 using Evrario;
-using Core.AssetBundleRunTimeRestoration;
-using Core.SmartReward;
 using EvrarioObjects;
 using Core.Store;
 using UI;
 using System.Xml.Serialization;
 using Evrario.Market;
-using Core.IAPBundles;
 
 
 

@@ -6,9 +6,7 @@ namespace UnityEngine.Purchasing
 {
     public enum PurchaseFailureReason
     {
-        UserCancelled,
-        PaymentDeclined,
-        ProductUnavailable
+        UserCancelled
     }
 
     /// <summary>

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum AnimatorUpdateMode
     {
         Normal,
-        AnimatePhysics,
         UnscaledTime
     }
 

@@ -26,8 +26,7 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4
+        RGB24 = 3
     }
 
     /// <summary>A texture of the given size; no pixels are kept.</summary>
@@ -77,9 +76,6 @@ namespace UnityEngine
     /// <summary>Plays nothing; it keeps what it was told.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
         public bool mute { get; set; }
         public bool isPlaying { get; private set; }
 
@@ -107,8 +103,6 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return true; } }
-        public string error { get { return null; } }
         public Texture2D texture { get { return new Texture2D(2, 2); } }
 
         public override bool keepWaiting

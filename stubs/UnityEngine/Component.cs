@@ -46,29 +46,9 @@ namespace UnityEngine
             return m_gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return m_gameObject.GetComponentInChildren<T>(false);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return m_gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type t, bool includeInactive = false)
-        {
-            return m_gameObject.GetComponentInChildren(t, includeInactive);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -85,12 +65,6 @@ namespace UnityEngine
         {
             return m_gameObject.GetComponentInParent<T>();
         }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.SendMessage(methodName, value, options);
-        }
-
     }
 
     public class Behaviour : Component

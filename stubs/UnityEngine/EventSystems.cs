@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.EventSystems and UnityEngine.Events): pointer event
-// interfaces, PointerEventData, ExecuteEvents, the EventSystem with a UI raycast, UnityEvent.
+// interfaces, PointerEventData, ExecuteEvents, the EventSystem, UnityEvent.
 using System;
 using System.Collections.Generic;
 
@@ -13,29 +13,11 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] protected List<Delegate> m_listeners = new List<Delegate>();
-
-        protected void Add(Delegate d)
-        {
-            m_listeners.Add(d);
-        }
-
-        protected void Remove(Delegate d)
-        {
-            m_listeners.Remove(d);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
-        }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
-
         public void Invoke()
         {
             foreach (Delegate d in m_listeners.ToArray())
@@ -48,9 +30,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in m_listeners.ToArray())
@@ -110,19 +89,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
-        }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-        public Vector2 screenPosition;
     }
 
     /// <summary>What a pointer did; the Player and tests fill it as the engine's input module would.</summary>
@@ -132,15 +98,9 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
-        public bool dragging { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
     /// <summary>Sends an event to the handlers of an object, as the engine's input module does.</summary>
@@ -160,7 +120,6 @@ namespace UnityEngine.EventSystems
 
         public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
         public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
         public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
         public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
@@ -192,42 +151,6 @@ namespace UnityEngine.EventSystems
             }
             return handled;
         }
-
-        /// <summary>Executes on the first object from root upwards that handles T; returns it.</summary>
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            GameObject handler = GetEventHandler<T>(root);
-            if (handler != null)
-            {
-                Execute(handler, eventData, callbackFunction);
-            }
-            return handler;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            foreach (T handler in go.GetComponents<T>())
-            {
-                Behaviour b = handler as Behaviour;
-                if (b == null || b.isActiveAndEnabled)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
     }
 
     public class EventSystem : UIBehaviour
@@ -246,49 +169,6 @@ namespace UnityEngine.EventSystems
             {
                 s_current = this;
             }
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        /// <summary>The graphics under the screen position that take raycasts, topmost first (last drawn in
-        /// the hierarchy), like the GraphicRaycaster of a screen-space-overlay canvas.</summary>
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
-            List<UI.Graphic> hits = new List<UI.Graphic>();
-            Vector3[] corners = new Vector3[4];
-            foreach (UI.Graphic g in Object.FindObjectsOfType<UI.Graphic>())
-            {
-                if (!g.raycastTarget || !g.isActiveAndEnabled || !CanvasGroup.Allow(g.transform, true))
-                {
-                    continue;
-                }
-                ((RectTransform)g.transform).GetWorldCorners(corners);
-                Vector2 p = eventData.position;
-                if (p.x >= corners[0].x && p.x <= corners[2].x && p.y >= corners[0].y && p.y <= corners[2].y)
-                {
-                    hits.Add(g);
-                }
-            }
-            hits.Sort((a, b) => DrawOrder(b.transform).CompareTo(DrawOrder(a.transform)));
-            foreach (UI.Graphic g in hits)
-            {
-                raycastResults.Add(new RaycastResult { gameObject = g.gameObject, screenPosition = eventData.position });
-            }
-        }
-
-        /// <summary>The position in a depth-first walk of the scene (later draws on top).</summary>
-        private static string DrawOrder(Transform t)
-        {
-            string key = "";
-            for (; t != null; t = t.parent)
-            {
-                key = (t.parent == null ? t.GetInstanceID() : t.GetSiblingIndex()).ToString("D8") + "/" + key;
-            }
-            return key;
         }
     }
 }

@@ -164,11 +164,6 @@ namespace UnityEngine
             return list.Count > 0 ? list[0] : null;
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -243,8 +238,7 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver
+        RequireReceiver
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -69,7 +69,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11
     }
@@ -77,7 +76,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -96,8 +94,6 @@ namespace UnityEngine
         /// <summary>The data folder that EngineLoop.Reset sets.</summary>
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "Tens");
 
-        public static string version { get; set; } = "1.0.0";
-
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL " + url);
@@ -108,12 +104,6 @@ namespace UnityEngine
         {
             delegateMethod("", false, "Advertising identifier not available");
             return false;
-        }
-
-        /// <summary>Logs; the Player ends the run (EngineLoop.Quit).</summary>
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
         }
     }
 
@@ -126,8 +116,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static int systemMemorySize { get; set; } = 3072;
-        public static string deviceModel { get { return "Stand-in Phone"; } }
-        public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
     }
 
     /// <summary>The engine's random generator: seedable, Range(int) excludes max, Range(float) includes it.</summary>
@@ -149,11 +137,6 @@ namespace UnityEngine
         {
             return max <= min ? min : s_random.Next(min, max);
         }
-
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * value;
-        }
     }
 
     /// <summary>No pointer exists here: tests and the Player set the mouse for the next frame.</summary>
@@ -161,7 +144,6 @@ namespace UnityEngine
     {
         private static readonly bool[] s_down = new bool[3];
         private static readonly bool[] s_up = new bool[3];
-        private static readonly bool[] s_held = new bool[3];
 
         public static Vector3 mousePosition { get; set; }
 
@@ -173,19 +155,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button)
         {
             return s_up[button];
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return s_held[button];
-        }
-
-        /// <summary>Stand-in only: presses or releases a button; the next frame reports the change.</summary>
-        public static void SetMouseButton(int button, bool down)
-        {
-            s_down[button] = down && !s_held[button];
-            s_up[button] = !down && s_held[button];
-            s_held[button] = down;
         }
 
         internal static void EndFrame()
@@ -234,15 +203,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperLeft
     }
 
     public class GUIStyleState

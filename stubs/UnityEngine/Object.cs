@@ -43,11 +43,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return IsAlive(o);
-        }
-
         public override bool Equals(object other)
         {
             return (other == null || other is Object) && this == (Object)other;
@@ -74,14 +69,6 @@ namespace UnityEngine
             if (IsAlive(obj))
             {
                 EngineLoop.QueueDestroy(obj, Time.time + t);
-            }
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsAlive(obj))
-            {
-                SceneObjects.DestroyNow(obj);
             }
         }
 

@@ -30,27 +30,12 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(s_values, Formatting.Indented));
         }
 
-        public static bool HasKey(string key)
-        {
-            return s_values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            s_values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             s_values.Clear();
         }
 
         public static void SetInt(string key, int value)
-        {
-            s_values[key] = value;
-        }
-
-        public static void SetFloat(string key, float value)
         {
             s_values[key] = value;
         }
@@ -64,11 +49,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0)
         {
             return s_values.TryGetValue(key, out JToken v) && v.Type == JTokenType.Integer ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return s_values.TryGetValue(key, out JToken v) && v.Type == JTokenType.Float ? (float)v : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")

@@ -8,14 +8,5 @@ namespace TMPro
         [UnityEngine.SerializeField] private string m_text = "";
 
         public string text { get { return m_text; } set { m_text = value ?? ""; } }
-
-        public void SetText(string sourceText)
-        {
-            text = sourceText;
-        }
-    }
-
-    public class TextMeshProUGUI : TMP_Text
-    {
     }
 }

@@ -30,11 +30,6 @@ namespace UnityEngine
             get { return m_children.Count; }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
         /// <summary>Moves this object under p (null: to the root); activation follows the new parent.</summary>
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -150,25 +145,6 @@ namespace UnityEngine
             set { m_localPosition = value; hasChanged = true; }
         }
 
-        /// <summary>Kept, but it moves nothing (see Quaternion).</summary>
-        public Quaternion localRotation
-        {
-            get { return m_localRotation; }
-            set { m_localRotation = value; hasChanged = true; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return m_localRotation; }
-            set { localRotation = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return m_localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 localScale
         {
             get { return m_localScale; }
@@ -203,16 +179,6 @@ namespace UnityEngine
                 Matrix4x4 inverse = Matrix4x4.TS(-Vector3.Scale(localPosition, s), s);
                 return m_parent == null ? inverse : inverse * m_parent.worldToLocalMatrix;
             }
-        }
-
-        public Vector3 TransformPoint(Vector3 p)
-        {
-            return localToWorldMatrix.MultiplyPoint3x4(p);
-        }
-
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(p);
         }
     }
 

@@ -9,16 +9,13 @@ namespace UnityEngine
 {
     public enum RenderMode
     {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceOverlay
     }
 
     /// <summary>A root screen-space-overlay canvas covers the screen: world position == screen pixels.</summary>
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
 
         public bool isRootCanvas
         {
@@ -86,15 +83,8 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
-
-        public RectTransform rectTransform
-        {
-            get { return (RectTransform)transform; }
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -104,10 +94,8 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class RawImage : MaskableGraphic
@@ -120,14 +108,8 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private Font m_Font;
-        [SerializeField] private int m_FontSize = 14;
-        [SerializeField] private TextAnchor m_Alignment;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public Font font { get { return m_Font; } set { m_Font = value; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-        public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
     }
 
     public class Selectable : UIBehaviour
@@ -152,8 +134,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -224,41 +204,6 @@ namespace UnityEngine.UI
     /// <summary>The scroll position as a normalized value: (0, 1) is the top left.</summary>
     public class ScrollRect : UIBehaviour
     {
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
-
-        [SerializeField] private RectTransform m_Content;
-        [SerializeField] private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
-        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-
-        public Vector2 normalizedPosition
-        {
-            get { return m_NormalizedPosition; }
-            set
-            {
-                if (value != m_NormalizedPosition)
-                {
-                    m_NormalizedPosition = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.y; }
-            set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-        }
     }
 
     [Serializable]
@@ -277,7 +222,6 @@ namespace UnityEngine.UI
         [SerializeField] protected TextAnchor m_ChildAlignment;
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-        public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
 
         protected List<RectTransform> Children()
         {
