@@ -3,12 +3,13 @@ using System.IO;
 using Core.Utils;
 using UnityEngine;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
     public class BootTests
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "tens_boot_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_dataPath = NewDataPath();
 
         /// <summary>
         /// Starts the game as the Player does: the boot scene's object carrying TensBootstrap, then frames.

@@ -4,6 +4,7 @@ using Core.Utils;
 using UI;
 using UnityEngine;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
@@ -11,7 +12,7 @@ namespace Tens.Tests
     {
         public CoreTests()
         {
-            EngineLoop.Reset(Path.Combine(Path.GetTempPath(), "tens-core-" + Guid.NewGuid().ToString("N")));
+            EngineLoop.Reset(NewDataPath());
         }
 
         private static PopupYesNo ShowYesNoOverScreen(Action<int> callback)

@@ -5,6 +5,7 @@ using Evrario;
 using Evrario.Market;
 using UnityEngine;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
@@ -12,27 +13,13 @@ namespace Tens.Tests
     {
         public DiceTests()
         {
-            EngineLoop.Reset(Path.Combine(Path.GetTempPath(), "tens_dice_" + Guid.NewGuid().ToString("N")));
+            EngineLoop.Reset(NewDataPath());
         }
 
-        /// <summary>
-        /// An endless game after the first game, booted as TensBootstrap does.
-        /// </summary>
         private static GridCreator PlayEndless()
         {
-            TensServer.Instance.BootStrap();
-            TensGameSettingsManager.Instance.Touch();
-            TensSaveManager.Instance.Touch();
-            MonoSingleton<ProductManager>.Instance.RegisterProducts(new TensProducts());
-            MonoSingleton<MutationHistoryManager>.Instance.Touch();
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Bootstrap.m_prefabThemeManager"));
-            MonoSingleton<LevelManager>.Instance.Touch();
-            EngineLoop.RunUntilIdle(300);
-            SaveDataManager.SetBool("ftue_completed", true);
-            MonoSingleton<LevelManager>.Instance.SetCurrentLevel(-1);
-            GameplayScreen screen = (GameplayScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.GAMEPLAY_SCREEN);
-            EngineLoop.RunUntilIdle(300);
-            return screen.GetComponentInChildren<GridCreator>(true);
+            Boot();
+            return Open(-1).GetComponentInChildren<GridCreator>(true);
         }
 
         [Fact]

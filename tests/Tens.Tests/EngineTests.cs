@@ -4,6 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
@@ -12,7 +13,7 @@ namespace Tens.Tests
     {
         public EngineTests()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "tens-engine-" + Guid.NewGuid().ToString("N"));
+            string dir = NewDataPath();
             Directory.CreateDirectory(dir);
             EngineLoop.Reset(dir);
         }

@@ -6,44 +6,17 @@ using Evrario.Market;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
     public class GameplayTests
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "tens_gameplay_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_dataPath = NewDataPath();
 
         public GameplayTests()
         {
             EngineLoop.Reset(m_dataPath);
-        }
-
-        /// <summary>
-        /// The boot steps the gameplay screen needs, in TensBootstrap's order, then the fetches.
-        /// </summary>
-        private static void Boot()
-        {
-            TensServer.Instance.BootStrap();
-            TensGameSettingsManager.Instance.Touch();
-            TensSaveManager.Instance.Touch();
-            MonoSingleton<ProductManager>.Instance.RegisterProducts(new TensProducts());
-            MonoSingleton<MutationHistoryManager>.Instance.Touch();
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Bootstrap.m_prefabThemeManager"));
-            MonoSingleton<StartingCoins>.Instance.Touch();
-            MonoSingleton<LevelManager>.Instance.Touch();
-            EngineLoop.RunUntilIdle(300);
-        }
-
-        /// <summary>
-        /// Opens the level as the start screen or the map does, with the first game done.
-        /// </summary>
-        private static GameplayScreen Open(int level)
-        {
-            SaveDataManager.SetBool("ftue_completed", true);
-            MonoSingleton<LevelManager>.Instance.SetCurrentLevel(level);
-            GameplayScreen screen = (GameplayScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.GAMEPLAY_SCREEN);
-            EngineLoop.RunUntilIdle(300);
-            return screen;
         }
 
         private static GameplayScreen Play(int level)

@@ -9,35 +9,17 @@ using Evrario.Utils;
 using EvrarioObjects;
 using UnityEngine;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
     public class MarketTests
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "tens_market_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_dataPath = NewDataPath();
 
         public MarketTests()
         {
             EngineLoop.Reset(m_dataPath);
-        }
-
-        /// <summary>
-        /// The boot steps that the market needs, in TensBootstrap's order, then the fetches.
-        /// </summary>
-        private static void BootMarket()
-        {
-            TensServer.Instance.BootStrap();
-            TensGameSettingsManager.Instance.Touch();
-            TensSaveManager.Instance.Touch();
-            MonoSingleton<ProductManager>.Instance.RegisterProducts(new TensProducts());
-            MonoSingleton<MutationHistoryManager>.Instance.Touch();
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Bootstrap.m_prefabThemeManager"));
-            EngineLoop.RunUntilIdle(300);
-        }
-
-        private static int Coins()
-        {
-            return MonoSingleton<BankManager>.Instance.GetCurrencyBalance(TensCurrencies.CURRENCY_COINS);
         }
 
         private static ShopItemCell CellFor(ShopScreen shop, string clientID)
@@ -73,7 +55,7 @@ namespace Tens.Tests
         [Fact]
         public void ShopBuysACoinSkinOrOpensTheCoinShop()
         {
-            BootMarket();
+            Boot();
             MonoSingleton<MutationHistoryManager>.Instance.DoBankTransaction(TensCurrencies.CURRENCY_COINS, 600 - Coins(), "Test");
             ShopScreen shop = (ShopScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
 
@@ -99,7 +81,7 @@ namespace Tens.Tests
         [Fact]
         public void NoAdsPurchaseIsUnpaidAndAdsStayOn()
         {
-            BootMarket();
+            Boot();
             ShopScreen shop = (ShopScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
 
             shop.OnPurchaseNoAds();
@@ -112,7 +94,7 @@ namespace Tens.Tests
         [Fact]
         public void MigrationGrantsTheDefaultDiceOnce()
         {
-            BootMarket();
+            Boot();
             Product defaultDice = MonoSingleton<ProductManager>.Instance.GetProductFromProductCode("tens_dice_default");
             Assert.True(MonoSingleton<InventoryItemManager>.Instance.HasPurchasedProduct(defaultDice));
 

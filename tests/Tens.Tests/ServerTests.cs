@@ -8,12 +8,13 @@ using TensRequests;
 using TensServerObjects;
 using UnityEngine;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
     public class ServerTests
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "tens_server_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_dataPath = NewDataPath();
 
         public ServerTests()
         {

@@ -8,51 +8,22 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tens.Tests.TestGame;
 
 namespace Tens.Tests
 {
     public class ServicesTests
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "tens_services_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_dataPath = NewDataPath();
 
         public ServicesTests()
         {
             EngineLoop.Reset(m_dataPath);
         }
 
-        /// <summary>
-        /// The boot steps the start screen needs, in TensBootstrap's order, then the fetches.
-        /// </summary>
-        private static void Boot()
-        {
-            TensServer.Instance.BootStrap();
-            TensGameSettingsManager.Instance.Touch();
-            TensSaveManager.Instance.Touch();
-            MonoSingleton<ProductManager>.Instance.RegisterProducts(new TensProducts());
-            MonoSingleton<MutationHistoryManager>.Instance.Touch();
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Bootstrap.m_prefabThemeManager"));
-            MonoSingleton<StartingCoins>.Instance.Touch();
-            MonoSingleton<LevelManager>.Instance.Touch();
-            EngineLoop.RunUntilIdle(300);
-        }
-
         private static StartScreen ShowStartScreen()
         {
             StartScreen screen = (StartScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.START_SCREEN);
-            EngineLoop.RunUntilIdle(300);
-            return screen;
-        }
-
-        private static int Coins()
-        {
-            return MonoSingleton<BankManager>.Instance.GetCurrencyBalance(TensCurrencies.CURRENCY_COINS);
-        }
-
-        private static GameplayScreen Open(int level)
-        {
-            SaveDataManager.SetBool("ftue_completed", true);
-            MonoSingleton<LevelManager>.Instance.SetCurrentLevel(level);
-            GameplayScreen screen = (GameplayScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.GAMEPLAY_SCREEN);
             EngineLoop.RunUntilIdle(300);
             return screen;
         }
