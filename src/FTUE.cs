@@ -320,12 +320,6 @@ public class FTUE : BaseBehaviour
         m_upgradeMessage.SetActive(true);
     }
 
-    public void OnUpgradeMessageClosed()
-    {
-        m_upgradeRequired = false;
-        m_upgradeMessage.SetActive(false);
-    }
-
     /// <summary>
     /// The tray's new pair was made for the cell: its rotation is unlocked for free and the hand
     /// shows the rotate button, then, once the pair is turned, the cell.

@@ -22,7 +22,6 @@ public class GridPiece : MonoBehaviour
     GridPiece m_left;
     GridPiece m_right;
     GridCreator m_grid;
-    LevelBlockTemplate m_template;
     Effect m_effect;
     Dice m_dice;
     bool m_busy;
@@ -64,7 +63,6 @@ public class GridPiece : MonoBehaviour
             return false;
         }
 
-        m_template = template;
         m_effect = effect;
         m_effect.Attach(this);
         return true;
@@ -78,11 +76,6 @@ public class GridPiece : MonoBehaviour
     public GridCreator GetGrid()
     {
         return m_grid;
-    }
-
-    public LevelBlockTemplate GetBlockTemplate()
-    {
-        return m_template;
     }
 
     public Effect GetEffect()
@@ -137,11 +130,6 @@ public class GridPiece : MonoBehaviour
         }
 
         return m_effect != null ? m_effect.GetValue() : 0;
-    }
-
-    public int GetBlockerValue()
-    {
-        return IsBlocker() ? m_effect.GetValue() : 0;
     }
 
     /// <summary>

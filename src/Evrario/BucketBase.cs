@@ -97,11 +97,6 @@ public abstract class BucketBase
         return m_data[key];
     }
 
-    public bool HasKey(string key)
-    {
-        return m_data.ContainsKey(key);
-    }
-
     public void SetValue(string key, object value)
     {
         m_data[key] = value;

@@ -4,13 +4,12 @@ using EvrarioObjects;
 namespace Evrario.Utils
 {
     /// <summary>
-    /// Events of the SDK: new settings, a new or swapped player, a fetched bank.
+    /// Events of the SDK: new settings, a new player, a fetched bank.
     /// </summary>
     public static class EvrarioEvents
     {
         public static event Action GameSettingsUpdated;
         public static event Action<Player> NewPlayer;
-        public static event Action<Player> PlayerSwappedAccount;
         public static event Action BankFetched;
 
         public static void SendGameSettingsUpdatedEvent()
@@ -29,12 +28,9 @@ namespace Evrario.Utils
             }
         }
 
+        /// <summary>Nothing in the game follows a swapped account, so the event goes nowhere.</summary>
         public static void SendPlayerSwappedAccountEvent(Player player)
         {
-            if (PlayerSwappedAccount != null)
-            {
-                PlayerSwappedAccount(player);
-            }
         }
 
         public static void SendBankFetchedEvent()

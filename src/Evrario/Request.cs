@@ -43,10 +43,6 @@ namespace Evrario
     {
         public string objectType;
 
-        public CacheSearchCriteria()
-        {
-        }
-
         public CacheSearchCriteria(string objectType)
         {
             this.objectType = objectType;

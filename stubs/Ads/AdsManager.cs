@@ -24,7 +24,6 @@ namespace Core.Ads
             FailedNoInternet
         }
 
-        private bool m_bannerEnabled;
         private BannerPosition m_bannerPosition = BannerPosition.BOTTOM;
         private bool m_interstitialLoaded;
 
@@ -55,7 +54,6 @@ namespace Core.Ads
 
         public void EnableBannerAds(bool enable)
         {
-            m_bannerEnabled = enable;
             Debug.Log("Ads: banner " + (enable && GetAdsEnabled() ? "shown at " + m_bannerPosition : "hidden"));
         }
 

@@ -10,13 +10,8 @@ namespace CrossPromotion
     /// </summary>
     public class VisualDependency
     {
-        public bool activeWhileShown;
-        public GameObject target;
-
         public VisualDependency(bool activeWhileShown, GameObject target)
         {
-            this.activeWhileShown = activeWhileShown;
-            this.target = target;
         }
     }
 }

@@ -129,7 +129,7 @@ public static class Program
             return;
         }
         int argc = words.Length - 2;
-        // A pointer handler (a Toggle's or Button's OnPointerClick) gets the finger's event.
+        // A pointer handler (a Toggle's OnPointerClick) gets the finger's event.
         MethodInfo method = Array.Find(type.GetMethods(BindingFlags.Public | BindingFlags.Instance),
             m => m.Name == methodName && (m.GetParameters().Length == argc || argc == 0 && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(PointerEventData)));
         if (method == null)

@@ -6,10 +6,6 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset() : this("")
-        {
-        }
-
         public TextAsset(string text)
         {
             this.text = text;
@@ -57,11 +53,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture };
+            return new Sprite();
         }
     }
 
@@ -73,20 +67,17 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Plays nothing; it keeps what it was told.</summary>
+    /// <summary>Plays nothing.</summary>
     public class AudioSource : Behaviour
     {
         public bool mute { get; set; }
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -99,10 +90,8 @@ namespace UnityEngine
     {
         public WWW(string url)
         {
-            this.url = url;
         }
 
-        public string url { get; private set; }
         public Texture2D texture { get { return new Texture2D(2, 2); } }
 
         public override bool keepWaiting

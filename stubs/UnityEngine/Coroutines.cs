@@ -49,11 +49,8 @@ namespace UnityEngine
 
         public WaitForSecondsRealtime(float time)
         {
-            waitTime = time;
             m_waitUntil = Time.realtimeSinceStartup + time;
         }
-
-        public float waitTime { get; set; }
 
         public override bool keepWaiting
         {

@@ -12,6 +12,9 @@ namespace UnityEngine
     {
         private static readonly List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
 
+        /// <summary>Set when a shown text changes (a count that eases in Update), cleared by each frame.</summary>
+        internal static bool s_textChanged;
+
         /// <summary>Quits the running game as the engine would (OnApplicationQuit, PlayerPrefs saved, every
         /// object destroyed), then starts empty: Time reset, persistentDataPath = dataPath, PlayerPrefs
         /// loaded from there, resource caches cleared.</summary>
@@ -23,7 +26,6 @@ namespace UnityEngine
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Screen.width = 1080;
             Screen.height = 1920;
-            Random.InitState(12345);
             Resources.ClearCaches();
             PlayerPrefs.Load();
         }
@@ -59,6 +61,7 @@ namespace UnityEngine
         /// layout, OnGUI, end-of-frame coroutines, then the Destroys that are due.</summary>
         public static void Frame()
         {
+            s_textChanged = false;
             Time.Advance();
             RunStarts();
             ForEachBehaviour(b => b.m_started, "Update");
@@ -100,7 +103,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs frames until no coroutine runs and no animation plays (at most maxFrames);
+        /// <summary>Runs frames until no coroutine runs, no animation plays and no text changed in the
+        /// last frame (at most maxFrames);
         /// returns the number of frames run.</summary>
         public static int RunUntilIdle(int maxFrames)
         {
@@ -115,7 +119,7 @@ namespace UnityEngine
 
         public static bool IsIdle()
         {
-            if (Coroutines.s_all.Count > 0 || s_pendingDestroys.Count > 0)
+            if (s_textChanged || Coroutines.s_all.Count > 0 || s_pendingDestroys.Count > 0)
             {
                 return false;
             }

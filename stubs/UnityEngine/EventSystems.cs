@@ -1,44 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.EventSystems and UnityEngine.Events): pointer event
-// interfaces, PointerEventData, ExecuteEvents, the EventSystem, UnityEvent.
+// Stand-in for the Unity engine (UnityEngine.EventSystems): pointer event interfaces,
+// PointerEventData, ExecuteEvents, the EventSystem.
 using System;
 using System.Collections.Generic;
-
-namespace UnityEngine.Events
-{
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
-    /// <summary>Listeners added at run time; they are not copied by Instantiate.</summary>
-    [Serializable]
-    public abstract class UnityEventBase
-    {
-        [NonSerialized] protected List<Delegate> m_listeners = new List<Delegate>();
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void Invoke()
-        {
-            foreach (Delegate d in m_listeners.ToArray())
-            {
-                ((UnityAction)d)();
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void Invoke(T0 arg0)
-        {
-            foreach (Delegate d in m_listeners.ToArray())
-            {
-                ((UnityAction<T0>)d)(arg0);
-            }
-        }
-    }
-}
 
 namespace UnityEngine.EventSystems
 {
@@ -54,11 +17,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler
     {
         void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IBeginDragHandler : IEventSystemHandler

@@ -14,10 +14,6 @@ namespace UnityEngine
         internal bool m_placeholder;
         private Transform m_transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, new Type[0])
         {
         }

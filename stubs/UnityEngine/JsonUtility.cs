@@ -27,45 +27,30 @@ namespace UnityEngine
         /// <summary>Public and [SerializeField] fields only; null strings, arrays and classes are written empty.</summary>
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null)
             {
                 return "";
             }
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
+            return JsonConvert.SerializeObject(obj, Formatting.None, s_settings);
         }
 
         public static T FromJson<T>(string json)
         {
-            return (T)FromJson(json, typeof(T));
-        }
-
-        public static object FromJson(string json, Type type)
-        {
             if (string.IsNullOrEmpty(json))
             {
-                return null;
+                return default(T);
             }
-            object obj = Serialization.Create(type);
-            FromJsonOverwrite(json, obj);
-            return obj;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
+            object obj = Serialization.Create(typeof(T));
             try
             {
-                JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
+                JsonConvert.PopulateObject(json, obj, s_settings);
             }
             catch (JsonException e)
             {
                 throw new ArgumentException("JSON parse error: " + e.Message, e);
             }
-            Serialization.FillNullClasses(objectToOverwrite, 0);
+            Serialization.FillNullClasses(obj, 0);
+            return (T)obj;
         }
     }
 
@@ -271,7 +256,7 @@ namespace UnityEngine
         {
             writer.WriteStartObject();
             writer.WritePropertyName("instanceID");
-            writer.WriteValue(Object.IsAlive((Object)value) ? ((Object)value).GetInstanceID() : 0);
+            writer.WriteValue(Object.IsAlive((Object)value) ? value.GetHashCode() : 0);
             writer.WriteEndObject();
         }
 

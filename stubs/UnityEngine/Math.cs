@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
+        private float sqrMagnitude { get { return x * x + y * y; } }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
@@ -57,7 +57,7 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-        public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+        private float sqrMagnitude { get { return x * x + y * y + z * z; } }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
@@ -88,10 +88,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static bool operator ==(Vector2Int a, Vector2Int b) { return a.x == b.x && a.y == b.y; }
-        public static bool operator !=(Vector2Int a, Vector2Int b) { return !(a == b); }
-        public override bool Equals(object other) { return other is Vector2Int v && this == v; }
-        public override int GetHashCode() { return x ^ (y << 2); }
         public override string ToString() { return string.Format("({0}, {1})", x, y); }
     }
 
@@ -179,28 +175,15 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        public Quaternion(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
-
-        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+        public static Quaternion identity { get { return new Quaternion(); } }
     }
 
     /// <summary>Translation and scale matrices, as the UI transforms need them.</summary>
     [Serializable]
     public struct Matrix4x4
     {
-        public float m00, m11, m22;
-        public float m03, m13, m23;
+        private float m00, m11, m22;
+        private float m03, m13, m23;
 
         public static Matrix4x4 TS(Vector3 translation, Vector3 scale)
         {

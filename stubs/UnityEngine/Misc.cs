@@ -8,30 +8,26 @@ namespace UnityEngine
     public static class Time
     {
         /// <summary>The fixed step the stand-in's frame loop advances by.</summary>
-        public const float FrameStep = 1f / 30f;
+        private const float FrameStep = 1f / 30f;
 
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void Advance()
         {
             frameCount++;
-            unscaledDeltaTime = FrameStep;
             deltaTime = FrameStep * timeScale;
             time += deltaTime;
-            unscaledTime += FrameStep;
             realtimeSinceStartup += FrameStep;
         }
 
         internal static void Reset()
         {
             timeScale = 1f;
-            deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
+            deltaTime = time = realtimeSinceStartup = 0f;
             frameCount = 0;
         }
     }
@@ -118,10 +114,10 @@ namespace UnityEngine
         public static int systemMemorySize { get; set; } = 3072;
     }
 
-    /// <summary>The engine's random generator: seedable, Range(int) excludes max, Range(float) includes it.</summary>
+    /// <summary>The engine's random generator: a new seed on each launch, InitState for a known one, Range(int) excludes max, Range(float) includes it.</summary>
     public static class Random
     {
-        private static System.Random s_random = new System.Random(12345);
+        private static System.Random s_random = new System.Random();
 
         public static void InitState(int seed)
         {
@@ -168,7 +164,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public Rect pixelRect { get; set; } = new Rect(0f, 0f, Screen.width, Screen.height);
-        public float orthographicSize { get; set; } = 5f;
+        private const float OrthographicSize = 5f;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
@@ -189,7 +185,7 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             Rect r = pixelRect;
-            float unitsPerPixel = orthographicSize * 2f / r.height;
+            float unitsPerPixel = OrthographicSize * 2f / r.height;
             Vector3 c = transform.position;
             return new Vector3(c.x + (p.x - r.center.x) * unitsPerPixel, c.y + (p.y - r.center.y) * unitsPerPixel, p.z);
         }
@@ -218,14 +214,11 @@ namespace UnityEngine
         public int fontSize;
     }
 
-    /// <summary>Immediate-mode GUI: nothing is drawn; the last label's text is kept.</summary>
+    /// <summary>Immediate-mode GUI: nothing is drawn.</summary>
     public static class GUI
     {
-        public static string lastLabel { get; private set; }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
-            lastLabel = text;
         }
     }
 }

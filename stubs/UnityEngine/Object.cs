@@ -18,11 +18,6 @@ namespace UnityEngine
             set { m_name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return m_instanceId;
-        }
-
         internal static bool IsAlive(Object o)
         {
             return !ReferenceEquals(o, null) && !o.m_destroyed;

@@ -7,6 +7,10 @@ namespace TMPro
     {
         [UnityEngine.SerializeField] private string m_text = "";
 
-        public string text { get { return m_text; } set { m_text = value ?? ""; } }
+        public string text
+        {
+            get { return m_text; }
+            set { UnityEngine.EngineLoop.s_textChanged |= (value ?? "") != m_text; m_text = value ?? ""; }
+        }
     }
 }

@@ -2,7 +2,6 @@
 // hold their state and answer clicks; nothing is drawn. Layout groups place their children.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -17,11 +16,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
 
-        public bool isRootCanvas
-        {
-            get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; }
-        }
-
         private void OnEnable()
         {
             Drive();
@@ -31,7 +25,7 @@ namespace UnityEngine
         /// engine drives it).</summary>
         internal void Drive()
         {
-            if (renderMode != RenderMode.ScreenSpaceOverlay || !isRootCanvas)
+            if (renderMode != RenderMode.ScreenSpaceOverlay || transform.parent != null && transform.parent.GetComponentInParent<Canvas>() != null)
             {
                 return;
             }
@@ -55,26 +49,8 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
-        [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
-
-        /// <summary>False when a CanvasGroup on t or above it turns off interaction (or raycasts).</summary>
-        internal static bool Allow(Transform t, bool raycasts)
-        {
-            for (; t != null; t = t.parent)
-            {
-                CanvasGroup g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled && !(raycasts ? g.blocksRaycasts : g.interactable))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
     }
 }
 
@@ -109,7 +85,11 @@ namespace UnityEngine.UI
     {
         [SerializeField] private string m_Text = "";
 
-        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public virtual string text
+        {
+            get { return m_Text; }
+            set { EngineLoop.s_textChanged |= (value ?? "") != m_Text; m_Text = value ?? ""; }
+        }
     }
 
     public class Selectable : UIBehaviour
@@ -118,54 +98,22 @@ namespace UnityEngine.UI
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-        /// <summary>Interactable, and no CanvasGroup above it forbids interaction.</summary>
         public bool IsInteractable()
         {
-            return m_Interactable && CanvasGroup.Allow(transform, false);
+            return m_Interactable;
         }
     }
 
-    /// <summary>A click (pointer click event) on an active, interactable button invokes onClick.</summary>
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                m_OnClick.Invoke();
-            }
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    /// <summary>A click (the Player's finger) on an active, interactable toggle flips it.</summary>
+    public class Toggle : Selectable
     {
-        [Serializable]
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
         [SerializeField] private bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public bool isOn
-        {
-            get { return m_IsOn; }
-            set
-            {
-                if (m_IsOn != value)
-                {
-                    m_IsOn = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
+        public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -178,27 +126,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         [SerializeField] private string m_Text = "";
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
 
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                string v = value ?? "";
-                if (v != m_Text)
-                {
-                    m_Text = v;
-                    onValueChanged.Invoke(v);
-                }
-            }
-        }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     /// <summary>The scroll position as a normalized value: (0, 1) is the top left.</summary>

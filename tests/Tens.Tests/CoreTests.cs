@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Core.Utils;
 using UI;
 using UnityEngine;
@@ -12,7 +11,7 @@ namespace Tens.Tests
     {
         public CoreTests()
         {
-            EngineLoop.Reset(NewDataPath());
+            Reset(NewDataPath());
         }
 
         private static PopupYesNo ShowYesNoOverScreen(Action<int> callback)
@@ -64,7 +63,7 @@ namespace Tens.Tests
         public void FullScreenLoadingShowsItsSpinnerUntilEveryRequestHasAnswered()
         {
             FullScreenLoading loading = MonoSingleton<FullScreenLoading>.Instance;
-            GameObject spinner = MonoSingleton<ScreenManager>.Instance.GetCanvas().GetComponentInChildren<LoadingSpinnerWidget>(true).gameObject;
+            GameObject spinner = MonoSingleton<ScreenManager>.Instance.GetCanvas().gameObject.GetComponentInChildren<LoadingSpinnerWidget>(true).gameObject;
             Assert.False(spinner.activeSelf);
 
             loading.RequestSent();

@@ -1,10 +1,6 @@
 using System;
-using System.IO;
 using Core.Utils;
-using Evrario;
-using Evrario.Market;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using static Tens.Tests.TestGame;
 
@@ -14,25 +10,10 @@ namespace Tens.Tests
     {
         private readonly string m_dataPath = NewDataPath();
 
-        public GameplayTests()
+        private GameplayScreen Play(int level)
         {
-            EngineLoop.Reset(m_dataPath);
-        }
-
-        private static GameplayScreen Play(int level)
-        {
-            Boot();
+            Boot(m_dataPath, FirstGameDone);
             return Open(level);
-        }
-
-        private static GridCreator Grid(GameplayScreen screen)
-        {
-            return screen.GetComponentInChildren<GridCreator>(true);
-        }
-
-        private static GridPiece Cell(GameplayScreen screen, int column, int row)
-        {
-            return Grid(screen).GetGrid()[row][column];
         }
 
         private static int Number(GameplayScreen screen, int column, int row)
@@ -41,49 +22,14 @@ namespace Tens.Tests
             return cell.IsEmpty() || cell.IsBlocker() ? -1 : cell.GetDiceState().number;
         }
 
-        /// <summary>
-        /// Puts these groups in the tray: one die each, or a pair with the second die above.
-        /// </summary>
-        private static void SetTray(GameplayScreen screen, params int[][] groups)
-        {
-            DiceGroup.State[] states = Array.ConvertAll(groups, numbers => new DiceGroup.State
-            {
-                diceNumbers = numbers,
-                shape = numbers.Length == 1 ? DiceGroup.Shape.SINGLE : DiceGroup.Shape.DOUBLE
-            });
-            Grid(screen).GetTray().SetDiceGroups(states);
-        }
-
-        private static void SetTray(GameplayScreen screen, params int[] singles)
-        {
-            SetTray(screen, Array.ConvertAll(singles, number => new int[] { number }));
-        }
-
         private static int[] TrayNumbers(GameplayScreen screen)
         {
             return Array.ConvertAll(Grid(screen).GetTray().GetDiceGroups(), g => g.GetState().diceNumbers[0]);
         }
 
-        /// <summary>
-        /// Drags the tray group whose first die shows the number so that die lands on the cell,
-        /// through the pointer handlers a finger reaches, then runs the turn for up to frames.
-        /// </summary>
-        private static void Drag(GameplayScreen screen, int number, int column, int row, int frames = 300)
-        {
-            DiceGroup group = Array.Find(Grid(screen).GetTray().GetDiceGroups(), g => g.GetState().diceNumbers[0] == number);
-            PointerEventData data = new PointerEventData(EventSystem.current);
-            data.position = group.transform.position;
-            ExecuteEvents.Execute(group.gameObject, data, ExecuteEvents.pointerDownHandler);
-            data.position = Cell(screen, column, row).transform.position;
-            ExecuteEvents.Execute(group.gameObject, data, ExecuteEvents.beginDragHandler);
-            ExecuteEvents.Execute(group.gameObject, data, ExecuteEvents.endDragHandler);
-            ExecuteEvents.Execute(group.gameObject, data, ExecuteEvents.pointerUpHandler);
-            EngineLoop.RunUntilIdle(frames);
-        }
-
         private static int Score(GameplayScreen screen)
         {
-            return screen.GetComponentInChildren<ScoreBar>(true).Score;
+            return screen.gameObject.GetComponentInChildren<ScoreBar>(true).Score;
         }
 
         [Fact]
@@ -125,25 +71,43 @@ namespace Tens.Tests
         public void BoardWherePairsDoNotFitSendsNoMovesLeft()
         {
             GameplayScreen screen = Play(-1);
-            GridPiece[][] grid = Grid(screen).GetGrid();
-            foreach (GridPiece[] row in grid)
-            {
-                foreach (GridPiece cell in row)
-                {
-                    cell.LoadDice(new Dice.State { number = 1 });
-                }
-            }
-            grid[0][0].DestroyDice();
-            grid[4][4].DestroyDice();
-            SetTray(screen, new int[] { 1 }, new int[] { 2, 2 }, new int[] { 3, 3 });
             int noMoves = 0;
             GameplayEvents.GameEvent handler = () => noMoves++;
             GameplayEvents.NoMovesLeft += handler;
 
-            Drag(screen, 1, 0, 0);
+            PlayToNoMovesLeft(screen);
             GameplayEvents.NoMovesLeft -= handler;
 
             Assert.Equal(1, noMoves);
+        }
+
+        /// <summary>
+        /// Only two cells side by side and one more are left. A video unlocks the pair's rotation
+        /// and turns it flat; turned upright again it still lets the game go on after the single is
+        /// dropped, and turned flat it fits those two cells.
+        /// </summary>
+        [Fact]
+        public void ATurnedPairFitsOnceRotationIsUnlocked()
+        {
+            GameplayScreen screen = Play(-1);
+            FillBoard(screen, (0, 0), (1, 0), (4, 4));
+            SetTray(screen, new int[] { 2, 3 }, new int[] { 1 });
+            PayForRotateWidget rotate = Grid(screen).GetTray().gameObject.GetComponentInChildren<PayForRotateWidget>(false);
+            int noMoves = 0;
+            GameplayEvents.GameEvent handler = () => noMoves++;
+            GameplayEvents.NoMovesLeft += handler;
+
+            rotate.PressedPayForRotate();
+            EngineLoop.RunUntilIdle(100);
+            rotate.PressedRotate();
+            Drag(screen, 1, 4, 4);
+            GameplayEvents.NoMovesLeft -= handler;
+            Assert.Equal(0, noMoves);
+
+            rotate.PressedRotate();
+            Drag(screen, 2, 1, 0);
+            Assert.Equal(3, Number(screen, 0, 0));
+            Assert.Equal(2, Number(screen, 1, 0));
         }
 
         [Fact]
@@ -188,7 +152,7 @@ namespace Tens.Tests
         [Fact]
         public void FinishedAdventureLevelStoresItsStarsAndUnlocksTheNext()
         {
-            Boot();
+            Boot(m_dataPath, FirstGameDone);
             MonoSingleton<LevelManager>.Instance.GetChallenges()[0].starThresholds = new int[] { 2, 3, 3 };
             GameplayScreen screen = Open(0);
             SetTray(screen, 3, 3, 4);
@@ -235,10 +199,8 @@ namespace Tens.Tests
         [Fact]
         public void FirstGameRunsTheTutorialThenRecordsItDone()
         {
-            Boot();
-            MonoSingleton<LevelManager>.Instance.SetCurrentLevel(-1);
-            GameplayScreen screen = (GameplayScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.GAMEPLAY_SCREEN);
-            EngineLoop.RunUntilIdle(300);
+            Boot(m_dataPath);
+            GameplayScreen screen = UnityEngine.Object.FindObjectOfType<GameplayScreen>();
 
             // Only the tutorial's cell takes the die, and the made row is held while it is explained.
             Drag(screen, 3, 0, 0);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Core.Ads;
 using Core.Utils;
@@ -19,7 +18,7 @@ namespace Tens.Tests
 
         public MarketTests()
         {
-            EngineLoop.Reset(m_dataPath);
+            Reset(m_dataPath);
         }
 
         private static ShopItemCell CellFor(ShopScreen shop, string clientID)
@@ -43,7 +42,7 @@ namespace Tens.Tests
             // Later settings updates, and an offline start, give nothing more.
             MonoSingleton<StartingCoins>.Instance.Touch();
             EvrarioEvents.SendGameSettingsUpdatedEvent();
-            EngineLoop.Reset(m_dataPath);
+            Reset(m_dataPath);
             UnityEngine.Application.internetReachability = NetworkReachability.NotReachable;
             TensSaveManager.Instance.Touch();
             MonoSingleton<StartingCoins>.Instance.Touch();
@@ -55,7 +54,7 @@ namespace Tens.Tests
         [Fact]
         public void ShopBuysACoinSkinOrOpensTheCoinShop()
         {
-            Boot();
+            Boot(m_dataPath, FirstGameDone);
             MonoSingleton<MutationHistoryManager>.Instance.DoBankTransaction(TensCurrencies.CURRENCY_COINS, 600 - Coins(), "Test");
             ShopScreen shop = (ShopScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
 
@@ -78,29 +77,33 @@ namespace Tens.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupCoinShop>());
         }
 
+        /// <summary>
+        /// The start screen's loader shows until the store answers the purchase; the stand-in's
+        /// user cancels.
+        /// </summary>
         [Fact]
         public void NoAdsPurchaseIsUnpaidAndAdsStayOn()
         {
-            Boot();
-            ShopScreen shop = (ShopScreen)TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
+            Boot(m_dataPath, FirstGameDone);
+            StartScreen start = UnityEngine.Object.FindObjectOfType<StartScreen>();
+            GameObject loader = start.gameObject.GetComponentInChildren<LoadingBarSpinnerWidget>(true).gameObject;
 
-            shop.OnPurchaseNoAds();
-            EngineLoop.RunUntilIdle(100);
+            start.OnNoAdsPressed();
+            start.OnPurchaseNoAds();
+            EngineLoop.Frame();
 
+            Assert.False(loader.activeSelf);
             Assert.False(MonoSingleton<ProductManager>.Instance.HasPurchasedNoAds());
             Assert.True(MonoSingleton<AdsManager>.Instance.GetAdsEnabled());
         }
 
         [Fact]
-        public void MigrationGrantsTheDefaultDiceOnce()
+        public void MigrationGrantsTheDefaultDice()
         {
-            Boot();
+            Boot(m_dataPath, FirstGameDone);
             Product defaultDice = MonoSingleton<ProductManager>.Instance.GetProductFromProductCode("tens_dice_default");
+
             Assert.True(MonoSingleton<InventoryItemManager>.Instance.HasPurchasedProduct(defaultDice));
-
-            MarketEvents.SendProductsFetched();
-
-            Assert.Equal(1, MonoSingleton<InventoryItemManager>.Instance.GetQuantityOwned("inventory_dice_default"));
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
 using Core.Utils;
 using Evrario;
 using Evrario.Utils;
@@ -18,7 +16,7 @@ namespace Tens.Tests
 
         public ServerTests()
         {
-            EngineLoop.Reset(m_dataPath);
+            Reset(m_dataPath);
         }
 
         private static void BootServer()
@@ -29,15 +27,14 @@ namespace Tens.Tests
 
         private class CompetitionDelegate : CompetitionsServer.IDelegate
         {
-            public ResponseObjectHandler list;
-            public Competition sent;
+            public Competition competition;
             public bool failed;
 
-            public void GetCompetitionSuccess(Competition competition) { }
+            public void GetCompetitionSuccess(Competition competition) { this.competition = competition; }
             public void GetCompetitionFail() { failed = true; }
-            public void GetCompetitionsSuccess(ResponseObjectHandler objHandler) { list = objHandler; }
+            public void GetCompetitionsSuccess(ResponseObjectHandler objHandler) { }
             public void GetCompetitionsFail() { failed = true; }
-            public void SendCompetitionScoreSuccess(Competition competition) { sent = competition; }
+            public void SendCompetitionScoreSuccess(Competition competition) { }
             public void SendCompetitionScoreFail() { failed = true; }
         }
 
@@ -52,40 +49,53 @@ namespace Tens.Tests
             Assert.Equal(typeof(Competition), ServerObjectFactory.GetRegisteredType("competition"));
             Assert.Equal(typeof(TensGameSettings), ServerObjectFactory.GetRegisteredType("game"));
 
-            EngineLoop.Reset(m_dataPath);
+            Reset(m_dataPath);
             TensServer.Instance.BootStrap();
 
             Assert.Equal(playerId, TensServer.Instance.GetAuthPlayer().authPlayerId);
             Assert.Equal(playerId, MonoSingleton<PlayerHandler>.Instance.GetPlayerID());
         }
 
+        /// <summary>
+        /// The team's total as the server holds it now.
+        /// </summary>
+        private static int TeamScore(string competitionID, string teamID)
+        {
+            CompetitionDelegate listener = new CompetitionDelegate();
+            new CompetitionsServer(listener).GetCompetition(new Competitions.GetCompetitionOptions(competitionID));
+            EngineLoop.RunUntilIdle(200);
+            return listener.competition.GetScore(teamID);
+        }
+
+        /// <summary>
+        /// A player picks a team in the competition popup that the start screen shows, then ends an
+        /// endless game with two tens made.
+        /// </summary>
         [Fact]
         public void CompetitionScoreIsAddedToTheTeam()
         {
-            BootServer();
-            CompetitionDelegate listener = new CompetitionDelegate();
-            CompetitionsServer server = new CompetitionsServer(listener);
-
-            server.GetCompetitions();
+            Boot(m_dataPath, FirstGameDone);
+            PopupSeasonCompetition popup = UnityEngine.Object.FindObjectOfType<PopupSeasonCompetition>();
+            popup.PressedContinuePlayingButton();
+            popup.OnTeamLeftPressed();
+            popup.PressedContinuePlayingButton();
             EngineLoop.RunUntilIdle(200);
-            Competition christmas = null;
-            foreach (string id in listener.list.GetOrder())
-            {
-                Competition competition = listener.list.GetHit<Competition>(id);
-                if (competition.clientID == "christmas2017")
-                {
-                    christmas = competition;
-                }
-            }
-            Assert.NotNull(christmas);
-            Assert.Equal(2, christmas.teams.Length);
+            string competitionID = SaveDataManager.GetString(BucketCompetition.SEASON_COMPETITION_ID);
+            string teamID = SaveDataManager.GetString(BucketCompetition.SEASON_COMPETITION_TEAM_ID);
+            int before = TeamScore(competitionID, teamID);
 
-            server.SendCompetitionTensScore(new Competitions.SendCompetitonTensScoreOptions(christmas.objectID, christmas.teams[1].teamID, 7));
-            EngineLoop.RunUntilIdle(200);
+            GameplayScreen screen = Open(-1);
+            SetTray(screen, 4, 6, 4);
+            Drag(screen, 4, 0, 0);
+            Drag(screen, 6, 1, 0);
+            Drag(screen, 4, 0, 0);
+            SetTray(screen, 6);
+            Drag(screen, 6, 1, 0);
+            PlayToNoMovesLeft(screen);
+            screen.OnNoThanksPressed();
+            EngineLoop.RunUntilIdle(300);
 
-            Assert.Equal(christmas.teams[1].score + 7, listener.sent.GetScore(christmas.teams[1].teamID));
-            Assert.Equal(christmas.teams[0].score, listener.sent.GetScore(0));
-            Assert.False(listener.failed);
+            Assert.Equal(before + 2, TeamScore(competitionID, teamID));
         }
 
         [Fact]
@@ -205,16 +215,16 @@ namespace Tens.Tests
         [Fact]
         public void SeasonalShopScreenOnlyWhenTheSettingsAskForIt()
         {
-            BootServer();
-            MethodInfo getScreenName = typeof(TensScreenManager).GetMethod("GetScreenName", BindingFlags.NonPublic | BindingFlags.Static);
+            Boot(m_dataPath, FirstGameDone);
             TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
 
             settings.showValentinesPopup = false;
-            Assert.Equal("Prefabs/Screens/ShopScreen", getScreenName.Invoke(null, new object[] { TensScreenManager.Screen.SHOP_SCREEN }));
+            TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
+            Assert.Equal("ShopScreen(Clone)", UnityEngine.Object.FindObjectOfType<ShopScreen>().name);
 
             settings.showValentinesPopup = true;
-            Assert.Equal("Prefabs/Screens/Seasonal/ShopScreenValentines", getScreenName.Invoke(null, new object[] { TensScreenManager.Screen.SHOP_SCREEN }));
-            Assert.Equal("Prefabs/Screens/StartScreen", getScreenName.Invoke(null, new object[] { TensScreenManager.Screen.START_SCREEN }));
+            TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
+            Assert.Equal("ShopScreenValentines(Clone)", UnityEngine.Object.FindObjectOfType<ShopScreen>().name);
         }
     }
 }

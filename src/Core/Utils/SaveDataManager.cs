@@ -111,11 +111,6 @@ namespace Core.Utils
             Set(key + subKey, value);
         }
 
-        public static bool HasKey(string key)
-        {
-            return Store().GetBucketForKey(key).HasKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Store().GetBucketForKey(key).DeleteKey(key);

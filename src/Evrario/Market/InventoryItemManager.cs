@@ -80,7 +80,7 @@ namespace Evrario.Market
             }
         }
 
-        public int GetQuantityOwned(string code)
+        private int GetQuantityOwned(string code)
         {
             return m_owned.ContainsKey(code) ? Convert.ToInt32(m_owned[code]) : 0;
         }
