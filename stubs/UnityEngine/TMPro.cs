@@ -10,7 +10,7 @@ namespace TMPro
         public string text
         {
             get { return m_text; }
-            set { UnityEngine.EngineLoop.s_textChanged |= (value ?? "") != m_text; m_text = value ?? ""; }
+            set { value = value ?? ""; UnityEngine.EngineLoop.s_textChanged |= value != m_text; m_text = value; }
         }
     }
 }

@@ -88,7 +88,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return m_Text; }
-            set { EngineLoop.s_textChanged |= (value ?? "") != m_Text; m_Text = value ?? ""; }
+            set { value = value ?? ""; EngineLoop.s_textChanged |= value != m_Text; m_Text = value; }
         }
     }
 
@@ -97,11 +97,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Interactable = true;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-        public bool IsInteractable()
-        {
-            return m_Interactable;
-        }
     }
 
     public class Button : Selectable
@@ -117,7 +112,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable())
+            if (isActiveAndEnabled && interactable)
             {
                 isOn = !isOn;
             }
