@@ -27,6 +27,7 @@ public class BucketFtue : BucketBase
 		base.AddKeys (keyBucketDict);
         keyBucketDict.Add(FTUE_SHOP_EXPLAINED, this);
         keyBucketDict.Add(FTUE_HAS_CLICKED_ADVENTURE_MODE, this);
+        keyBucketDict.Add(FTUE_HAS_CLICKED_RANKING, this);
         keyBucketDict.Add(FTUE_CHALLENGE_MODE_EXPLAINED, this);
         keyBucketDict.Add(FTUE_RANKING_EXPLAINED, this);
         keyBucketDict.Add(FTUE_COMPLETED_KEY, this);

@@ -294,13 +294,14 @@ public class ChallengeScreen : UI.Screen
             DestroyChunk(m_middleChunk);
             DestroyChunk(m_bottomChunk);
             GenerateInitialChunks(chunkIndex);
+            ConfigureLevels();
         }
     }
 
     private IEnumerator ScrollToChunk(int chunkIndex, float totalTime)
     {
         m_autoScroll = true;
-        float totalAmountToScroll = m_scroll - (chunkIndex * m_chunkWorldSizeY);
+        float totalAmountToScroll = (chunkIndex * m_chunkWorldSizeY) - m_scroll;
         float timer = 0f;
         float lastTime = 0f;
         float ammountToScroll = 0f;

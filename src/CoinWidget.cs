@@ -120,6 +120,17 @@ public class CoinWidget : BaseBehaviour
         m_coinGOUsed.Clear();
         m_coinGOFree.Clear();
     }
+
+    /// <summary>
+    /// Coins still queued stop with the widget's coroutines, so the count is dropped and Update
+    /// eases the shown value in once the widget is enabled again.
+    /// </summary>
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+
+        m_numFlyingCoins = 0;
+    }
     
 	protected override void Update ()
 	{

@@ -634,10 +634,11 @@ public class PopupDailyBonus : PopupBase
     {
         int diceTotal = m_dice1Value + m_dice2Value;
 
-        // The prize is the dice total times the bonus multiplier, plus the streak bonus. For
-        // example, 3+3 gives 6 × 2 = 12, 4+6 gives 10 × 10 = 100, and 5+5 gives 10 × 20 = 200,
-        // each plus m_dailyBonus.
-        m_totalBonusScore = diceTotal;
+        // The prize is the dice total, scaled by settings.dailyBonusDiceScoreMultiplier as the totup
+        // shows it, times the bonus multiplier, plus the streak bonus. For example, with a
+        // multiplier of 1, 3+3 gives 6 × 2 = 12, 4+6 gives 10 × 10 = 100, and 5+5 gives 10 × 20 =
+        // 200, each plus m_dailyBonus.
+        m_totalBonusScore = diceTotal * TensGameSettingsManager.Instance.GetGameSettings().dailyBonusDiceScoreMultiplier;
 
         bool sameDice = m_dice1Value == m_dice2Value;
         bool isTenTotal = diceTotal == TEN_TOTAL;
@@ -759,8 +760,8 @@ public class PopupDailyBonus : PopupBase
 
         // Scale the dice total by the settings multiplier
         TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
-        // The on-screen dice total is scaled by settings.dailyBonusDiceScoreMultiplier.
-        // RewardSequence does not apply this multiplier to m_totalBonusScore.
+        // The on-screen dice total is scaled by settings.dailyBonusDiceScoreMultiplier, as
+        // RewardSequence scales m_totalBonusScore.
         diceTotal *= settings.dailyBonusDiceScoreMultiplier;
 
         m_diceTotalText.text = "+" + diceTotal.ToString();

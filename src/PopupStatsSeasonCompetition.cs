@@ -249,6 +249,7 @@ public class PopupStatsSeasonCompetition : PopupBase, CompetitionsServer.IDelega
         }
 
         MonoSingleton<ThemeManager>.Instance.UnlockSkin(m_winningDiceSkin);
+        MonoSingleton<AdsManager>.Instance.EnableBannerAds(true);
         MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.ButtonPositive);
         m_callback(RESULTS_CLAIM_REWARD);
 

@@ -52,7 +52,7 @@ public class SeasonalShopCell : MonoBehaviour, CompetitionsServer.IDelegate
         m_timer.text = TIME_EMPTY;
         
         // setup product price and name
-        m_productName.text = product.name;
+        m_productName.text = product != null ? product.name : string.Empty;
 
         // check if inventory is owned, if so show it as unlocked
         InventoryItem inventoryItem = InventoryItemManager.Instance.GetInventoryItemWithClientID(m_inventoryID);
@@ -78,8 +78,8 @@ public class SeasonalShopCell : MonoBehaviour, CompetitionsServer.IDelegate
         {
             yield return new WaitForSeconds(1f);
             
-            SetTimer(span);
             span = span.Subtract(new System.TimeSpan(0, 0, 1));
+            SetTimer(span);
         }
         
         span = new System.TimeSpan(0);

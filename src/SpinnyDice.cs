@@ -54,8 +54,10 @@ public class SpinnyDice : BaseBehaviour
             if (m_crossFade >= 1f)
             {
                 m_crossFade = 1f;
-                // The outgoing face is hidden only once the fade completes.
-                m_numbers[m_lastNumber].SetActive(false);
+                // The outgoing face is hidden only once the fade completes, and only when it is not
+                // the face now shown.
+                if (m_lastNumber != m_currentNumber)
+                    m_numbers[m_lastNumber].SetActive(false);
             }
 
             SetAlphas();

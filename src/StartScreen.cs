@@ -109,6 +109,9 @@ public class StartScreen : UI.Screen
 
     private bool m_coinWidgetCreated = false;
 
+    private Coroutine m_cancelLoaderCoroutine;
+    private GameObject m_crossPromo;
+
     private const float COIN_RETRY_OFFSET = 0.4f;
     private const int COIN_RETRY_ATTEMPS = 4;
 
@@ -242,9 +245,9 @@ public class StartScreen : UI.Screen
         }
         else
         {
-            // With no ad available, this object is deactivated instead of the player being left
+            // With no ad available, the coins button is hidden instead of the player being left
             // waiting.
-            gameObject.SetActive(false);
+            m_coinsForAdsButton.gameObject.SetActive(false);
         }
     }
 
@@ -738,9 +741,9 @@ public class StartScreen : UI.Screen
         // The loader is capped by CancelLoader in case the restore callback never arrives.
         m_loader.StartProgress(0f);
 
-        // Restore purchases
+        // Restore purchases; the countdown starts first, as the store may answer at once
+        m_cancelLoaderCoroutine = StartCoroutine(CancelLoader());
         ProductManager.Instance.RestorePurchases(PurchasesRestored);
-        StartCoroutine(CancelLoader());
     }
 
     private void OnApplicationPause(bool paused)
@@ -1006,7 +1009,7 @@ public class StartScreen : UI.Screen
         m_loader.gameObject.SetActive(false);
 
         // Stop countdown
-        StopCoroutine(CancelLoader());
+        StopCoroutine(m_cancelLoaderCoroutine);
 
         // Success check
 
@@ -1118,6 +1121,12 @@ public class StartScreen : UI.Screen
 
     private void GenerateCrossPromotion()
     {
+        // Each enable builds a new promotion, so the one from the last enable goes first.
+        if (m_crossPromo != null)
+        {
+            Destroy(m_crossPromo);
+        }
+
         bool canShowFeatureCross = CrossPromotionManager.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.FEATURE);
         // A feature promotion is preferred. It is given the title as a visual dependency,
         // presumably so it can hide it. The ambient promotion is the fallback when the feature one
@@ -1126,12 +1135,12 @@ public class StartScreen : UI.Screen
         {
             List<CrossPromotion.VisualDependency> visualDependencies = new List<CrossPromotion.VisualDependency>();
             visualDependencies.Add(new CrossPromotion.VisualDependency(false, m_title));
-            GameObject m_crossPromo = Instantiate(m_crossPromoFeatureModel, m_crossPromoFeatureContainer.transform);
+            m_crossPromo = Instantiate(m_crossPromoFeatureModel, m_crossPromoFeatureContainer.transform);
             m_crossPromo.GetComponent<CrossPromotionAmbient>().Init(CrossPromotionLocations.FEATURE, CROSS_PROMOLOCATION_FEATURE, visualDependencies);
         }
         else if (m_crossPromoAmbientModel != null)
         {
-            GameObject m_crossPromo = Instantiate(m_crossPromoAmbientModel, m_crossPromoAmbientContainer.transform);
+            m_crossPromo = Instantiate(m_crossPromoAmbientModel, m_crossPromoAmbientContainer.transform);
             m_crossPromo.GetComponent<CrossPromotionAmbient>().Init(CrossPromotionLocations.AMBIENT, CROSS_PROMOLOCATION, null);
         }
     }

@@ -207,6 +207,7 @@ public class XPRewardScreen : UI.Screen
 
     private void ConfigPopUp(bool shouldEquipBeFree)
     {
+        m_shouldEquipBeFree = shouldEquipBeFree;
         m_cupImage.sprite = m_itemInfo.displayImage;
         m_cupName.text = TextManager.Get(m_itemInfo.localisationKey);
 
@@ -255,6 +256,8 @@ public class XPRewardScreen : UI.Screen
         if (result != AdsManager.VideoResult.Finished)
         {
             m_rerolled = false;
+            // The prize kept is already open, so the box is not opened a second time.
+            m_hasOpened = true;
             m_isUnlockAnimPlaying = false;
             m_rerollButton.SetActive(false);
             return;
@@ -454,10 +457,14 @@ public class XPRewardScreen : UI.Screen
             AudioManager.Instance.PlayOneShot (AUDIO_BACK, 2, 1f);
             // Closing still grants the item, unequipped, and counts as a prize unlock.
             m_didEquip = false;
-            SendRewardAnalytics (m_itemInfo.clientID, m_didEquip, m_wasEquipLaterShown);
-            MutationHistoryManager.Instance.DoInventoryTransaction (m_item.code, 1);
-            IncNumberOfPrizeUnlocks ();
-            NotificationRefresher.Instance.SendLocalNotification (m_item.clientID, INVENTORY);
+            // With nothing left to unlock there is no item to grant, and the screen just closes.
+            if (m_item != null)
+            {
+                SendRewardAnalytics (m_itemInfo.clientID, m_didEquip, m_wasEquipLaterShown);
+                MutationHistoryManager.Instance.DoInventoryTransaction (m_item.code, 1);
+                IncNumberOfPrizeUnlocks ();
+                NotificationRefresher.Instance.SendLocalNotification (m_item.clientID, INVENTORY);
+            }
             m_uiAnimator.PlayAnimation(ANIM_XPREWARDSEQUENCEEXIT[(int)m_boxColour], CloseCallback);
         }
 	}
@@ -489,7 +496,8 @@ public class XPRewardScreen : UI.Screen
 
     public void OnEquipPressed()
     {
-        if ( m_isUnlockAnimPlaying == false)
+        // With nothing left to unlock there is no item to equip; close still works.
+        if ( m_isUnlockAnimPlaying == false && m_item != null)
         {
             m_isUnlockAnimPlaying = true;
             AudioManager.Instance.PlayOneShot(AUDIO_EQUIP_PRESSED, 2, 1f);
@@ -534,8 +542,9 @@ public class XPRewardScreen : UI.Screen
             case AdsManager.VideoResult.Finished:
                 EquipItem();
                 break;
-            // A skipped ad neither equips nor grants the prize.
+            // A skipped ad neither equips nor grants the prize; the buttons respond again.
             case AdsManager.VideoResult.Skipped:
+                m_isUnlockAnimPlaying = false;
                 break;
             // Any other result, including a failed ad, still equips the prize.
             default:

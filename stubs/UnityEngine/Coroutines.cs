@@ -92,7 +92,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_root;
         internal bool m_done;
         private readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         private readonly List<Coroutine> m_waiters = new List<Coroutine>();
@@ -103,7 +102,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_owner = owner;
-            m_root = routine;
             m_stack.Push(routine);
         }
 

@@ -167,6 +167,26 @@ namespace Tens.Tests
         }
 
         /// <summary>
+        /// The map rebuilt around a section without scrolling: its tiles open their levels.
+        /// </summary>
+        [Fact]
+        public void MapRebuiltAroundASectionOpensItsLevels()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            UnityEngine.Object.FindObjectOfType<StartScreen>().OnPlayPressed();
+            EngineLoop.RunUntilIdle(300);
+            ChallengeScreen map = UnityEngine.Object.FindObjectOfType<ChallengeScreen>();
+
+            map.ScrollToChunk(0, false);
+            EngineLoop.Frame();
+            map.gameObject.GetComponentInChildren<LevelTile>().OnPressedCell();
+            EngineLoop.RunUntilIdle(300);
+
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameplayScreen>());
+            Assert.Equal(0, MonoSingleton<LevelManager>.Instance.GetLevelNumber());
+        }
+
+        /// <summary>
         /// Level 6 holds every kind: warps at 0 and 24, a blocker at 6, a number blocker (3) at 8, a
         /// re-roll at 12, a shifter up at 16 and a burner at 18 (index = row * 5 + column).
         /// </summary>

@@ -7,6 +7,7 @@ using Evrario.Market;
 using Evrario.Utils;
 using EvrarioObjects;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tens.Tests.TestGame;
 
@@ -95,6 +96,56 @@ namespace Tens.Tests
             Assert.False(loader.activeSelf);
             Assert.False(MonoSingleton<ProductManager>.Instance.HasPurchasedNoAds());
             Assert.True(MonoSingleton<AdsManager>.Instance.GetAdsEnabled());
+        }
+
+        /// <summary>
+        /// The restore answers at once; its ten-second loader cap must not close a popup opened
+        /// after it.
+        /// </summary>
+        [Fact]
+        public void RestoreAnsweredAtOnceLeavesTheExpertModeOfferOpen()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            StartScreen start = UnityEngine.Object.FindObjectOfType<StartScreen>();
+
+            start.OnRestorePurchases();
+            start.OnExpertModePressed();
+            EngineLoop.RunUntilIdle(600);
+
+            Assert.Equal("PopUpExpertIn", start.GetComponent<UI.UIAnimator>().GetCurrentAnim());
+        }
+
+        /// <summary>
+        /// The coins of a video fly in one by one; the shop covering the start screen stops them,
+        /// and the balance still shows the whole gain once the start screen is back.
+        /// </summary>
+        [Fact]
+        public void VideoCoinsStillInFlightWhenTheShopOpensAreShownOnReturn()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            StartScreen start = UnityEngine.Object.FindObjectOfType<StartScreen>();
+            Text balance = Array.Find(start.gameObject.GetComponentsInChildren<Text>(true), text => text.name == "m_balanceText");
+
+            start.WatchVideoForCoins();
+            EngineLoop.Frames(3);
+            start.OnShop();
+            MonoSingleton<UI.ScreenManager>.Instance.PopScreen();
+            EngineLoop.RunUntilIdle(300);
+
+            Assert.Equal(Coins().ToString(), balance.text);
+        }
+
+        [Fact]
+        public void VideoForCoinsWithNoCoinSettingsHidesOnlyItsButton()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            StartScreen start = UnityEngine.Object.FindObjectOfType<StartScreen>();
+            TensGameSettingsManager.Instance.GetGameSettings().softCurrencySettings = null;
+
+            start.WatchVideoForCoins();
+
+            Assert.True(start.gameObject.activeSelf);
+            Assert.False(Array.Find(start.gameObject.GetComponentsInChildren<UnityEngine.UI.Button>(true), button => button.name == "m_coinsForAdsButton").gameObject.activeSelf);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using Evrario.Utils;
 using TensRequests;
 using TensServerObjects;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tens.Tests.TestGame;
 
@@ -225,6 +226,24 @@ namespace Tens.Tests
             settings.showValentinesPopup = true;
             TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
             Assert.Equal("ShopScreenValentines(Clone)", UnityEngine.Object.FindObjectOfType<ShopScreen>().name);
+        }
+
+        /// <summary>
+        /// Before the store's products are known the Valentine cell still counts down to the end of
+        /// the competition.
+        /// </summary>
+        [Fact]
+        public void SeasonalCellCountsDownBeforeItsProductIsKnown()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            TensGameSettingsManager.Instance.GetGameSettings().showValentinesPopup = true;
+            MonoSingleton<Evrario.Market.ProductManager>.Instance.GetAllProducts().RemoveAll(product => product.clientID == "Dice Skin 0 Valentines");
+
+            TensScreenManager.PushScreen(TensScreenManager.Screen.SHOP_SCREEN);
+            EngineLoop.RunUntilIdle(100);
+
+            Text timer = Array.Find(UnityEngine.Object.FindObjectOfType<SeasonalShopCell>().gameObject.GetComponentsInChildren<Text>(true), text => text.name == "m_timer");
+            Assert.EndsWith("s", timer.text);
         }
     }
 }

@@ -25,14 +25,52 @@ namespace Tens.Tests
             EngineLoop.RunUntilIdle(600);
             Text collect = Array.Find(popup.gameObject.GetComponentsInChildren<Text>(true), text => text.text.StartsWith("Collect "));
             int prize = int.Parse(collect.text.Substring("Collect ".Length));
+            int shown = popup.gameObject.GetComponentInChildren<DailyBonusRollingBalance>(true).Total();
             popup.OnCollectPressed();
             EngineLoop.RunUntilIdle(300);
 
             Assert.True(prize >= 3);
+            Assert.Equal(shown, prize);
             Assert.Equal(coins + prize, Coins());
             Assert.True(popup == null);
             PopupDailyBonus.CheckForDailyBonusPopup(PopupDailyBonus.Locations.START_SCREEN);
             Assert.False(PopupBase.IsTherePopupActive());
+        }
+
+        /// <summary>
+        /// A die told again to show the face it is fading to keeps that face.
+        /// </summary>
+        [Fact]
+        public void DailyBonusDieShownTheSameFaceTwiceKeepsIt()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            Boot(m_dataPath);
+            SpinnyDice die = UnityEngine.Object.FindObjectOfType<PopupDailyBonus>().gameObject.GetComponentInChildren<SpinnyDice>(true);
+            CanvasGroup[] faces = die.gameObject.GetComponentsInChildren<CanvasGroup>(true);
+
+            die.EnableNumber(2);
+            EngineLoop.Frame();
+            die.EnableNumber(2);
+            EngineLoop.Frames(10);
+
+            Assert.True(faces[2].gameObject.activeSelf);
+            Assert.Equal(1f, faces[2].alpha);
+        }
+
+        /// <summary>
+        /// Facebook refuses the login: the ranking panel opens and closes again with its loader.
+        /// </summary>
+        [Fact]
+        public void RankingWithTheLoginRefusedClosesItsPanel()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            StartScreen start = UnityEngine.Object.FindObjectOfType<StartScreen>();
+
+            start.OnRankingPressed();
+            EngineLoop.RunUntilIdle(100);
+
+            Assert.False(start.gameObject.GetComponentInChildren<RankingWidget>(true).gameObject.activeSelf);
+            Assert.False(start.gameObject.GetComponentInChildren<LoadingBarSpinnerWidget>(true).gameObject.activeSelf);
         }
 
         [Fact]
