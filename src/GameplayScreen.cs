@@ -238,8 +238,8 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		m_timedAdPopup.SetActive(false);
 		m_tray.DisableAllGroups(false);
 
-		string saveGameLength = MonoSingleton<LevelManager>.Instance.GetLevelNumber().ToString();
-		GamePlaySaveManager.SetString("game_time", saveGameLength);
+		string saveGameLength = m_scoreBar.GetCumulativeGameLength().ToString();
+		GamePlaySaveManager.SetString("game_time", MonoSingleton<LevelManager>.Instance.GetLevelNumber().ToString(), saveGameLength);
 	}
 
 	public void OnWatchAdInterruptPressed()
@@ -790,7 +790,10 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		AdsManager.Instance.ShowUserRequestedAd(
 			(AdsManager.VideoResult result) => {
 				switch (result) {
+					// As with the timed ad, a video that fails to play still counts as a continue.
 					case AdsManager.VideoResult.Finished:
+					case AdsManager.VideoResult.Failed:
+					case AdsManager.VideoResult.FailedNoInternet:
 						Dispatcher.SendEvent("ad_video_continue");
 
 						m_noMovesLeftOptions.gameObject.SetActive(false);
@@ -1140,7 +1143,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 			m_crossPromotionObject = UnityEngine.Object.Instantiate(m_crossPromotionModel, m_crossPromotionContainer.transform);
 			CrossPromotionAmbient cpAmbient = m_crossPromotionObject.GetComponent<CrossPromotionAmbient>();
 			cpAmbient.Init(CrossPromotionLocations.AMBIENT, CROSS_PROMOLOCATION);
-		} else {
+		} else if (m_crossPromotionObject != null) {
 			m_crossPromotionObject.SetActive(true);
 		}
 	}

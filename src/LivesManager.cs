@@ -147,6 +147,10 @@ public class LivesManager : MonoSingleton<LivesManager> {
     public void DeductLife() {
 		TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
 
+        // No regeneration ran while lives were full, so the clock for the life lost starts now.
+        if (m_lives >= settings.livesSettings.maxReplenishLives) {
+            UpdateLastReplenish();
+        }
         m_lives--;
         m_difficulty = System.Math.Max(m_difficulty - 1, -settings.livesSettings.difficultyCap);
         SaveDataManager.SetInt(NUM_LIVES, m_lives);
@@ -211,6 +215,7 @@ public class LivesManager : MonoSingleton<LivesManager> {
         // this moment.
         if (m_lives >= settings.livesSettings.maxReplenishLives) {
             UpdateLastReplenish();
+            CancelLocalNotificationForFullLifeReplenish();
         }
     }
 

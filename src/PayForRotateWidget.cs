@@ -23,6 +23,7 @@ public class PayForRotateWidget : BaseBehaviour
 	DiceGroup m_diceGroup = null;
 	DiceGroupTray m_parentPrent;
 	Vector2 m_startSize;
+	bool m_noMovesLeft;
 
 	protected override void Start()
 	{
@@ -66,6 +67,7 @@ public class PayForRotateWidget : BaseBehaviour
 	{
 		// With no moves left the video offer is disabled until a restart or centre bomb checks
 		// again.
+		m_noMovesLeft = true;
 		m_payButton.interactable = false;
 	}
 
@@ -104,13 +106,17 @@ public class PayForRotateWidget : BaseBehaviour
 
 	void HandleRewardAdAvailability(bool available)
 	{
-		CheckPayButtonInteratability();
+		if (!m_noMovesLeft)
+		{
+			CheckPayButtonInteratability();
+		}
 	}
 
 
 
 	void CheckPayButtonInteratability()
 	{
+		m_noMovesLeft = false;
 		m_payButton.interactable = MonoSingleton<AdsManager>.Instance.CanShowUserRequestedAd("reward_ad_rotate");
 	}
 

@@ -348,9 +348,9 @@ public class ScoreBar : BaseBehaviour
 
         if (!TensBootstrap.IsAppQuitting())
         {
-            // Only the length of this session is stored here, not the cumulative time. Writing is
+            // The cumulative time is stored, so the sessions before this one are kept. Writing is
             // skipped while the app is quitting.
-            GamePlaySaveManager.SetString("game_time", m_levelNumber.ToString(), GetCurrentGameLength().ToString());
+            GamePlaySaveManager.SetString("game_time", m_levelNumber.ToString(), GetCumulativeGameLength().ToString());
         }
 
         PlayerPrefs.SetInt(SAVE_TURNSCOMPLETED, m_turnsCompleted);
@@ -372,7 +372,7 @@ public class ScoreBar : BaseBehaviour
         {
             PlayerPrefs.SetInt(SAVE_TURNSCOMPLETED, m_turnsCompleted);
 
-            GamePlaySaveManager.SetString("game_time", m_levelNumber.ToString(), GetCurrentGameLength().ToString());
+            GamePlaySaveManager.SetString("game_time", m_levelNumber.ToString(), GetCumulativeGameLength().ToString());
         }
         else
         {
@@ -619,9 +619,14 @@ public class ScoreBar : BaseBehaviour
                     m_starsEarned++;
                 }
 
-                // A negative delta, as from Undo, can drop the score back below a threshold. Only
-                // the lowest star lost is handled, and its state is reset to the previous star's
-                // animation, or to the start state for the first star.
+                // A negative delta, as from Undo, can drop the score back below a threshold. Each
+                // star lost is taken back from the count. Only the lowest star lost is animated, and
+                // its state is reset to the previous star's animation, or to the start state for the
+                // first star.
+                if (m_score - scoreThisFrame >= currentChallenge.starThresholds[i] && m_score < currentChallenge.starThresholds[i])
+                {
+                    m_starsEarned--;
+                }
                 if (!unearnedStars && m_score - scoreThisFrame >= currentChallenge.starThresholds[i] && m_score < currentChallenge.starThresholds[i])
                 {
                     unearnedStars = true;
@@ -815,10 +820,10 @@ public class ScoreBar : BaseBehaviour
 
     private void PlayCombo()
     {
-        // The multi-line animation is queued before the combo, so its +5 is already in
-        // m_scoreThisTurn and is taken back out here. Example: combo 2, turn score 14, one
+        // The multi-line animation is queued before the combo, so its single +5 is already in
+        // m_scoreThisTurn and is taken back out here. Example: combo 2, turn score 14, a
         // multi-line gives 2 * (14 - 5) = 18, and the label shows x3.
-        int bonusScore = m_tenComboThisTurn * (m_scoreThisTurn - 5 * m_multilinesMadeThisTurn);
+        int bonusScore = m_tenComboThisTurn * (m_scoreThisTurn - (m_multilinesMadeThisTurn > 0 ? 5 : 0));
         m_bonusAmount.text = bonusScore.ToString();
         string text = string.Format(TextManager.Get("GameplayScreen.ComboMultiplier"), (m_tenComboThisTurn + 1));
         m_bonusMultiplier.text = m_bonusMultiplierShadow1.text = m_bonusMultiplierShadow2.text = text;

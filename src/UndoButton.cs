@@ -87,8 +87,9 @@ public class UndoButton : BaseBehaviour
 		}
 		else
 		{
-			// Throws if the saved index is past the end of undoCoinCosts, for example after the
-			// server list gets shorter.
+			// A saved index past the end of undoCoinCosts, for example after the server list gets
+			// shorter, takes the last price.
+			m_coinCostIndex = Mathf.Min(m_coinCostIndex, gameSettings.softCurrencySettings.undoCoinCosts.Length - 1);
 			m_coinPrice.text = gameSettings.softCurrencySettings.undoCoinCosts[m_coinCostIndex].ToString();
 		}
 	}

@@ -1,6 +1,9 @@
 using System;
+using System.Reflection;
+using System.Threading;
 using Core.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tens.Tests.TestGame;
 
@@ -126,6 +129,61 @@ namespace Tens.Tests
             Assert.Equal(-1, Number(screen, 1, 0));
             Assert.Equal(0, Score(screen));
             Assert.Equal(new int[] { 6, 3 }, TrayNumbers(screen));
+        }
+
+        /// <summary>
+        /// The server shortens the undo price list below the step this game has reached: the
+        /// button shows the last price.
+        /// </summary>
+        [Fact]
+        public void UndoPriceStepPastAShorterServerListShowsTheLastPrice()
+        {
+            GameplayScreen screen = Play(-1);
+            GamePlaySaveManager.SetUndoCoinCostIndex(2);
+            TensGameSettingsManager.Instance.GetGameSettings().softCurrencySettings.undoCoinCosts = new int[] { 50, 100 };
+
+            Evrario.Utils.EvrarioEvents.SendGameSettingsUpdatedEvent();
+
+            Text price = Array.Find(screen.gameObject.GetComponentsInChildren<Text>(true), text => text.name == "m_coinPrice");
+            Assert.Equal("100", price.text);
+        }
+
+        /// <summary>
+        /// The game's time adds up over the sessions between the app's pauses.
+        /// </summary>
+        [Fact]
+        public void GameTimeAddsUpOverPausesOfTheApp()
+        {
+            ScoreBar bar = Play(-1).gameObject.GetComponentInChildren<ScoreBar>(true);
+
+            for (int i = 0; i < 2; i++)
+            {
+                Thread.Sleep(100);
+                EngineLoop.Pause(true);
+                EngineLoop.Pause(false);
+            }
+
+            Assert.True(bar.GetCumulativeGameLength() >= 200);
+        }
+
+        /// <summary>
+        /// A game screen whose prefab has no cross-promotion still ends the game and keeps its
+        /// high score.
+        /// </summary>
+        [Fact]
+        public void GameOverWithoutACrossPromotionKeepsTheHighScore()
+        {
+            GameplayScreen screen = Play(-1);
+            typeof(GameplayScreen).GetField("m_crossPromotionModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, null);
+            SetTray(screen, 4, 6, 3);
+            Drag(screen, 4, 0, 0);
+            Drag(screen, 6, 1, 0);
+
+            PlayToNoMovesLeft(screen);
+            screen.OnNoThanksPressed();
+            EngineLoop.RunUntilIdle(300);
+
+            Assert.Equal(12, SaveDataManager.GetInt("highscore", "-1", 0));
         }
 
         [Fact]

@@ -127,6 +127,27 @@ namespace Tens.Tests
             Assert.Equal(1, LivesManager.Instance.GetNumLives());
         }
 
+        /// <summary>
+        /// Lives were full for two replenish times before the loss: the life lost still takes a
+        /// whole replenish time to come back.
+        /// </summary>
+        [Fact]
+        public void LifeLostAfterALongTimeAtFullLivesIsNotGivenBackAtOnce()
+        {
+            Boot(m_dataPath, () =>
+            {
+                FirstGameDone();
+                long replenishTime = TensGameSettingsManager.Instance.GetGameSettings().livesSettings.replenishTime;
+                SaveDataManager.SetString("last_replenish_time", (Date.GetEpochTimeMills() - 2 * replenishTime).ToString());
+            });
+            GameplayScreen screen = Open(0);
+
+            PlayToNoMovesLeft(screen);
+            EngineLoop.Frames(40);
+
+            Assert.Equal(4, LivesManager.Instance.GetNumLives());
+        }
+
         [Fact]
         public void AtNoMovesLeftAWatchedVideoContinuesTheGameWithABomb()
         {
