@@ -235,7 +235,10 @@ public class LevelTile : MonoBehaviour
     {
         WWW www = new WWW(url);
         yield return www;
-        image.texture = www.texture;
+        if (string.IsNullOrEmpty(www.error))
+        {
+            image.texture = www.texture;
+        }
     }
 
     public void UpdateWithFriends(Dictionary<int, List<string>> friendsOnMap)

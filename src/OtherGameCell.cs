@@ -37,8 +37,12 @@ public class OtherGameCell : MonoBehaviour
 	{
 		WWW www = new WWW(url);
 		yield return www;
-		// Builds a sprite over the whole downloaded texture with a centred pivot.
-		m_image.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+		// Builds a sprite over the whole downloaded texture with a centred pivot; a failed
+		// download leaves the image as it is.
+		if (string.IsNullOrEmpty(www.error))
+		{
+			m_image.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+		}
 	}
 
 	public void OnPressed()

@@ -52,6 +52,10 @@ public class RankingCell : BaseBehaviour
         WWW www = new WWW(url);
         yield return www;
 
-        m_profilePic.texture = www.texture;
+        // A failed download keeps the photo the cell already shows.
+        if (string.IsNullOrEmpty(www.error))
+        {
+            m_profilePic.texture = www.texture;
+        }
     }
 }

@@ -45,7 +45,7 @@ public class RankingWidget : BaseBehaviour
 
     /// <summary>
     /// Cells are reused by index and only created when the list grows; surplus cells from a longer
-    /// earlier list stay as they are.
+    /// earlier list are hidden.
     /// </summary>
     void GotLeaderboard(string result)
     {
@@ -60,6 +60,7 @@ public class RankingWidget : BaseBehaviour
                 if (m_cells.Count > i)
                 {
                     cell = m_cells[i];
+                    cell.gameObject.SetActive(true);
                 }
                 else
                 {
@@ -70,6 +71,11 @@ public class RankingWidget : BaseBehaviour
 
                 // The array index is passed as rank because the parsed data carries no rank value.
                 cell.Configure(leaderboardData.data[i], i);
+            }
+
+            for (int i = leaderboardData.data.Length; i < m_cells.Count; ++i)
+            {
+                m_cells[i].gameObject.SetActive(false);
             }
         }
     }

@@ -157,12 +157,13 @@ public static class FacebookAuth
     {
         if (result.Error == null && !result.Cancelled)
         {
-            ProceedToAuthenticate(result, failCallback, sucessCallback, () =>
+            ProceedToAuthenticate(result, failCallback, (LoginType type) =>
                 {
-                    // Stores the Facebook user id under facebookAccessToken; TryReLogin only
-                    // checks that this value is non-empty.
-                    SaveFacebookToken(result.AccessToken.UserId, swapPopupCallback);
-                }, silent);
+                    // Stores the Facebook user id under facebookAccessToken once the login has
+                    // succeeded; TryReLogin only checks that this value is non-empty.
+                    SaveFacebookToken(result.AccessToken.UserId, null);
+                    sucessCallback(type);
+                }, swapPopupCallback, silent);
             Core.Analytics.Dispatcher.SendEvent("facebook_login_success");
         }
         else
@@ -254,6 +255,14 @@ public static class FacebookAuth
         // alongside the user token.
         Facebook.Unity.FB.API("/me?fields=token_for_business", Facebook.Unity.HttpMethod.GET, (Facebook.Unity.IGraphResult graphResult) =>
         {
+            // Without the business token the server cannot authenticate, so the login fails.
+            if (!string.IsNullOrEmpty(graphResult.Error) || graphResult.Cancelled)
+            {
+                Facebook.Unity.FB.LogOut();
+                failCallback();
+                return;
+            }
+
             string businessId = graphResult.ResultDictionary["token_for_business"] as string;
 
             Authenticate(businessId, (Hashtable error) =>
@@ -304,7 +313,7 @@ public static class FacebookAuth
             }
             else
             {
-                SwapAccountPopup(responseHandler, failCallback);
+                SwapAccountPopup(responseHandler, failCallback, successCallback);
             }
             // Runs in both branches, so with the popup it fires before the player answers.
             if (swapPopupCallback != null)
@@ -463,14 +472,15 @@ public static class FacebookAuth
     }
 
     /// <summary>
-    /// Button 0 accepts the swap; any other button logs out and reports failure. The popup flag is
-    /// cleared either way.
+    /// Button 0 accepts the swap and reports success; any other button logs out and reports
+    /// failure. The popup flag is cleared either way.
     /// </summary>
-    private static void SwapAccountResponse(int button, Evrario.ResponseObjectHandler responseHandler, Action failCallback)
+    private static void SwapAccountResponse(int button, Evrario.ResponseObjectHandler responseHandler, Action failCallback, Action<LoginType> successCallback)
     {
         if (button == 0)
         {
             SwapAccount(responseHandler);
+            successCallback(LoginType.SWAP);
         }
         else
         {
@@ -483,14 +493,14 @@ public static class FacebookAuth
         IsSwapAccountPopupPresent = false;
     }
 
-    private static void SwapAccountPopup(Evrario.ResponseObjectHandler responseHandler, Action failCallback)
+    private static void SwapAccountPopup(Evrario.ResponseObjectHandler responseHandler, Action failCallback, Action<LoginType> successCallback)
     {
         string title = Core.Localisation.TextManager.Get("FacebookConnect.Swap");
         string info = Core.Localisation.TextManager.Get("FacebookConnect.Swap2");
 
         // The popup answer is handled in SwapAccountResponse, which also resets
         // IsSwapAccountPopupPresent.
-        Core.Utils.PopupBase.ShowPopup<PopupYesNo>("Prefabs/PopUps/PopupYesNo", (int button) => SwapAccountResponse(button, responseHandler, failCallback)).Init(title, info);
+        Core.Utils.PopupBase.ShowPopup<PopupYesNo>("Prefabs/PopUps/PopupYesNo", (int button) => SwapAccountResponse(button, responseHandler, failCallback, successCallback)).Init(title, info);
 
         IsSwapAccountPopupPresent = true;
     }

@@ -19,7 +19,7 @@ namespace TensServerObjects
                 return true;
             }
 
-            return true;
+            return false;
         }
 
         public static bool IsWinningTeam(this Competition obj, string teamID)

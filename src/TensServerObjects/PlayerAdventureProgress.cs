@@ -19,6 +19,7 @@ namespace TensServerObjects
 
         protected override void AddMappings()
         {
+            base.AddMappings();
             AddMapping("current_level", () => this.currentLevel);
             AddMapping("facebook_id", () => this.facebookId);
         }

@@ -18,6 +18,7 @@ namespace TensServerObjects
 
         protected override void AddMappings()
         {
+            base.AddMappings();
             AddMapping("facebook_friend_ids", () => this.facebookFriendIds);
         }
     }

@@ -40,9 +40,9 @@ namespace UI
 
         public void RequestReceived()
         {
-            // The spinner hides only when the widget reports that the request has completed. This
-            // method expects RequestSent to have created the spinner first.
-            bool requestCompleted = m_spinnerWidget.RequestReceived(false);
+            // The spinner hides only when the widget reports that the request has completed. A
+            // spinner destroyed with its canvas has nothing left to hide.
+            bool requestCompleted = m_spinnerWidget != null && m_spinnerWidget.RequestReceived(false);
 
             if (requestCompleted)
             {

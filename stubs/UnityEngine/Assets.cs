@@ -94,6 +94,8 @@ namespace UnityEngine
 
         public Texture2D texture { get { return new Texture2D(2, 2); } }
 
+        public string error { get { return null; } }
+
         public override bool keepWaiting
         {
             get { return false; }

@@ -112,6 +112,13 @@ namespace Tens.Tests
         }
 
         [Fact]
+        public void CompetitionIsRunningOnlyWhileItHasTimeLeft()
+        {
+            Assert.True(new Competition { msRemaining = 1000 }.GetHasStarted());
+            Assert.False(new Competition { msRemaining = 0 }.GetHasStarted());
+        }
+
+        [Fact]
         public void GameSettingsAreFilledFromTheGameDocument()
         {
             bool updated = false;

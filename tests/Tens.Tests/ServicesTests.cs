@@ -1,6 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using Core.Audio;
 using Core.Utils;
+using Evrario;
+using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -71,6 +75,51 @@ namespace Tens.Tests
 
             Assert.False(start.gameObject.GetComponentInChildren<RankingWidget>(true).gameObject.activeSelf);
             Assert.False(start.gameObject.GetComponentInChildren<LoadingBarSpinnerWidget>(true).gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// A login that the SDK accepted.
+        /// </summary>
+        private class AcceptedLogin : ILoginResult
+        {
+            public string Error { get { return null; } }
+            public bool Cancelled { get { return false; } }
+            public IDictionary<string, object> ResultDictionary { get { return new Dictionary<string, object>(); } }
+            public string RawResult { get { return "{}"; } }
+            public AccessToken AccessToken { get { return new AccessToken(); } }
+        }
+
+        /// <summary>
+        /// Facebook accepts the login but its business token cannot be had: the login fails.
+        /// </summary>
+        [Fact]
+        public void FacebookLoginWithoutTheBusinessTokenFails()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            bool failed = false;
+
+            FacebookAuth.AuthLoginCallback(new AcceptedLogin(), () => failed = true, type => { });
+
+            Assert.True(failed);
+        }
+
+        /// <summary>
+        /// The Facebook account belongs to another player and the player accepts the swap.
+        /// </summary>
+        [Fact]
+        public void FacebookAccountOfAnotherPlayerSwapsOnceThePlayerAccepts()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            Hashtable other = new Hashtable { { "object_type", "player" }, { "id", "other_player" } };
+            ResponseObjectHandler handler = new ResponseObjectHandler(new Hashtable { { "hits", new ArrayList { other } } });
+            FacebookAuth.LoginType? login = null;
+
+            FacebookAuth.LoginCheckIfNeedToSwapUsers(handler, () => { }, type => login = type, null, false);
+            Assert.Null(login);
+            UnityEngine.Object.FindObjectOfType<PopupYesNo>().PressedYes();
+
+            Assert.Equal(FacebookAuth.LoginType.SWAP, login);
+            Assert.Equal("other_player", TensServer.Instance.GetAuthPlayer().authPlayerId);
         }
 
         [Fact]
