@@ -147,6 +147,10 @@ public class LivesManager : MonoSingleton<LivesManager> {
     public void DeductLife() {
 		TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
 
+        // With no life left there is none to lose, e.g. a loss from a quit that was already paid.
+        if (m_lives <= 0) {
+            return;
+        }
         // No regeneration ran while lives were full, so the clock for the life lost starts now.
         if (m_lives >= settings.livesSettings.maxReplenishLives) {
             UpdateLastReplenish();

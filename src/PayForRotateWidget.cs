@@ -45,6 +45,7 @@ public class PayForRotateWidget : BaseBehaviour
 		base.Awake();
 		GameplayEvents.NoMovesLeft += HandleNoMovesLeft;
 		GameplayEvents.ActivateCentreBomb += HandleCentreBomb;
+		GameplayEvents.ActivateBomb += HandleCentreBomb;
 		GameplayEvents.Restart += HandleRestart;
 		EvrarioEvents.GameSettingsUpdated += HandleGameSettingsUpdated;
 		Core.Events.AdEvents.RewardAdAvailability += HandleRewardAdAvailability;
@@ -57,6 +58,7 @@ public class PayForRotateWidget : BaseBehaviour
 		base.OnDestroy();
 		GameplayEvents.NoMovesLeft -= HandleNoMovesLeft;
 		GameplayEvents.ActivateCentreBomb -= HandleCentreBomb;
+		GameplayEvents.ActivateBomb -= HandleCentreBomb;
 		GameplayEvents.Restart -= HandleRestart;
 		EvrarioEvents.GameSettingsUpdated -= HandleGameSettingsUpdated;
 		Core.Events.AdEvents.RewardAdAvailability -= HandleRewardAdAvailability;
@@ -65,8 +67,7 @@ public class PayForRotateWidget : BaseBehaviour
 
 	void HandleNoMovesLeft()
 	{
-		// With no moves left the video offer is disabled until a restart or centre bomb checks
-		// again.
+		// With no moves left the video offer is disabled until a restart or a bomb checks again.
 		m_noMovesLeft = true;
 		m_payButton.interactable = false;
 	}

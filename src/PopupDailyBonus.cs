@@ -591,6 +591,7 @@ public class PopupDailyBonus : PopupBase
         HideCloseButton();
         HideRollButton();
         m_rollButtonBody.interactable = false;
+        m_collectButtonBody.interactable = false;
 
         m_buttonCollectText.text = TextManager.Get("DailyBonus.GoodLuck");
 
@@ -1101,8 +1102,9 @@ public class PopupDailyBonus : PopupBase
 
     protected override void OnBackPressed()
     {        
-        // Closing also banks the reward
-        if (NumPopupsActive() == 1)
+        // Closing also banks the reward, so back waits while the dice roll and the prize is not
+        // yet known.
+        if (NumPopupsActive() == 1 && !(m_rollDone && !m_collectButtonBody.interactable))
         {
             OnClosePressed();
         }

@@ -325,8 +325,9 @@ public class PopupStatsSeasonCompetition : PopupBase, CompetitionsServer.IDelega
 
     protected override void OnBackPressed()
     {
-        // Back only closes this popup when it is the topmost and only one open.
-        if (NumPopupsActive() == 1)
+        // Back only closes this popup when it is the topmost and only one open, and not while
+        // the winners' claim is the only way out.
+        if (NumPopupsActive() == 1 && m_closeObject.activeSelf)
         {
             OnClosePressed();
         }

@@ -626,6 +626,11 @@ public class ScoreBar : BaseBehaviour
                 if (m_score - scoreThisFrame >= currentChallenge.starThresholds[i] && m_score < currentChallenge.starThresholds[i])
                 {
                     m_starsEarned--;
+                    // Below the first star the challenge is no longer complete.
+                    if (i == FIRST_STAR)
+                    {
+                        m_challengeComplete = false;
+                    }
                 }
                 if (!unearnedStars && m_score - scoreThisFrame >= currentChallenge.starThresholds[i] && m_score < currentChallenge.starThresholds[i])
                 {

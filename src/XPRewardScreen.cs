@@ -235,8 +235,10 @@ public class XPRewardScreen : UI.Screen
         if ( !m_rerolled && !m_isUnlockAnimPlaying )
         {
             AudioManager.Instance.PlayOneShot(AUDIO_REROLL_PRESSED, 2, 1f);
-            // Set before the delayed ad so repeated taps during the delay are ignored.
+            // Set before the delayed ad so repeated taps, and equip or close, during the delay are
+            // ignored; OnAdFinished lifts the lock.
             m_rerolled = true;
+            m_isUnlockAnimPlaying = true;
             // The new prize comes back in a closed box, so the player has to tap it open again.
             m_hasOpened = false;
             // Invoked by method name; renaming ShowRerollAd breaks this without a compile error.

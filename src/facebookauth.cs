@@ -375,6 +375,7 @@ public static class FacebookAuth
                 }
                 else
                 {
+                    Facebook.Unity.FB.LogOut();
                     failCallback();
                 }
             });
@@ -417,6 +418,12 @@ public static class FacebookAuth
     {
         Core.Facebook.FacebookHelper.GetAppRequests((Facebook.Unity.IGraphResult result) =>
             {
+                // A failed request has no list to read; the requests wait for the next login.
+                if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
+                {
+                    return;
+                }
+
                 List<object> dataResponse = result.ResultDictionary["data"] as List<object>;
                 List<string> appRequestsList = new List<string>();
                 List<string> playerList = new List<string>();
@@ -551,6 +558,12 @@ public static class FacebookAuth
             {
                 Facebook.Unity.FB.API("/me?fields=token_for_business", Facebook.Unity.HttpMethod.GET, (Facebook.Unity.IGraphResult graphResult) =>
                 {
+                    // A failed request leaves the refresh due next time.
+                    if (!string.IsNullOrEmpty(graphResult.Error) || graphResult.Cancelled)
+                    {
+                        return;
+                    }
+
                     string fbBusinessID = graphResult.ResultDictionary["token_for_business"] as string;
 
                     EvrarioRequests.Users.UpdateOptions options = new EvrarioRequests.Users.UpdateOptions(null, Facebook.Unity.AccessToken.CurrentAccessToken.TokenString, fbBusinessID, null, Facebook.Unity.AccessToken.CurrentAccessToken.UserId, null, null, null);

@@ -245,6 +245,27 @@ namespace Tens.Tests
         }
 
         /// <summary>
+        /// An undo takes the score back below the first star: running out of moves then fails the
+        /// level.
+        /// </summary>
+        [Fact]
+        public void LevelWhoseFirstStarIsUndoneFailsAtNoMovesLeft()
+        {
+            Boot(m_dataPath, FirstGameDone);
+            MonoSingleton<LevelManager>.Instance.GetChallenges()[0].starThresholds = new int[] { 2, 100, 100 };
+            GameplayScreen screen = Open(0);
+            SetTray(screen, 4, 6, 3);
+            Drag(screen, 4, 4, 4);
+            Drag(screen, 6, 3, 4);
+            screen.OnUndoPressed();
+            EngineLoop.RunUntilIdle(300);
+
+            PlayToNoMovesLeft(screen);
+
+            Assert.Equal(0, MonoSingleton<LevelManager>.Instance.GetCurrentUnlockedLevel());
+        }
+
+        /// <summary>
         /// Level 6 holds every kind: warps at 0 and 24, a blocker at 6, a number blocker (3) at 8, a
         /// re-roll at 12, a shifter up at 16 and a burner at 18 (index = row * 5 + column).
         /// </summary>

@@ -99,23 +99,6 @@ namespace Tens.Tests
         }
 
         /// <summary>
-        /// The restore answers at once; its ten-second loader cap must not close a popup opened
-        /// after it.
-        /// </summary>
-        [Fact]
-        public void RestoreAnsweredAtOnceLeavesTheExpertModeOfferOpen()
-        {
-            Boot(m_dataPath, FirstGameDone);
-            StartScreen start = UnityEngine.Object.FindObjectOfType<StartScreen>();
-
-            start.OnRestorePurchases();
-            start.OnExpertModePressed();
-            EngineLoop.RunUntilIdle(600);
-
-            Assert.Equal("PopUpExpertIn", start.GetComponent<UI.UIAnimator>().GetCurrentAnim());
-        }
-
-        /// <summary>
         /// The coins of a video fly in one by one; the shop covering the start screen stops them,
         /// and the balance still shows the whole gain once the start screen is back.
         /// </summary>

@@ -25,7 +25,9 @@ namespace Tens.Tests
             PopupDailyBonus popup = UnityEngine.Object.FindObjectOfType<PopupDailyBonus>();
             int coins = Coins();
 
+            // The back key while the dice roll waits for the prize.
             popup.OnRollPressed();
+            MonoSingleton<UI.ScreenManager>.Instance.OnBackPressed();
             EngineLoop.RunUntilIdle(600);
             Text collect = Array.Find(popup.gameObject.GetComponentsInChildren<Text>(true), text => text.text.StartsWith("Collect "));
             int prize = int.Parse(collect.text.Substring("Collect ".Length));
@@ -90,15 +92,17 @@ namespace Tens.Tests
         }
 
         /// <summary>
-        /// Facebook accepts the login but its business token cannot be had: the login fails.
+        /// Facebook accepts the login but its Graph calls fail: the login fails without the
+        /// business token, and the app requests wait for a later login.
         /// </summary>
         [Fact]
-        public void FacebookLoginWithoutTheBusinessTokenFails()
+        public void FacebookGraphFailuresFailTheLoginAndThrowNothing()
         {
             Boot(m_dataPath, FirstGameDone);
             bool failed = false;
 
             FacebookAuth.AuthLoginCallback(new AcceptedLogin(), () => failed = true, type => { });
+            FacebookAuth.CheckAppRequests();
 
             Assert.True(failed);
         }
@@ -195,6 +199,23 @@ namespace Tens.Tests
             EngineLoop.Frames(40);
 
             Assert.Equal(4, LivesManager.Instance.GetNumLives());
+        }
+
+        /// <summary>
+        /// The app was quit on a failed level's game over with the last life already lost: the
+        /// next start takes no more.
+        /// </summary>
+        [Fact]
+        public void StartAfterAQuitWithNoLivesLeftTakesNone()
+        {
+            Boot(m_dataPath, () =>
+            {
+                FirstGameDone();
+                SaveDataManager.SetInt("num_lives", 0);
+                PlayerPrefs.SetInt("deduct_life_on_boot", 1);
+            });
+
+            Assert.Equal(0, LivesManager.Instance.GetNumLives());
         }
 
         [Fact]
