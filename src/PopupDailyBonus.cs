@@ -1104,7 +1104,7 @@ public class PopupDailyBonus : PopupBase
     {        
         // Closing also banks the reward, so back waits while the dice roll and the prize is not
         // yet known.
-        if (NumPopupsActive() == 1 && !(m_rollDone && !m_collectButtonBody.interactable))
+        if (NumPopupsActive() == 1 && (!m_rollDone || m_collectButtonBody.interactable))
         {
             OnClosePressed();
         }

@@ -150,8 +150,7 @@ namespace Evrario
         }
 
         /// <summary>
-        /// Builds the object for data["object_type"]; null for an unregistered type. A document's
-        /// id and type are set even when its class maps other keys only.
+        /// Builds the object for data["object_type"]; null for an unregistered type.
         /// </summary>
         public static ServerObjectBase Create(Hashtable data)
         {
@@ -162,12 +161,6 @@ namespace Evrario
             }
 
             ServerObjectBase obj = (ServerObjectBase)Activator.CreateInstance(type);
-            ServerObjectDocument document = obj as ServerObjectDocument;
-            if (document != null)
-            {
-                document.objectID = data["id"] as string;
-                document.objectType = data["object_type"] as string;
-            }
             obj.Deserialise(data);
             return obj;
         }
