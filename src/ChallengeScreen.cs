@@ -64,9 +64,9 @@ public class ChallengeScreen : UI.Screen
     private Vector3 m_lastWorldMousePosition;
     private float m_chunkSizeY;
     private float m_chunkWorldSizeY;
-    private float s_extraScroll = 2f;
+    private float m_extraScroll = 2f;
     private float m_maxScroll;
-    private float s_screenCorrection = CONTROL_VALUE;
+    private float m_screenCorrection = CONTROL_VALUE;
     private bool m_autoScroll;
     private float m_initialOffset;
     private float m_scrollSpeed;
@@ -91,19 +91,19 @@ public class ChallengeScreen : UI.Screen
         m_chunkWorldSizeY = (corners[1].y - corners[0].y) * s_canvas.transform.localScale.y;
         // Integer division means levels beyond the last full group of 10 get no chunk.
         int nChunks = m_levels.Length / LEVELS_PER_CHUNK;
-        // CONTROL_VALUE marks the correction as not yet computed. p2.y*2 is the visible world
+        // CONTROL_VALUE marks the correction as not yet computed. worldTopRight.y*2 is the visible world
         // height when the camera is centered on y 0. The correction is how much taller a chunk is
         // than that height, and it sets where chunks are recycled in Scroll.
-        if (s_screenCorrection == CONTROL_VALUE)
+        if (m_screenCorrection == CONTROL_VALUE)
         {
-            Vector2 p = new Vector2(1f, 1f);
-            Vector2 p2 = Camera.main.ViewportToWorldPoint(p);
-            float s = p2.y * 2;
-            s_screenCorrection = m_chunkWorldSizeY - s;
+            Vector2 viewportTopRight = new Vector2(1f, 1f);
+            Vector2 worldTopRight = Camera.main.ViewportToWorldPoint(viewportTopRight);
+            float visibleWorldHeight = worldTopRight.y * 2;
+            m_screenCorrection = m_chunkWorldSizeY - visibleWorldHeight;
         }
         // For example, 5 chunks 10 world units tall give (10*4)+2 = 42. The last chunk's start is
-        // reachable, plus s_extraScroll of slack.
-        m_maxScroll = (m_chunkWorldSizeY * (nChunks - 1)) + s_extraScroll;
+        // reachable, plus m_extraScroll of slack.
+        m_maxScroll = (m_chunkWorldSizeY * (nChunks - 1)) + m_extraScroll;
         int initialLevel = MonoSingleton<LevelManager>.Instance.GetCurrentUnlockedLevel();
         // The hand hint plays only for a player who has not passed the first level.
         if (initialLevel == 0)
@@ -133,8 +133,8 @@ public class ChallengeScreen : UI.Screen
 
             if (m_bottomChunk != null)
             {
-                m_bottomChunk.transform.localPosition = new Vector3(0, -s_extraScroll, 0);
-                MoveChunk(s_extraScroll, m_bottomChunk);
+                m_bottomChunk.transform.localPosition = new Vector3(0, -m_extraScroll, 0);
+                MoveChunk(m_extraScroll, m_bottomChunk);
             }
         }
 
@@ -259,7 +259,7 @@ public class ChallengeScreen : UI.Screen
             // chunkAreaForVisuals picks the art, not the levels. With m_chunksPerArea 3, chunks
             // 0-2 map to area 0 and chunks 3-5 to area 1. The modulo reuses the models when there
             // are more areas than models.
-            int chunkAreaForVisuals = Mathf.CeilToInt(((float)chunkIndex + 1) / (float) m_chunksPerArea ) - 1; // index of the current map
+            int chunkAreaForVisuals = Mathf.CeilToInt(((float)chunkIndex + 1) / m_chunksPerArea ) - 1; // index of the current map
             MapChunk mapChunk = null;
             if (m_mapChunkModels != null)
             {
@@ -495,19 +495,19 @@ public class ChallengeScreen : UI.Screen
             if (m_bottomChunk != null)
             {
                 // With no middle chunk, the bottom chunk is the last one shown. It sits
-                // s_extraScroll lower, the same as the layout set by the clamp in Awake.
+                // m_extraScroll lower, the same as the layout set by the clamp in Awake.
                 if(m_middleChunk == null)
-                    m_bottomChunk.transform.localPosition = new Vector3(0, -s_extraScroll, 0);
+                    m_bottomChunk.transform.localPosition = new Vector3(0, -m_extraScroll, 0);
                 else
                     m_bottomChunk.transform.localPosition = new Vector3(0, -m_chunkSizeY , 0);
-                MoveChunk(s_extraScroll, m_bottomChunk);
+                MoveChunk(m_extraScroll, m_bottomChunk);
             }
             if (m_middleChunk != null)
-                m_middleChunk.transform.position = new Vector3(0, -s_extraScroll, 0);
+                m_middleChunk.transform.position = new Vector3(0, -m_extraScroll, 0);
             if (m_topChunk != null)
             {
                 m_topChunk.transform.localPosition = new Vector3(0, m_chunkSizeY, 0);
-                MoveChunk(s_extraScroll, m_topChunk);
+                MoveChunk(m_extraScroll, m_topChunk);
             }
         }
         else if (m_scroll < 0)
@@ -548,14 +548,12 @@ public class ChallengeScreen : UI.Screen
             MoveChunk(delta, m_bottomChunk);
             MoveHand(delta);
 
-            if (m_topChunk != null && m_topChunk.transform.position.y < -s_screenCorrection)
+            if (m_topChunk != null && m_topChunk.transform.position.y < -m_screenCorrection)
             {
                 m_middleLevelChunkIndex++;
-                MapChunk topChunk = m_topChunk;
                 MapChunk middleChunk = m_middleChunk;
-                MapChunk bottomChunk = m_bottomChunk;
-                DestroyChunk(bottomChunk);
-                m_middleChunk = topChunk;
+                DestroyChunk(m_bottomChunk);
+                m_middleChunk = m_topChunk;
                 m_bottomChunk = middleChunk;
                 Vector3 pos = m_middleChunk.transform.localPosition;
                 pos.y += m_chunkSizeY;
@@ -565,14 +563,12 @@ public class ChallengeScreen : UI.Screen
                 ConfigureTop();
                 m_backGround.color = m_middleChunk.GetColor();
             }
-            else if (m_bottomChunk != null && m_bottomChunk.transform.position.y > s_screenCorrection)
+            else if (m_bottomChunk != null && m_bottomChunk.transform.position.y > m_screenCorrection)
             {
                 m_middleLevelChunkIndex--;
-                MapChunk topChunk = m_topChunk;
                 MapChunk middleChunk = m_middleChunk;
-                MapChunk bottomChunk = m_bottomChunk;
-                DestroyChunk(topChunk);
-                m_middleChunk = bottomChunk;
+                DestroyChunk(m_topChunk);
+                m_middleChunk = m_bottomChunk;
                 m_topChunk = middleChunk;
                 Vector3 pos = m_middleChunk.transform.localPosition;
                 pos.y -= m_chunkSizeY;

@@ -122,7 +122,7 @@ public class LevelTile : MonoBehaviour
                 {
                     // The stars fill one after another, with star i starting at 0.5 + 0.2*i
                     // seconds, so at 0.5, 0.7 and 0.9.
-                    float delay = STAR_DELAY + BETWEEN_STARS_DELAY * (float)i;
+                    float delay = STAR_DELAY + BETWEEN_STARS_DELAY * i;
                     // The star sound is named by the star's position, from StarAwarded1 to
                     // StarAwarded3.
                     StartCoroutine(PlayAnimDelayed(m_stars[i], delay, ANIM_1STAR, "StarAwarded" + (i + 1).ToString()));
