@@ -29,15 +29,15 @@ public class ABTestSelectionCell : MonoBehaviour
         foreach (string code in codes)
         {
             GameObject newObj = Instantiate(m_prefabOption);
-            ABTestOptionItem aBTestOptionItem = newObj.GetComponent<ABTestOptionItem>();
-            aBTestOptionItem.transform.SetParent(m_optionItemRoot, false);
-            aBTestOptionItem.Initialise(code, OptionSelected);
-            m_optionItems.Add(aBTestOptionItem);
+            ABTestOptionItem optionItem = newObj.GetComponent<ABTestOptionItem>();
+            optionItem.transform.SetParent(m_optionItemRoot, false);
+            optionItem.Initialise(code, OptionSelected);
+            m_optionItems.Add(optionItem);
             // The first code is the default selection. An empty array leaves the selection null.
             if(m_selectedCode == null)
             {
                 m_selectedCode = code;
-                aBTestOptionItem.Select();
+                optionItem.Select();
             }
         }
     }

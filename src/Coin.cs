@@ -38,11 +38,11 @@ public class Coin : MonoBehaviour
         ANIM_COINPURCHASEDMOVE06 
     };
 
-    private UIAnimator m_coindAnim;
+    private UIAnimator m_coinAnim;
 
     private void Awake()
     {
-        m_coindAnim = GetComponent<UIAnimator>();
+        m_coinAnim = GetComponent<UIAnimator>();
     }
 
     public void Init (Action<Coin> callback)
@@ -77,7 +77,7 @@ public class Coin : MonoBehaviour
 
     private void PlayAnim(string anim)
     {
-        m_coindAnim.PlayAnimation(anim, CoinAnimFinished);
+        m_coinAnim.PlayAnimation(anim, CoinAnimFinished);
     }
 
     private void CoinAnimFinished()

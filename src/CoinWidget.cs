@@ -78,7 +78,7 @@ public class CoinWidget : BaseBehaviour
 
         // Subscribed here and removed in OnDestroy; both sides must stay paired to avoid calls on
         // a destroyed widget.
-        CurrencyEvents.CurrencyUpdated += HandleCurencyUpdated;
+        CurrencyEvents.CurrencyUpdated += HandleCurrencyUpdated;
 
         m_coinGOFree = new List<GameObject>();
         m_coinGOUsed = new List<GameObject>();
@@ -103,7 +103,7 @@ public class CoinWidget : BaseBehaviour
     {
         base.OnDestroy();
 
-        CurrencyEvents.CurrencyUpdated -= HandleCurencyUpdated;
+        CurrencyEvents.CurrencyUpdated -= HandleCurrencyUpdated;
 
         EvrarioEvents.BankFetched -= HandleBankFetched;
 
@@ -177,7 +177,7 @@ public class CoinWidget : BaseBehaviour
     /// <summary>
     /// Only gains animate; losses leave the displayed value for Update to ease down.
     /// </summary>
-    private void HandleCurencyUpdated(int newTotal)
+    private void HandleCurrencyUpdated(int newTotal)
     {
         int oldTotalCoins = m_value;
         m_value = newTotal;

@@ -68,14 +68,14 @@ using UnityEngine.UI;
         public void RegenerateDiceInTray()
         {
             // Only active trays restart. Inactive copies in the scene keep their current dice.
-            var types = (DiceGroupTray[])FindObjectsOfType(typeof(DiceGroupTray));
-            if (types.Length > 0)
+            var trays = (DiceGroupTray[])FindObjectsOfType(typeof(DiceGroupTray));
+            if (trays.Length > 0)
             {
-                for (int i = 0; i < types.Length; i++)
+                for (int i = 0; i < trays.Length; i++)
                 {
-                    if (types[i].gameObject.activeInHierarchy)
+                    if (trays[i].gameObject.activeInHierarchy)
                     {
-                        types[i].Restart();
+                        trays[i].Restart();
                     }
                 }
             }

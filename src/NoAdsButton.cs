@@ -15,8 +15,8 @@ public class NoAdsButton : MonoBehaviour
 	/// </summary>
 	void Start()
 	{
-		TensGameSettings tgs = TensGameSettingsManager.Instance.GetGameSettings();
-		if (tgs.noAdsTextChange)
+		TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
+		if (gameSettings.noAdsTextChange)
 		{
 			m_noAdsText.text = TextManager.Get ("StartScreen.NoAdsAlt");
 		}

@@ -14,8 +14,8 @@ public class NoAdsIntervention : BaseBehaviour
 		// Default label key; the settings flag swaps it for the alternate one.
 		string resText = "TimedAdPopup.NoAds";
 
-		TensGameSettings tgs = TensGameSettingsManager.Instance.GetGameSettings();
-		if (tgs.noAdsTextChange) { resText = "TimedAdPopup.NoAdsAlt"; }
+		TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
+		if (gameSettings.noAdsTextChange) { resText = "TimedAdPopup.NoAdsAlt"; }
 
 		m_buttonText.text = TextManager.Get(resText);
 	}

@@ -226,7 +226,7 @@ public class ShopScreen : UI.Screen
             m_unlockingProduct = product;
             FacebookHelper.SendAppInvite(
                 APP_LINK, 
-                TextManager.Get(diceSkin.facebookData[FB_SHARE_CONTENT_URL_INDEX_ANDROID]), 
+                TextManager.Get(diceSkin.facebookData[FB_INVITE_IMAGE_URL_INDEX]), 
                 DidUnlockDice
             );
         } else if(product.extraData.costFacebookShare) {
@@ -309,15 +309,15 @@ public class ShopScreen : UI.Screen
                 UpdateShopItems();
                 MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.PurchaseComplete, 2, 1);
 
-                Core.Analytics.Dispatcher.Param[] dicePack = new Core.Analytics.Dispatcher.Param[2]; 
-                dicePack[0] = new Core.Analytics.Dispatcher.Param(); 
-                dicePack[0].name = "name"; 
-                dicePack[0].value = diceSkin.defaultTitle.Replace(" ", "_");
+                Core.Analytics.Dispatcher.Param[] skinPurchasedParams = new Core.Analytics.Dispatcher.Param[2]; 
+                skinPurchasedParams[0] = new Core.Analytics.Dispatcher.Param(); 
+                skinPurchasedParams[0].name = "name"; 
+                skinPurchasedParams[0].value = diceSkin.defaultTitle.Replace(" ", "_");
 
-                dicePack[1] = new Core.Analytics.Dispatcher.Param(); 
-                dicePack[1].name = "product_id"; 
-                dicePack[1].value = product.code;
-                Core.Analytics.Dispatcher.SendEvent("skin_purchased", dicePack);
+                skinPurchasedParams[1] = new Core.Analytics.Dispatcher.Param(); 
+                skinPurchasedParams[1].name = "product_id"; 
+                skinPurchasedParams[1].value = product.code;
+                Core.Analytics.Dispatcher.SendEvent("skin_purchased", skinPurchasedParams);
             }
         } else if(result == ProductManager.PurchaseResult.CANNOT_AFFORD) {
             PopupBase.ShowPopup<PopupCoinShop>(@"Prefabs/PopUps/PopUpShopAndOutOfCoins").Init(PopupCoinShop.State.OUT_OF_COINS, "buy_dice_skin");

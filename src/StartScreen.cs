@@ -282,8 +282,8 @@ public class StartScreen : UI.Screen
 		PopUpSubscription.CheckShouldShow();
 
         // Set audio
-        bool toggle = PlayerPrefs.GetInt(AUDIO_KEY, 1) == 1 ? true : false;
-        AudioManager.Instance.SetAudioEnable(toggle, false, true);
+        bool audioEnabled = PlayerPrefs.GetInt(AUDIO_KEY, 1) == 1;
+        AudioManager.Instance.SetAudioEnable(audioEnabled, false, true);
 
         // Cross Promotion
         CrossPromotionInterstitialPopup.TryShowBootPromotionInterstitial();
@@ -342,10 +342,10 @@ public class StartScreen : UI.Screen
 		// Only play recently unlocked popup if no other popup is set to appear
         if (!PopupBase.IsTherePopupActive())
         {
-            List<ShopDiceSkin> lst = ThemeManager.Instance.GetRecentlyUnlocked();
+            List<ShopDiceSkin> recentlyUnlocked = ThemeManager.Instance.GetRecentlyUnlocked();
 
-            if (lst != null)
-                PlayRecentlyUnlockedAnimation(lst);
+            if (recentlyUnlocked != null)
+                PlayRecentlyUnlockedAnimation(recentlyUnlocked);
         }
 
 		// Subscribed per enable and removed in OnDisable, so only the visible start screen reacts
@@ -411,14 +411,14 @@ public class StartScreen : UI.Screen
 
     private void CheckForReleaseNotesPopup()
     {
-        string save_game_version = SaveDataManager.GetString("save_version");
+        string savedVersion = SaveDataManager.GetString("save_version");
 
         // An empty saved version means a fresh install, so no release notes are shown. A save that
         // already holds the current build string is also skipped, so the popup can only appear
         // once per upgrade.
-        if (save_game_version != "1.8.1.4904" && string.IsNullOrEmpty(save_game_version) == false)
+        if (savedVersion != "1.8.1.4904" && string.IsNullOrEmpty(savedVersion) == false)
         {
-            if (save_game_version.PrecedesVersion(RELEASE_NOTES_POPUP_VERSION))
+            if (savedVersion.PrecedesVersion(RELEASE_NOTES_POPUP_VERSION))
             {
                 ShowReleaseNotesPopup();
             }
@@ -751,10 +751,10 @@ public class StartScreen : UI.Screen
         // On resume, skins unlocked while the app was paused get their unlock animation.
         if (!paused)
         {
-            List<ShopDiceSkin> lst = ThemeManager.Instance.GetRecentlyUnlocked();
+            List<ShopDiceSkin> recentlyUnlocked = ThemeManager.Instance.GetRecentlyUnlocked();
 
-            if (lst != null)
-                PlayRecentlyUnlockedAnimation(lst);
+            if (recentlyUnlocked != null)
+                PlayRecentlyUnlockedAnimation(recentlyUnlocked);
         }
     }
 
@@ -937,16 +937,16 @@ public class StartScreen : UI.Screen
 
         FacebookHelper.GetMyLeaderboardScore((string score) =>
         {
-            FBLeaderboardData fBLeaderboardData = JsonUtility.FromJson<FBLeaderboardData>(score);
+            FBLeaderboardData leaderboardData = JsonUtility.FromJson<FBLeaderboardData>(score);
 
             // if you get a response with data, check your facebook score
-            if (fBLeaderboardData.data != null && fBLeaderboardData.data.Length > 0 && fBLeaderboardData.data[0].score > highScore)
+            if (leaderboardData.data != null && leaderboardData.data.Length > 0 && leaderboardData.data[0].score > highScore)
             {
-                m_highScoreText.text = fBLeaderboardData.data[0].score.ToString();
+                m_highScoreText.text = leaderboardData.data[0].score.ToString();
 
                 // The local save is written under the normal-mode key because ranking is
                 // unavailable in expert mode.
-                SaveDataManager.SetInt("highscore", "-1", fBLeaderboardData.data[0].score);
+                SaveDataManager.SetInt("highscore", "-1", leaderboardData.data[0].score);
 
                 m_rankingWidget.FetchData();
             }

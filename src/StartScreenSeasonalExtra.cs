@@ -40,8 +40,8 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
     /// </summary>
     public void CheckForSeasonalPopup(TensServerObjects.Competition competition)
     {
-        bool seasonCompCompleted = SaveDataManager.GetBool("xmas_competition_seen_results", false);
-        if (!seasonCompCompleted && gameObject.activeSelf && m_teamRightStatsButtonObject != null && m_teamLeftStatsButtonObject != null)
+        bool seenResults = SaveDataManager.GetBool("xmas_competition_seen_results", false);
+        if (!seenResults && gameObject.activeSelf && m_teamRightStatsButtonObject != null && m_teamLeftStatsButtonObject != null)
         {
             var settings = TensGameSettingsManager.Instance.GetGameSettings();
             if (MonoSingleton<LevelManager>.Instance.GetFTUECompeleted() && settings.christmasSettings.on)
@@ -56,12 +56,12 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
                     {
                         // On close this refetches the competition, so the server callbacks run
                         // again after the explanation.
-                        PopupSeasonCompetition popup = PopupBase.ShowPopup<PopupSeasonCompetition>("Prefabs/PopUps/PopUpChristmas", PopupHalloweenClosed);
+                        PopupSeasonCompetition popup = PopupBase.ShowPopup<PopupSeasonCompetition>("Prefabs/PopUps/PopUpChristmas", SeasonCompetitionPopupClosed);
                         popup.Init(PopupSeasonCompetition.State.EXPLANATION, null);
                     }
                     else if (competition != null && !PopupBase.IsTherePopupActive())
                     {
-                        PopupSeasonCompetition popup = PopupBase.ShowPopup<PopupSeasonCompetition>("Prefabs/PopUps/PopUpChristmas", PopupHalloweenClosed);
+                        PopupSeasonCompetition popup = PopupBase.ShowPopup<PopupSeasonCompetition>("Prefabs/PopUps/PopUpChristmas", SeasonCompetitionPopupClosed);
                         popup.Init(PopupSeasonCompetition.State.EXPLANATION, competition);
                     }
                 }
@@ -133,11 +133,11 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
 
     /// <summary>
     /// Both handled buttons mark the results seen and save, which stops further fetches and popups;
-    /// button 2 also plays any pending dice unlock.
+    /// claiming the reward also plays any pending dice unlock.
     /// </summary>
     private void StatsPopupClosed(int button)
     {
-        if (button == 2)
+        if (button == PopupStatsSeasonCompetition.RESULTS_CLAIM_REWARD)
         {
             SaveDataManager.SetBool("xmas_competition_seen_results", true);
             TensSaveManager.Instance.Save(false);
@@ -146,7 +146,7 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
 
             SetupSeasonStatsButtonObject();
         }
-        else if (button == 1)
+        else if (button == PopupStatsSeasonCompetition.RESULTS_NO_CLAIM)
         {
             SaveDataManager.SetBool("xmas_competition_seen_results", true);
 
@@ -211,7 +211,7 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
         Core.Analytics.Dispatcher.SendEvent("competition_stats_pressed", "competition_id", compId);
     }
 
-    private void PopupHalloweenClosed(int button)
+    private void SeasonCompetitionPopupClosed(int button)
     {
         FetchLatestCompetition();
     }
@@ -222,8 +222,8 @@ public class StartScreenSeasonalExtra : RequestBaseBehaviour, CompetitionsServer
         if (!seenResults)
         {
             // Gated on the explanation having been seen, not on the acknowledged flag.
-            bool acknowledgedComp = SaveDataManager.GetBool("xmas_seen_explanation", false);
-            if (acknowledgedComp)
+            bool seenExplanation = SaveDataManager.GetBool("xmas_seen_explanation", false);
+            if (seenExplanation)
             {
                 // One server client is created lazily and reused across enables.
                 if(m_competitionsServer == null)
