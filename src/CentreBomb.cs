@@ -32,16 +32,16 @@ public class CentreBomb : MonoBehaviour
     private void OnEnable()
     {
         RectTransform rt = m_gridCreator.transform as RectTransform;
-        Vector3[] v = new Vector3[4];
-        rt.GetWorldCorners(v);
+        Vector3[] corners = new Vector3[4];
+        rt.GetWorldCorners(corners);
 
         float[] cornerX = new float[4];
         float[] cornerY = new float[4];
 
         for (int i = 0; i < 4; i++)
         {
-            cornerX[i] = v[i].x;
-            cornerY[i] = v[i].y;
+            cornerX[i] = corners[i].x;
+            cornerY[i] = corners[i].y;
         }
 
         // Min and max of the corners give the bounds even when the grid is rotated or mirrored.

@@ -162,7 +162,7 @@ public static class GamePlaySaveManager
 	/// <summary>
 	/// The stored value comes back as an object; the typed getters cast it directly.
 	/// </summary>
-	private static System.Object GetValue(string fullKey, System.Object toValue)
+	private static System.Object GetValue(string fullKey, System.Object defaultValue)
 	{
 		if (s_hashtableChallengeData.ContainsKey(fullKey))
 		{
@@ -170,7 +170,7 @@ public static class GamePlaySaveManager
 		} 
 		else
 		{
-			return toValue;
+			return defaultValue;
 		}
 	}
 

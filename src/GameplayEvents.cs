@@ -11,7 +11,7 @@ public class GameplayEvents
     /// <summary>
     /// Gets the grid cell where the rotate tutorial should appear.
     /// </summary>
-    public delegate void RotateTutorialEven(Vector2Int gridPos);
+    public delegate void RotateTutorialEvent(Vector2Int gridPos);
 
     public delegate void EffectPressedEvent(string effect);
     /// <summary>
@@ -37,7 +37,7 @@ public class GameplayEvents
     public static event GameEvent TurnComplete;
     public static event GameEvent StartProcessCombos;
     public static event GameScoreEvent AddToScore;
-    public static event RotateTutorialEven RotateTutorialTriggered;
+    public static event RotateTutorialEvent RotateTutorialTriggered;
     public static event GameEvent PieceRotated;
 
     public static event GameOverEvent GameOver;

@@ -101,7 +101,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		m_gameOverUI.SetActive(false);
 		m_pauseUI.SetActive(false);
 
-		m_helpButton.SetActive(level == -1);
+		m_helpButton.SetActive(level == (int)LevelManager.Mode.ENDLESS_NORMAL);
 
 		if(m_watchVideoIcon != null)
 		{
@@ -178,7 +178,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	private void TryShowTimedAdPopup()
 	{
 		bool bCanShowTimedPopup = !MonoSingleton<Server>.Instance.NetworkLoss;
-		bCanShowTimedPopup &= GameSettingsUtils.CanDisplayTimedAdPopup(m_scoreBar.GetCumulativeGameLength(), m_scoreBar.GetCurrentGameLength(), UnityEngine.PlayerPrefs.GetInt("TurnsCompleted", 0));
+		bCanShowTimedPopup &= GameSettingsUtils.CanDisplayTimedAdPopup(m_scoreBar.GetCumulativeGameLength(), m_scoreBar.GetCurrentGameLength(), UnityEngine.PlayerPrefs.GetInt(ScoreBar.SAVE_TURNSCOMPLETED, 0));
 		if(bCanShowTimedPopup)
 		{
 			TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
@@ -431,7 +431,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	}
 
 	void StartRecording() {
-		int SystemRam = UnityEngine.SystemInfo.systemMemorySize;
+		int systemRam = UnityEngine.SystemInfo.systemMemorySize;
 		TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
 		int	androidEnableMemory = -1;															
 #if UNITY_ANDROID						
@@ -439,7 +439,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 #elif UNITY_IPHONE || UNITY_IOS
 #else
 #endif	
-		if (settings.everyplaySettings.enabled && (SystemRam > androidEnableMemory) && !m_processingCompletingVideo) {
+		if (settings.everyplaySettings.enabled && (systemRam > androidEnableMemory) && !m_processingCompletingVideo) {
 			MonoSingleton<EveryplayManager>.Instance.StartRecording();
 			m_everyplayReplayWidget.Hide();
 		}
@@ -492,16 +492,16 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		m_noAdsButton.SetActive(false);
 
 		m_outOfMovesUI.SetActive(false);
-		bool videoAlreadyOfferedForChallenge = false;
+		bool videoAlreadyOffered = false;
 		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL) {
-			videoAlreadyOfferedForChallenge = GamePlaySaveManager.GetInt("video_offered", 0) == 1;
+			videoAlreadyOffered = GamePlaySaveManager.GetInt("video_offered", 0) == 1;
 		} else {
-			videoAlreadyOfferedForChallenge = GamePlaySaveManager.GetInt("expert_video_offered_key", 0) == 1;
+			videoAlreadyOffered = GamePlaySaveManager.GetInt("expert_video_offered_key", 0) == 1;
 		}
 
 
 		//offer a video ad if its endless mode (level<0) and a video is available and a video hasnt already been offered
-		if (AdsManager.Instance.CanShowUserRequestedAd("game_over_continue") && !videoAlreadyOfferedForChallenge && MonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0) {
+		if (AdsManager.Instance.CanShowUserRequestedAd("game_over_continue") && !videoAlreadyOffered && MonoSingleton<LevelManager>.Instance.GetLevelNumber() < 0) {
 			ShowTryAgainScreen();
 		} else {
 			AdsManager.Instance.TryToShowInterstitial("int_before_game_over_popup", () => {
@@ -723,7 +723,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		m_gameOverUI.SetActive(false);
 		m_scoreBar.Reload();
 
-		SendAdventureEndAnalyitics("next_level", true);
+		SendAdventureEndAnalytics("next_level", true);
 	}
 
 	public void OnNextLevelPressed() {
@@ -867,8 +867,8 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		if (currentLevel < 0) {
 			SendGameOverRetryPressedAnalytics();
 		} else {
-			SendAventureFinishAnalytic("adventure_retry", CROSS_PROMOLOCATION);
-			SendAdventureEndAnalyitics("retry", MonoSingleton<LevelManager>.Instance.GetLevelNumber() == MonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
+			SendAdventureFinishAnalytic("adventure_retry", CROSS_PROMOLOCATION);
+			SendAdventureEndAnalytics("retry", MonoSingleton<LevelManager>.Instance.GetLevelNumber() == MonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
 		}
 
 		OnRetry();
@@ -967,8 +967,8 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		if (currentLevel < 0) {
 			SendGameOverHomePressedAnalytics();
 		} else {
-			SendAventureFinishAnalytic("adventure_home", CROSS_PROMOLOCATION);
-			SendAdventureEndAnalyitics("home", MonoSingleton<LevelManager>.Instance.GetLevelNumber() == MonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
+			SendAdventureFinishAnalytic("adventure_home", CROSS_PROMOLOCATION);
+			SendAdventureEndAnalytics("home", MonoSingleton<LevelManager>.Instance.GetLevelNumber() == MonoSingleton<LevelManager>.Instance.GetJustCompletedLevel());
 		}
 	}
 
@@ -977,7 +977,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 
 		if (MonoSingleton<LevelManager>.Instance.GetLevelNumber() >= 0) {
 			// Adventure level didn't complete (only quit option exists)
-			SendAventureFinishAnalytic("adventure_home", "pause");
+			SendAdventureFinishAnalytic("adventure_home", "pause");
 			GameplayEvents.SendGameOverEvent(false, ScoreBar.GameoverLocation.PAUSE_QUIT);
 		}
 
@@ -1003,7 +1003,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		} else if (currentLevel == (int)LevelManager.Mode.ENDLESS_EXPERT) {
 			GamePlaySaveManager.SetInt("expert_video_offered_key", 0);
 		} else {
-			SendAventureFinishAnalytic("adventure_home", CROSS_PROMOLOCATION);
+			SendAdventureFinishAnalytic("adventure_home", CROSS_PROMOLOCATION);
 		}
 		SendQuitPressedAnalytics();
 
@@ -1148,7 +1148,7 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 		}
 	}
 
-	void SendAdventureEndAnalyitics(string action, bool win) {
+	void SendAdventureEndAnalytics(string action, bool win) {
 		Dispatcher.Param[] analyticParams = new Dispatcher.Param[2];
 		analyticParams[0] = new Dispatcher.Param { name = "action", value = action };
 		analyticParams[1] = new Dispatcher.Param { name = "level_number", value = MonoSingleton<LevelManager>.Instance.GetLevelNumber() };
@@ -1178,12 +1178,12 @@ public class GameplayScreen : UI.Screen, CompetitionsServer.IDelegate {
 	}
 	void SendPauseMenuRetryPressedAnalytics(int levelNumber) {
 		if (levelNumber >= 0) {
-			SendAventureFinishAnalytic("adventure_retry", "pause");
+			SendAdventureFinishAnalytic("adventure_retry", "pause");
 		}
 		Dispatcher.SendEvent("pause_menu_restart_pressed", "challenge", levelNumber);
 	}
 
-	void SendAventureFinishAnalytic(string eventName, string cause) {
+	void SendAdventureFinishAnalytic(string eventName, string cause) {
 		Dispatcher.Param[] analyticParams = new Dispatcher.Param[5];
 
 		// We send this again because the level number might have updated now

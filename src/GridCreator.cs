@@ -30,7 +30,7 @@ public class GridCreator : BaseBehaviour
     GridPiece[][] m_grid;
     bool m_gameOver;
     int m_currentUndo;
-    int m_canUndo = -1;
+    int m_undosAvailable = -1;
     int m_score;
     bool m_isFinishedEffects;
     static int s_centreBombAnimating;
@@ -56,19 +56,19 @@ public class GridCreator : BaseBehaviour
     }
 
     /// <summary>
-    /// Needs m_canUndo above zero, which means at least one board older than the current slot has
-    /// been saved. When undo ads are blocked, only that count matters. Otherwise an ad or coin
-    /// payment must also be available.
+    /// Needs m_undosAvailable above zero, which means at least one board older than the current
+    /// slot has been saved. When undo ads are blocked, only that count matters. Otherwise an ad or
+    /// coin payment must also be available.
     /// </summary>
     public bool CanUndo()
     {
         if (TensGameSettingsManager.Instance.ShouldBlockUndoAds())
         {
-            return m_canUndo > 0;
+            return m_undosAvailable > 0;
         }
 
         TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
-        return m_canUndo > 0 && (AdsManager.Instance.CanShowUserRequestedAd("undo") || gameSettings.undoUsesCoins);
+        return m_undosAvailable > 0 && (AdsManager.Instance.CanShowUserRequestedAd("undo") || gameSettings.undoUsesCoins);
     }
 
     protected override void Awake()
@@ -127,7 +127,7 @@ public class GridCreator : BaseBehaviour
     /// </summary>
     void GenerateGrid()
     {
-        LevelSettings seenLevelSettings = LevelManager.Instance.GetCurrentLevel();
+        LevelSettings levelSettings = LevelManager.Instance.GetCurrentLevel();
 
         // Clean up the grid before generating a new one.
         if (m_grid != null)
@@ -144,8 +144,8 @@ public class GridCreator : BaseBehaviour
             m_grid = null;
         }
 
-        m_gridWidth = seenLevelSettings.gridWidth;
-        m_gridHeight = seenLevelSettings.gridHeight;
+        m_gridWidth = levelSettings.gridWidth;
+        m_gridHeight = levelSettings.gridHeight;
 
         Configure(m_gridWidth, m_gridHeight);
     }
@@ -183,7 +183,7 @@ public class GridCreator : BaseBehaviour
 
     void HandleNoMovesLeft()
     {
-        m_canUndo = -1;
+        m_undosAvailable = -1;
         ClearSave();
     }
 
@@ -259,7 +259,7 @@ public class GridCreator : BaseBehaviour
         m_gameOver = false;
         m_score = 0;
         m_currentUndo = 0;
-        m_canUndo = -1;
+        m_undosAvailable = -1;
         ClearSave();
         for (int i = 0, gLen = m_grid.Length; i < gLen; i++)
         {
@@ -362,7 +362,7 @@ public class GridCreator : BaseBehaviour
     // Populate the grid.
     void InitGrid()
     {
-        LevelSettings seenLevelSettings = LevelManager.Instance.GetCurrentLevel();
+        LevelSettings levelSettings = LevelManager.Instance.GetCurrentLevel();
 
         for (int i = 0, gLen = m_grid.Length; i < gLen; i++)
         {
@@ -371,11 +371,11 @@ public class GridCreator : BaseBehaviour
                 // Row-major index matching the save layout. Row 2, column 3 on a 5-wide grid is
                 // index 13.
                 int gridIndex = i * m_gridWidth + j;
-                if (seenLevelSettings.gridData != null)
+                if (levelSettings.gridData != null)
                 {
-                    for (int gridNum = 0; gridNum < seenLevelSettings.gridData.Length; gridNum++)
+                    for (int gridNum = 0; gridNum < levelSettings.gridData.Length; gridNum++)
                     {
-                        LevelSettings.GridData gridData = seenLevelSettings.gridData[gridNum];
+                        LevelSettings.GridData gridData = levelSettings.gridData[gridNum];
                         if (gridIndex == gridData.index)
                         {
                             LevelBlockTemplate blockTemplate =
@@ -481,7 +481,7 @@ public class GridCreator : BaseBehaviour
     /// </summary>
     public void Undo()
     {
-        m_canUndo--;
+        m_undosAvailable--;
         m_currentUndo--;
         TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
         if (m_currentUndo < 0)
@@ -549,7 +549,7 @@ public class GridCreator : BaseBehaviour
 
             // If we've loaded the grid, we can always undo at least once,
             // even if we didn't come from exiting an FTUE mid-game.
-            m_canUndo = Math.Max(m_canUndo, 0);
+            m_undosAvailable = Math.Max(m_undosAvailable, 0);
 
             for (int i = 0; i < m_gridHeight; i++)
             {
@@ -575,7 +575,7 @@ public class GridCreator : BaseBehaviour
             // With no saved board in this slot, the ring starts again from slot 0 and the video
             // offer flag for this mode is reset.
             m_currentUndo = 0;
-            if (LevelManager.Instance.GetLevelNumber() == -1)
+            if (LevelManager.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL)
             {
                 GamePlaySaveManager.SetInt("video_offered", 0);
             }
@@ -756,15 +756,15 @@ public class GridCreator : BaseBehaviour
 
     /// <summary>
     /// Advances the undo ring. It has numUndos + 1 slots, numbered 0 to numUndos. With numUndos = 3
-    /// the slots run 0, 1, 2, 3, 0 and so on. m_canUndo starts at -1, becomes 0 after the first
-    /// completed turn and is capped at numUndos, so it counts how many earlier boards can be
+    /// the slots run 0, 1, 2, 3, 0 and so on. m_undosAvailable starts at -1, becomes 0 after the
+    /// first completed turn and is capped at numUndos, so it counts how many earlier boards can be
     /// stepped back to.
     /// </summary>
     void TurnComplete()
     {
         m_currentUndo++;
         TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
-        m_canUndo = Math.Min(m_canUndo + 1, gameSettings.numUndos);
+        m_undosAvailable = Math.Min(m_undosAvailable + 1, gameSettings.numUndos);
         if (m_currentUndo > gameSettings.numUndos)
         {
             m_currentUndo = 0;
@@ -910,14 +910,14 @@ public class GridCreator : BaseBehaviour
     /// </summary>
     public DiceGroup.State GetStateForRotateTutorial()
     {
-        DiceGroup.PopulatedSpaces leftOnlyPopulation = new DiceGroup.PopulatedSpaces();
-        leftOnlyPopulation.right = true;
+        DiceGroup.PopulatedSpaces rightOnlyPopulation = new DiceGroup.PopulatedSpaces();
+        rightOnlyPopulation.right = true;
         for (int i = 0; i < m_gridHeight; i++)
         {
             for (int j = 0; j < m_gridWidth; j++)
             {
                 GridPiece gridPiece = m_grid[i][j];
-                bool fit = gridPiece.IsEmpty() && CheckFit(leftOnlyPopulation, i, j);
+                bool fit = gridPiece.IsEmpty() && CheckFit(rightOnlyPopulation, i, j);
                 if (fit)
                 {
                     int horizontalTotal = m_grid[i][0].GetTotal(GridPiece.Direction.RIGHT);

@@ -21,7 +21,7 @@ public class PayForRotateWidget : BaseBehaviour
 	[SerializeField] GameObject m_videoIcon;
 
 	DiceGroup m_diceGroup = null;
-	DiceGroupTray m_parentPrent;
+	DiceGroupTray m_parentTray;
 	Vector2 m_startSize;
 	bool m_noMovesLeft;
 
@@ -76,14 +76,14 @@ public class PayForRotateWidget : BaseBehaviour
 
 	void HandleCentreBomb()
 	{
-		CheckPayButtonInteratability();
+		CheckPayButtonInteractability();
 	}
 
 
 
 	void HandleRestart()
 	{
-		CheckPayButtonInteratability();
+		CheckPayButtonInteractability();
 	}
 
 	void HandleGameSettingsUpdated()
@@ -109,13 +109,13 @@ public class PayForRotateWidget : BaseBehaviour
 	{
 		if (!m_noMovesLeft)
 		{
-			CheckPayButtonInteratability();
+			CheckPayButtonInteractability();
 		}
 	}
 
 
 
-	void CheckPayButtonInteratability()
+	void CheckPayButtonInteractability()
 	{
 		m_noMovesLeft = false;
 		m_payButton.interactable = MonoSingleton<AdsManager>.Instance.CanShowUserRequestedAd("reward_ad_rotate");
@@ -164,7 +164,7 @@ public class PayForRotateWidget : BaseBehaviour
 
 	public void Init(DiceGroupTray parentTray)
 	{
-		m_parentPrent = parentTray;
+		m_parentTray = parentTray;
 		BrandNewConfig();
 	}
 
@@ -213,7 +213,7 @@ public class PayForRotateWidget : BaseBehaviour
 		SaveDataManager.SetBool("rotate_pressed", true);
 		EnabledRotateConfig();
 		m_diceGroup.AllowRotate();
-		m_parentPrent.RotationActivated();
+		m_parentTray.RotationActivated();
 
 		if (!isTutorial)
 		{

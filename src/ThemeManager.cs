@@ -40,7 +40,7 @@ public class ThemeManager : MonoSingleton<ThemeManager>
         CreateSkinDictionary();
 
         // Runs once per start but only writes when no "selected_skin_id" is saved yet.
-        ConvertLagacyDiceSkinIndexToID();
+        ConvertLegacyDiceSkinIndexToID();
     }
 
     protected override void OnDestroy()
@@ -74,7 +74,7 @@ public class ThemeManager : MonoSingleton<ThemeManager>
         }
     }
 
-    void ConvertLagacyDiceSkinIndexToID()
+    void ConvertLegacyDiceSkinIndexToID()
     {
         // Save data must be loaded before the reads below.
         TensSaveManager.Instance.Touch();
