@@ -16,7 +16,7 @@ public class LivesManager : MonoSingleton<LivesManager> {
     private const string LIFE_PACK_1_ADMIN_KEY = "LifePack1";
     private const string LIFE_PACK_2_ADMIN_KEY = "LifePack2";
     private const string LIFE_PACK_3_ADMIN_KEY = "LifePack3";
-    private const string LAST_REPLINSIH_TIME = "last_replenish_time";
+    private const string LAST_REPLENISH_TIME = "last_replenish_time";
     private const string NUM_LIVES = "num_lives";
     private const string DIFFICULTY = "difficulty"; // the difficulty decreases as the player loses lives
     private const string LOCAL_NOTIF_CANCEL_KEY_IOS = "replenished_lives"; // use for local notif replenish, and cancel key on iOS
@@ -33,9 +33,9 @@ public class LivesManager : MonoSingleton<LivesManager> {
         m_difficulty = SaveDataManager.GetInt(DIFFICULTY, 0);
         // With no saved time the current time is the default, so a fresh install starts its
         // regeneration clock now. If the saved string fails to parse, the value is left at 0.
-        long.TryParse(SaveDataManager.GetString(LAST_REPLINSIH_TIME, Date.GetEpochTimeMills().ToString()), out m_lastReplenishTime);
+        long.TryParse(SaveDataManager.GetString(LAST_REPLENISH_TIME, Date.GetEpochTimeMills().ToString()), out m_lastReplenishTime);
         // Writes the value back so the default chosen above is kept across restarts.
-        SaveDataManager.SetString(LAST_REPLINSIH_TIME, m_lastReplenishTime.ToString());
+        SaveDataManager.SetString(LAST_REPLENISH_TIME, m_lastReplenishTime.ToString());
 
         // Starts regeneration straight away if the saved lives are below the regeneration cap.
         TryStartReplenishLive();
@@ -109,7 +109,7 @@ public class LivesManager : MonoSingleton<LivesManager> {
                 // The clock resets to now, so the part of an interval left over is dropped. In the
                 // example above, 4000000 - 3600000 = 400000 ms is lost.
                 m_lastReplenishTime = Date.GetEpochTimeMills();
-                SaveDataManager.SetString(LAST_REPLINSIH_TIME, Date.GetEpochTimeMills().ToString());
+                SaveDataManager.SetString(LAST_REPLENISH_TIME, Date.GetEpochTimeMills().ToString());
                 SaveDataManager.SetInt(NUM_LIVES, m_lives);
 
                 GeneralEvents.SendLifeReplenishedEvent();
@@ -174,7 +174,7 @@ public class LivesManager : MonoSingleton<LivesManager> {
         TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
         // Full refill from zero takes replenishTime × maxReplenishLives, e.g. 1800000 × 5 =
         // 9000000 ms.
-        long millFromNow = (long)(settings.livesSettings.replenishTime * settings.livesSettings.maxReplenishLives);
+        long millFromNow = settings.livesSettings.replenishTime * settings.livesSettings.maxReplenishLives;
 		m_notifIDAndroid = LocalPushNotification.SendLocalPushNotification(millFromNow,
 																		   TextManager.Get("LivesReplenishedLocalPush.Title"),
 																		   TextManager.Get("LivesReplenishedLocalPush.MesageBody"),
@@ -182,12 +182,8 @@ public class LivesManager : MonoSingleton<LivesManager> {
     }
 
     private void CancelLocalNotificationForFullLifeReplenish() {
-		bool success = true;
-		
 		// -1 means nothing is scheduled, so cancelling only happens for a real id.
-		success = (m_notifIDAndroid >= 0);
-		
-		if (success) {
+		if (m_notifIDAndroid >= 0) {
 			LocalPushNotification.CancelLocalNotification (LOCAL_NOTIF_CANCEL_KEY_IOS, /* Only for iOS, don't bother passing for Android */
 				m_notifIDAndroid);
 			m_notifIDAndroid = -1;
@@ -225,7 +221,7 @@ public class LivesManager : MonoSingleton<LivesManager> {
 
     private void UpdateLastReplenish() {
         m_lastReplenishTime = Date.GetEpochTimeMills();
-        SaveDataManager.SetString(LAST_REPLINSIH_TIME, Date.GetEpochTimeMills().ToString());
+        SaveDataManager.SetString(LAST_REPLENISH_TIME, Date.GetEpochTimeMills().ToString());
     }
 
     private void OnApplicationQuit() {

@@ -28,7 +28,7 @@ public class Movement : BaseBehaviour
 	/// </summary>
 	public void MoveTo(Vector2 p, float time)
 	{
-		RectTransform transform = base.gameObject.GetComponent<RectTransform>();
+		RectTransform transform = gameObject.GetComponent<RectTransform>();
 		m_startPos = transform.localPosition;
 
 		m_destinationPos = p;
@@ -45,7 +45,7 @@ public class Movement : BaseBehaviour
 	/// </summary>
 	public void ResetPosition()
 	{
-		RectTransform transform = base.gameObject.GetComponent<RectTransform>();
+		RectTransform transform = gameObject.GetComponent<RectTransform>();
 		transform.localPosition = m_startPos;
 
 		m_moving = false;
@@ -55,7 +55,7 @@ public class Movement : BaseBehaviour
 
 	public void MoveBy(Vector2 offset, float time, bool linear = false)
 	{
-		RectTransform transform = base.gameObject.GetComponent<RectTransform>();
+		RectTransform transform = gameObject.GetComponent<RectTransform>();
 		m_startPos = transform.localPosition;
 
 		m_destinationPos = m_startPos + offset; 

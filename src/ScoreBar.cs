@@ -278,10 +278,10 @@ public class ScoreBar : BaseBehaviour
         LevelSettings currentChallenge = LevelManager.Instance.GetCurrentLevel();
         // A positive first threshold marks a star challenge. The target intro hides the best-score
         // text until it finishes.
-        if (currentChallenge.starThresholds != null && currentChallenge.starThresholds[0] > 0)
+        if (currentChallenge.starThresholds != null && currentChallenge.starThresholds[FIRST_STAR] > 0)
         {
             m_bestScoreText.gameObject.SetActive(false);
-            m_challengeTarget.text = m_bestScoreText.text = currentChallenge.starThresholds[0].ToString();
+            m_challengeTarget.text = m_bestScoreText.text = currentChallenge.starThresholds[FIRST_STAR].ToString();
 
             m_ChallengeIntroAnimator.gameObject.SetActive(true);
             m_ChallengeIntroAnimator.PlayAnimation(ANIM_TARGETSTARMESSAGEIN, () => {
@@ -455,7 +455,7 @@ public class ScoreBar : BaseBehaviour
 
     private void Undo(int undoLevel)
     {
-        int score = m_score;
+        int previousScore = m_score;
 
         // The score, tens and coins are restored from the slot saved for this undo level.
         m_score = GamePlaySaveManager.GetInt("temp_score", LevelManager.Instance.GetLevelNumber().ToString() + undoLevel, 0);
@@ -478,7 +478,7 @@ public class ScoreBar : BaseBehaviour
 
         // The delta is negative when the undo lowers the score, which lets UpdateTargetBars take
         // back stars.
-        UpdateTargetBars(m_score - score);
+        UpdateTargetBars(m_score - previousScore);
     }
 
     private void HandleTrayShuffled(bool coins, int cost, int dice)
@@ -570,7 +570,7 @@ public class ScoreBar : BaseBehaviour
         // Reaching the first threshold marks the challenge complete. Because this is an else-if,
         // the third-star check only runs on later calls, and that check ends the game at once.
         if (!m_challengeComplete && currentChallenge.starThresholds != null
-            && currentChallenge.starThresholds[0] > 0 && m_score >= currentChallenge.starThresholds[0])
+            && currentChallenge.starThresholds[FIRST_STAR] > 0 && m_score >= currentChallenge.starThresholds[FIRST_STAR])
         {
             m_challengeComplete = true;
         }
@@ -604,7 +604,7 @@ public class ScoreBar : BaseBehaviour
                 // fraction is the empty share of the bar between the previous threshold and this
                 // one. Example: thresholds 100/200/300 and score 150 give fractions 0, 0.5 and 1,
                 // so the second bar is half full.
-                float fraction = 1.0f - Mathf.Clamp((float)(m_score - previousTarget) / ((float)(currentChallenge.starThresholds[i] - previousTarget)), 0.0f, 1.0f);
+                float fraction = 1.0f - Mathf.Clamp((m_score - previousTarget) / (currentChallenge.starThresholds[i] - previousTarget), 0.0f, 1.0f);
                 // A negative sizeDelta.x shrinks the bar within its parent by that share of the
                 // parent's cached width.
                 m_targetBars[i].sizeDelta = new Vector2(-m_targetParentBarsSize[i].x * fraction, 0.0f);
@@ -892,8 +892,8 @@ public class ScoreBar : BaseBehaviour
                 });
             }
 
-            // Only level -1 posts its score to the Facebook leaderboard.
-            if (LevelManager.Instance.GetLevelNumber() == -1 
+            // Only normal endless posts its score to the Facebook leaderboard.
+            if (LevelManager.Instance.GetLevelNumber() == (int)LevelManager.Mode.ENDLESS_NORMAL 
                 && FacebookHelper.IsLoggedIn())
             {
                 FacebookHelper.PostLeaderboardScore(m_score);
@@ -1204,9 +1204,9 @@ public class ScoreBar : BaseBehaviour
         int rotatesUsed = GamePlaySaveManager.GetInt("num_rotates_used", currentLevel.ToString(), 0);
         parameters.Add(new Dispatcher.Param("rotates_used", rotatesUsed));
 
-        EvrarioObjects.Product currentTheme = ThemeManager.Instance.GetProductFromDiceSkin(ThemeManager.Instance.GetCurrentDiceSkin());
+        EvrarioObjects.Product currentDiceSkinProduct = ThemeManager.Instance.GetProductFromDiceSkin(ThemeManager.Instance.GetCurrentDiceSkin());
 
-        parameters.Add(new Dispatcher.Param("dice_id", currentTheme.code));
+        parameters.Add(new Dispatcher.Param("dice_id", currentDiceSkinProduct.code));
 
 
         Dispatcher.SendEvent("tens_game_over_stats", parameters.ToArray());

@@ -7,6 +7,6 @@ public class UndoVideoIcon : BaseBehaviour {
     base.OnEnable();
       // Hides the video icon while undos are free; this is checked only when the object is
       // enabled.
-      base.gameObject.SetActive(!GameSettingsUtils.ShouldGiveFreeUndo());
+      gameObject.SetActive(!GameSettingsUtils.ShouldGiveFreeUndo());
   }
 }
