@@ -32,8 +32,7 @@ public class DailyBonusRollingBalance : BaseBehaviour
 
     private int NumDigits(int n)
     {
-        string s = n.ToString();
-        return s.Length;
+        return n.ToString().Length;
     }
 
     /// <summary>

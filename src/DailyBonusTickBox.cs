@@ -60,7 +60,7 @@ public class DailyBonusTickBox : BaseBehaviour
             // localised format, so 12500 gives "12.5" and 1000 gives "1".
             if (bonus > 999)
             {
-                m_bonusText.text = string.Format(TextManager.Get("Coins.FiveDigitsFormat"), "" + bonus.ToString("#,##0,.#"));
+                m_bonusText.text = string.Format(TextManager.Get("Coins.FiveDigitsFormat"), bonus.ToString("#,##0,.#"));
             }
             else
             {

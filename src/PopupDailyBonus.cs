@@ -252,11 +252,11 @@ public class PopupDailyBonus : PopupBase
         for (int n = dayNumOffset; n < dayNumOffset + MAX_NUMBER_OF_TICK_BOXES_ON_SCREEN; n++)
         {
             // Day 7 of the 7-day weekly cycle reveals dice instead of bonuses
-            bool isRevealDay = (n % 7 == 6);
+            bool isRevealDay = (n % DAYS_IN_WEEK == 6);
             // Selects the reveal dice by week: n = 6 gives 0, n = 13 gives 1, and n = 20 gives 2.
             // From n = 27 on, the value is 3 or more, which is past the dice list, so the
             // alternative coin bonus is shown instead.
-            int contDaysRevealed = n / 7;
+            int weekIndex = n / DAYS_IN_WEEK;
 
             GameObject tickBoxGO;
             // Add boxes with differing sizes
@@ -291,7 +291,7 @@ public class PopupDailyBonus : PopupBase
             {
                 // A reveal day pays settings.dailyBonusAltDiceBonus instead of dice when there are
                 // no dice left for that week or the player already owns them.
-                if (contDaysRevealed >= NumDiceProducts() || InventoryItemManager.Instance.HasPurchasedProduct(DiceProduct(contDaysRevealed)))
+                if (weekIndex >= NumDiceProducts() || InventoryItemManager.Instance.HasPurchasedProduct(DiceProduct(weekIndex)))
                 {
                     bonus = settings.dailyBonusAltDiceBonus;
                     tickBox.SetBonus(bonus);
@@ -301,7 +301,7 @@ public class PopupDailyBonus : PopupBase
                 {
                     bonus = 0;
                     tickBox.ShowBonusDice(true);
-                    Sprite sprite = MonoSingleton<ThemeManager>.Instance.GetDiceSkinFromProduct(DiceProduct(contDaysRevealed)).sprite;
+                    Sprite sprite = MonoSingleton<ThemeManager>.Instance.GetDiceSkinFromProduct(DiceProduct(weekIndex)).sprite;
                     tickBox.SetDiceTexture(sprite);
                 }
             }
@@ -314,7 +314,7 @@ public class PopupDailyBonus : PopupBase
                     // reveal days are removed from the count. For example, n = 1 gives index 0, n
                     // = 5 gives 4, and n = 8 gives 6 + 1 - 1 = 6. Indexes past the end of the
                     // array reuse the last entry.
-                    int index = ((n / 7) * 6) + (n % 7);
+                    int index = ((n / DAYS_IN_WEEK) * 6) + (n % DAYS_IN_WEEK);
                     index--;
                     if (index >= settings.dailyBonusArray.Length)
                     {
@@ -350,12 +350,12 @@ public class PopupDailyBonus : PopupBase
                     tickBox.AnimateDice();
 
                     // Unlock the dice the first time it shows
-                    if (contDaysRevealed < NumDiceProducts())
+                    if (weekIndex < NumDiceProducts())
                     {
-                        if (!InventoryItemManager.Instance.HasPurchasedProduct(DiceProduct(contDaysRevealed)))
+                        if (!InventoryItemManager.Instance.HasPurchasedProduct(DiceProduct(weekIndex)))
                         {
-                            MonoSingleton<ThemeManager>.Instance.UnlockSpecifiedDiceSkin(DiceProduct(contDaysRevealed));
-                            SendDiceAwardedAnalyticEvent(DiceProduct(contDaysRevealed).clientID);
+                            MonoSingleton<ThemeManager>.Instance.UnlockSpecifiedDiceSkin(DiceProduct(weekIndex));
+                            SendDiceAwardedAnalyticEvent(DiceProduct(weekIndex).clientID);
                         }
                     }
                 }
@@ -444,7 +444,7 @@ public class PopupDailyBonus : PopupBase
         yield return new WaitForSeconds(DELAY_BEFORE_SCROLL);
 
         // Scroll this week off the screen
-        RectTransform rt = m_tickBoxes[7].transform as RectTransform;
+        RectTransform rt = m_tickBoxes[DAYS_IN_WEEK].transform as RectTransform;
         var hlg = m_tickBoxesContainer.gameObject.GetComponent<HorizontalLayoutGroup>();
         float padding = 0.0f;
         if (hlg != null)
@@ -461,11 +461,11 @@ public class PopupDailyBonus : PopupBase
         yield return new WaitForSeconds(DELAY_BETWEEN_START_OF_DICE_SPIN_ANIM_AND_REVEAL_DICE_VALUES);
 
         // Now show the week's bonus values
-        DailyBonusTickBox dayTickBox = m_tickBoxes[7].GetComponent<DailyBonusTickBox>();
+        DailyBonusTickBox dayTickBox = m_tickBoxes[DAYS_IN_WEEK].GetComponent<DailyBonusTickBox>();
         dayTickBox.AnimateTick();
         dayTickBox.EnableTodayGroup(true, true);
 
-        DailyBonusTickBox tomorrowTickBox = m_tickBoxes[8].GetComponent<DailyBonusTickBox>();
+        DailyBonusTickBox tomorrowTickBox = m_tickBoxes[DAYS_IN_WEEK + 1].GetComponent<DailyBonusTickBox>();
         tomorrowTickBox.EnableTomorrowGroup(true, true);
     }
 
@@ -1063,15 +1063,13 @@ public class PopupDailyBonus : PopupBase
         int numMS = settings.dailyBonusDayLength;
         // A day length of 0 or 86400000 ms (one real day) means whole calendar days are used. Any
         // other value switches to short days of that many milliseconds.
-        bool retVal = (numMS != 0 && numMS != 86400000);
-        return retVal;
+        return numMS != 0 && numMS != 86400000;
     }
 
     private static int ShortDayLength()
     {
         TensGameSettings settings = TensGameSettingsManager.Instance.GetGameSettings();
-        int numMS = settings.dailyBonusDayLength;
-        return numMS;
+        return settings.dailyBonusDayLength;
     }
 
 
