@@ -99,7 +99,7 @@ public class GameOverDoubleCoinsWidget : MonoBehaviour
     /// then picks the multiplier by weight. Returns false, leaving the multiplier unchanged, when
     /// there are no settings, no ad, no threshold below the amount or a failed roll.
     /// </summary>
-    public static bool CanShowDoubleCoins(int coinAmmount, ref float multiplier)
+    public static bool CanShowDoubleCoins(int coinAmount, ref float multiplier)
     {
         TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
 
@@ -114,9 +114,9 @@ public class GameOverDoubleCoinsWidget : MonoBehaviour
                 TensGameSettings.SoftCurrencySettings.CoinThreshold currentThreshold = thresholds[i];
                 // A threshold must be strictly below the amount, so an amount equal to a threshold
                 // does not select that threshold.
-                if(coinAmmount > currentThreshold.threshold)
+                if(coinAmount > currentThreshold.threshold)
                 {
-                    int diff = coinAmmount - currentThreshold.threshold;
+                    int diff = coinAmount - currentThreshold.threshold;
                     if(diff < bestDiff)
                     {
                         bestDiff = diff;

@@ -37,10 +37,10 @@ public class GameOverHalloweenDoubleTensWidget : RequestBaseBehaviour, Competiti
         m_tens = tens;
         m_textPointsScored.text = "+" + m_tens.ToString();
 
-        // Team 1 shows the right team. Any other value, including an unset one, shows the left
-        // team.
-        int teamId = SaveDataManager.GetInt("xmas_team_type", 0);
-        if(teamId == 1)
+        // The right team type shows the right team. Any other value, including an unset one, shows
+        // the left team.
+        int teamType = SaveDataManager.GetInt("xmas_team_type", 0);
+        if(teamType == (int)PopupSeasonCompetition.TeamType.RIGHT)
         {
             m_rightTeam.SetActive(true);
         }

@@ -113,7 +113,7 @@ public class LivesReadout: BaseBehaviour
 			long timeLeft = MonoSingleton<LivesManager>.Instance.GetTimeMillUntilNextLife();
 			// Fraction of the refill still remaining, e.g. 30000 ms left of 120000 gives 0.25 and
 			// moves the fill to -22.5.
-			float percentComplete = (float)timeLeft / (float)settings.livesSettings.replenishTime;
+			float percentComplete = (float)timeLeft / settings.livesSettings.replenishTime;
 			m_fill.localPosition = new Vector3(0f, START_POS * percentComplete, 0f);
 
 			// Split milliseconds into parts, e.g. 3725000 ms gives 1 h, 2 min, 5 s.

@@ -157,7 +157,7 @@ public class PopUpSettings : PopupBase
         }
         ToggleSFXSound(isOn);
         // A missing key defaults to 1, so sound counts as on until the player turns it off.
-        bool isBGMOn = PlayerPrefs.GetInt(AUDIO_KEY, 1) == 1 ? true : false;
+        bool isBGMOn = PlayerPrefs.GetInt(AUDIO_KEY, 1) == 1;
         AudioManager.Instance.SetAudioEnable(isBGMOn);
         AudioManager.Instance.SetSFXEnable(isOn, true);
         AudioManager.Instance.SetMusicEnable(isOn, true);
@@ -222,7 +222,7 @@ public class PopUpSettings : PopupBase
         {
             // The model is cloned under the container so the cross-promotion sits inside the popup
             // layout.
-            GameObject crossPromoParent = (GameObject)Instantiate(m_crossPromotionModel, m_crossPromotionContainer.transform);
+            GameObject crossPromoParent = Instantiate(m_crossPromotionModel, m_crossPromotionContainer.transform);
             crossPromoParent.GetComponent<CrossPromotionAmbient>().Init(CrossPromotionLocations.SETTINGS, "settings", null);
         }
     }

@@ -71,11 +71,11 @@ public class PopupNoLives : PopupBase
 
         // Subscribed in Awake and removed in OnDestroy, so the video button keeps following ad
         // availability while the popup is hidden.
-        AdEvents.RewardAdAvailability += HandeRewardAdAvailability;
+        AdEvents.RewardAdAvailability += HandleRewardAdAvailability;
 
         TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
         // The video button needs both a fillable ad and the server setting;
-        // HandeRewardAdAvailability applies the same two conditions later.
+        // HandleRewardAdAvailability applies the same two conditions later.
         m_watchVideoButton.SetActive(MonoSingleton<AdsManager>.Instance.CanShowUserRequestedAd("popup_no_lives") && gameSettings.livesSettings.videoForLivesEnabled);
 
         m_productLifePack1 = MonoSingleton<ProductManager>.Instance.GetProductWithClientID("product_life_pack_1");
@@ -163,7 +163,7 @@ public class PopupNoLives : PopupBase
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        AdEvents.RewardAdAvailability -= HandeRewardAdAvailability;
+        AdEvents.RewardAdAvailability -= HandleRewardAdAvailability;
     }
 
     protected override void OnEnable()
@@ -171,7 +171,7 @@ public class PopupNoLives : PopupBase
         base.OnEnable();
     }
 
-    private void HandeRewardAdAvailability(bool available)
+    private void HandleRewardAdAvailability(bool available)
     {
         TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
         m_watchVideoButton.SetActive(available && gameSettings.livesSettings.videoForLivesEnabled);

@@ -115,9 +115,9 @@ public class PopupStatsSeasonCompetition : PopupBase, CompetitionsServer.IDelega
 
     void ConfigureTeam()
     {
-        // Team type 1 shows the right team, any other value the left.
+        // The right team type shows the right team, any other value the left.
         int teamType = SaveDataManager.GetInt("xmas_team_type", 0);
-        if (teamType == 1)
+        if (teamType == (int)PopupSeasonCompetition.TeamType.RIGHT)
         {
             m_teamRight.SetActive(true);
         }
@@ -156,7 +156,7 @@ public class PopupStatsSeasonCompetition : PopupBase, CompetitionsServer.IDelega
         m_rightScore.text = score.AddCommas();
 
         // msRemaining is in milliseconds; Update counts it down locally between fetches.
-        m_startCompTime = (double)competition.msRemaining;
+        m_startCompTime = competition.msRemaining;
         StartCoroutine(PeriodicallyUpdateTimeString());
         m_timeObject.SetActive(true);
         m_spinnerObject.SetActive(false);
@@ -185,7 +185,7 @@ public class PopupStatsSeasonCompetition : PopupBase, CompetitionsServer.IDelega
         score = score2.ToString();
         m_rightScore.text = score.AddCommas();
 
-        m_startCompTime = (double)competition.msRemaining;
+        m_startCompTime = competition.msRemaining;
         StartCoroutine(PeriodicallyUpdateTimeString());
         m_spinnerObject.SetActive(false);
         

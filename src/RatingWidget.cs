@@ -148,14 +148,14 @@ public class RatingWidget : BaseBehaviour
         string playerID = MonoSingleton<PlayerHandler>.Instance.GetPlayerID();
         string version = TensServer.Instance.AuthDetails.authGameEditionVersion;
 
-        string reccipient = TextManager.Get("StartScreen.EmailRecipient");
+        string recipient = TextManager.Get("StartScreen.EmailRecipient");
         string subject = EscapeURL(TextManager.Get("StartScreen.EmailSubject"));
         // Player ID and version are added to the email body so feedback can be matched to an
         // account and build.
         string body = EscapeURL("PlayerID: " + playerID + "\n" + "Version: " + version);
-        string email = "mailto:" + reccipient + "?subject=" + subject + "&body=" + body;
+        string url = "mailto:" + recipient + "?subject=" + subject + "&body=" + body;
 
-        Application.OpenURL(email);
+        Application.OpenURL(url);
 
         Dispatcher.SendEvent("email_feedback_clicked");
     }

@@ -90,7 +90,7 @@ public class XPRewardScreen : UI.Screen
     private   bool                          m_wasEquipLaterShown;
     private   bool                          m_watchVideoToEquip;
     private   bool                          m_shouldEquipBeFree;
-    private   bool                          m_shouldShowReollButton;
+    private   bool                          m_shouldShowRerollButton;
 
     protected BoxColours                    m_boxColour;
 
@@ -116,7 +116,7 @@ public class XPRewardScreen : UI.Screen
         TryShowVideoEquipIcon();
 
         m_closeCallback = closeScreenCallBack;
-        m_shouldShowReollButton = showRerollButton;
+        m_shouldShowRerollButton = showRerollButton;
         AudioManager.Instance.PlayOneShot(GIFT_BOX_FALLS, 2, 1f);
         UIEvents.SendXPRewardOpened();
         if (itemToGivePlayer == null)
@@ -212,11 +212,10 @@ public class XPRewardScreen : UI.Screen
         m_cupName.text = TextManager.Get(m_itemInfo.localisationKey);
 
         // X% Chance shizzle
-        ItemRarity rareity = InventoryItemManager.Instance.GetInventoryItemRarietyWithClientID(m_itemInfo.clientID);
+        ItemRarity rarity = InventoryItemManager.Instance.GetInventoryItemRarietyWithClientID(m_itemInfo.clientID);
 
         // The localised format takes the rarity name as {0} and the item category as {1}.
-        string chanceString =  string.Format(TextManager.Get("XPRewardScreen.RarityItem"), TextManager.Get(rareity.name), TextManager.Get(m_itemInfo.categoryLocalisationKey));
-        m_chanceText.text = chanceString;
+        m_chanceText.text = string.Format(TextManager.Get("XPRewardScreen.RarityItem"), TextManager.Get(rarity.name), TextManager.Get(m_itemInfo.categoryLocalisationKey));
 
         TryShowVideoEquipIcon();
     }
@@ -289,7 +288,7 @@ public class XPRewardScreen : UI.Screen
     {
 
         // only show if the reroll button was allowed in the config
-        if (!m_shouldShowReollButton)
+        if (!m_shouldShowRerollButton)
         {
             m_rerollButton.SetActive(false);
             return false;
@@ -301,9 +300,7 @@ public class XPRewardScreen : UI.Screen
         // needed, plus an unused reroll and a connection.
         if (numberOfItemsLeft > 1 && !m_rerolled && Application.internetReachability != NetworkReachability.NotReachable)
         {
-            bool showReRollButton = false;
-
-            showReRollButton = AdsManager.Instance.CanShowUserRequestedAd(REWARD_REROLL);
+            bool showReRollButton = AdsManager.Instance.CanShowUserRequestedAd(REWARD_REROLL);
 
             m_rerollButton.SetActive(showReRollButton);
 
@@ -569,8 +566,7 @@ public class XPRewardScreen : UI.Screen
         IncNumberOfPrizeUnlocks();
         InventoryItemThemeManager.Instance.EquipItem(m_item);
         m_uiAnimator.PlayAnimation(ANIM_XPREWARDSEQUENCEEXIT[(int)m_boxColour], CloseCallback);
-        string cat = m_itemInfo.category;
-        UIEvents.SendXPRewardEquip(cat);
+        UIEvents.SendXPRewardEquip(m_itemInfo.category);
 
         Dispatcher.SendEvent("costmetics_changed", "location", "game");
     }
