@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Save;
+using Core.Utils;
 using Evrario.CustomObjectSerializer;
 
 namespace Evrario
@@ -23,11 +24,6 @@ namespace Evrario
 
         private readonly Dictionary<string, Entry> m_entries = new Dictionary<string, Entry>();
         private readonly List<string> m_order = new List<string>();
-
-        public static long Now()
-        {
-            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        }
 
         public static string GetKey(Request request)
         {
@@ -58,7 +54,7 @@ namespace Evrario
             Entry entry;
             if (m_entries.TryGetValue(key, out entry))
             {
-                age = Now() - entry.time;
+                age = Date.GetEpochTimeMills() - entry.time;
                 return entry.response;
             }
             age = long.MaxValue;
@@ -67,7 +63,7 @@ namespace Evrario
 
         public void Put(string key, Hashtable response, bool toDisk)
         {
-            Store(key, response, Now(), toDisk);
+            Store(key, response, Date.GetEpochTimeMills(), toDisk);
             if (toDisk)
             {
                 SaveToDisk();

@@ -344,7 +344,7 @@ namespace Evrario
             NetworkLoss = false;
 
             Hashtable response = HashtableJson.ParseObject(responseText) ?? new Hashtable();
-            if (true.Equals(response["update_available"]) && !m_updateAvailable)
+            if (response["update_available"] is true && !m_updateAvailable)
             {
                 ProcessUpdateAvailable();
             }

@@ -185,7 +185,7 @@ namespace UnityEngine
         private float m00, m11, m22;
         private float m03, m13, m23;
 
-        public static Matrix4x4 TS(Vector3 translation, Vector3 scale)
+        internal static Matrix4x4 TS(Vector3 translation, Vector3 scale)
         {
             Matrix4x4 m = new Matrix4x4();
             m.m00 = scale.x;

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.UI, with Canvas and CanvasGroup of UnityEngine): widgets
-// hold their state and answer clicks; nothing is drawn. Layout groups place their children.
+// Stand-in for the Unity engine (UnityEngine.UI, with Canvas, CanvasGroup and RectOffset of
+// UnityEngine): widgets hold their state and answer clicks; nothing is drawn. Layout groups place
+// their children.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -51,6 +52,15 @@ namespace UnityEngine
         [SerializeField] private float m_Alpha = 1f;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+    }
+
+    [Serializable]
+    public class RectOffset
+    {
+        public int left;
+        public int right;
+        public int top;
+        public int bottom;
     }
 }
 
@@ -129,15 +139,6 @@ namespace UnityEngine.UI
     /// <summary>The scroll position as a normalized value: (0, 1) is the top left.</summary>
     public class ScrollRect : UIBehaviour
     {
-    }
-
-    [Serializable]
-    public class RectOffset
-    {
-        public int left;
-        public int right;
-        public int top;
-        public int bottom;
     }
 
     /// <summary>Lays out its active children each frame after LateUpdate.</summary>

@@ -61,7 +61,7 @@ namespace Evrario.Market
             m_product = product;
             m_titleText.text = product.descriptions.description1;
             m_priceText.text = product.localizedPrice;
-            Dispatcher.SendEvent(Events.SPECIAL_OFFER_POPUP, "location", location);
+            Dispatcher.SendEvent(Events.SPECIAL_OFFER_POPUP, AnalyticsParam.LOCATION, location);
         }
 
         public void OnBuyPressed()
