@@ -19,13 +19,6 @@ public static class FacebookAuth
 	/// </summary>
 	public const int COULD_NOT_AUTHENTICATE = 401;
     public const string CODE = "code";
-    private static Action actionRequested;
-    private static Action<LoginType> actionSuccess;
-    private static Action actionFail;
-    private static Action<LoginType> swapPopupCallback;
-    private static Action doNothing;
-    private static Action<Facebook.Unity.IGraphResult> grabPhotoResult;
-    private static Facebook.Unity.FacebookDelegate<Facebook.Unity.IGraphResult> grabPhotoCallback_FBDel;
 
     public static bool IsSwapAccountPopupPresent { get; set; }
 
@@ -76,9 +69,9 @@ public static class FacebookAuth
         if (Facebook.Unity.FB.IsInitialized)
         {
             AuthDetails auth = TensServer.Instance.GetAuthPlayer();
-            bool can_relogin = !string.IsNullOrEmpty(auth.facebookAccessToken);
+            bool canRelogin = !string.IsNullOrEmpty(auth.facebookAccessToken);
 
-            if (can_relogin)
+            if (canRelogin)
             {
                 Login(
                     () => {},
@@ -89,9 +82,6 @@ public static class FacebookAuth
                     }
                 );
             }
-        }
-        else
-        {
         }
     }
 
@@ -342,7 +332,7 @@ public static class FacebookAuth
         TensSaveManager.Instance.LoadFromServer(() => 
             {
 				Core.Utils.MonoSingleton<UI.FullScreenLoading>.Instance.RequestReceived();
-                Core.Utils.MonoSingleton<UI.ScreenManager>.Instance.ReplaceAllScreens(TensScreenManager.ScreenNames[0]);
+                Core.Utils.MonoSingleton<UI.ScreenManager>.Instance.ReplaceAllScreens(TensScreenManager.ScreenNames[(int)TensScreenManager.Screen.START_SCREEN]);
                 // Runs after the server load so migration data is processed against the swapped
                 // player's data.
                 TensSaveManager.Instance.ProcessMigrationDataToMarket();
@@ -400,11 +390,11 @@ public static class FacebookAuth
             {
                 Facebook.Unity.FB.LogOut();
                 failCallback();
-            }, (Evrario.ResponseObjectHandler objectHanlder) =>
+            }, (Evrario.ResponseObjectHandler objectHandler) =>
             {
                 GrabFacebookPhoto();
                 GrabFacebookCover();
-                Core.Utils.MonoSingleton<PlayerHandler>.Instance.SetPlayer(objectHanlder.GetHitFromIndex<EvrarioObjects.Player>(0));
+                Core.Utils.MonoSingleton<PlayerHandler>.Instance.SetPlayer(objectHandler.GetHitFromIndex<EvrarioObjects.Player>(0));
                 successCallback(LoginType.MERGE);
             }, null);
         Core.Utils.SaveDataManager.SetLong("fb_last_info_stamp", Core.Utils.Date.GetEpochTimeMills());
@@ -479,12 +469,12 @@ public static class FacebookAuth
     }
 
     /// <summary>
-    /// Button 0 accepts the swap and reports success; any other button logs out and reports
+    /// Yes accepts the swap and reports success; any other button logs out and reports
     /// failure. The popup flag is cleared either way.
     /// </summary>
     private static void SwapAccountResponse(int button, Evrario.ResponseObjectHandler responseHandler, Action failCallback, Action<LoginType> successCallback)
     {
-        if (button == 0)
+        if (button == PopupYesNo.YES)
         {
             SwapAccount(responseHandler);
             successCallback(LoginType.SWAP);
