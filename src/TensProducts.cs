@@ -91,8 +91,6 @@ public class TensProducts : Products
 		return LEGACY_DICE_NEON_CLIENT_ID;
 	}
 	
-	static Dictionary<string, int> ml;
-	
 	/// <summary>
 	/// Server setting 0 and 1 select their own products; any other value falls back to the third
 	/// product.

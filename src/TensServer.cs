@@ -15,9 +15,9 @@ public class TensServer : Evrario.Server
 	}
     #endregion
 
-    public void CancelRequestById(string request)
+    public void CancelRequestById(string requestGroupId)
     {
-        UnqueueRequest(request);
+        UnqueueRequest(requestGroupId);
     }
 
     protected override void Init()
@@ -37,7 +37,7 @@ public class TensServer : Evrario.Server
     public void BootStrap()
 	{
         // A stored value of 0 is read as NONE and replaced by LIVE, which is then saved.
-        m_currentEnviroment = (Evrario.Server.ServerEnviromentID)PlayerPrefs.GetInt("currentServerEnviroment", 0);
+        m_currentEnviroment = (Evrario.Server.ServerEnviromentID)PlayerPrefs.GetInt("currentServerEnviroment", (int)Evrario.Server.ServerEnviromentID.NONE);
         if(m_currentEnviroment == Evrario.Server.ServerEnviromentID.NONE)
         {
             m_currentEnviroment = Evrario.Server.ServerEnviromentID.LIVE;
@@ -75,8 +75,6 @@ public class TensServer : Evrario.Server
     public override void RegisterServerObjects()
     {
         base.RegisterServerObjects();
-		ServerObjectDocument evrario = new ServerObjectDocument();
-		
 		ServerObjectFactory.RegisterType<PlayerAdventureProgress>("tens_player_adventure_progress");
 		ServerObjectFactory.RegisterType<PlayerFriendCollection>("player_friend_collection");
 

@@ -3,12 +3,12 @@ using UnityEngine;
 public class TensSystems
 {
     /// <summary>
-    /// The values start at 38, presumably following on from shared system IDs below that.
-    /// MAX_SYSTEMS comes out as 46, one past the last entry.
+    /// The values follow on from the shared system ids, which end at
+    /// SharedSystems.Systems.MAX_SYSTEMS. MAX_SYSTEMS comes out as 46, one past the last entry.
     /// </summary>
     public enum Systems
     {
-        TENS_SERVER = 38,
+        TENS_SERVER = (int)Core.Debugging.SharedSystems.Systems.MAX_SYSTEMS,
         MENU_MEDIATOR = 39,
         RATE_APP_MANAGER = 40,
         GAME_SETTINGS = 41,

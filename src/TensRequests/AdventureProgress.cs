@@ -21,9 +21,7 @@ namespace TensRequests
 
 			options.UpdateArgs(request.requestData.args);
 
-			string requestGroupID = options.requestGroupId;
-
-			TensServer.Instance.QueueRequest(request, requestGroupID, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
+			TensServer.Instance.QueueRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
 		}
 
 		/// <summary>
@@ -40,9 +38,7 @@ namespace TensRequests
 
 			options.UpdateArgs(request.requestData.args);
 
-			string requestGroupID = options.requestGroupId;
-
-			TensServer.Instance.QueueRequest(request, requestGroupID, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
+			TensServer.Instance.QueueRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
 		}
 		#endregion
 

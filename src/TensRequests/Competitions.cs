@@ -22,9 +22,7 @@ namespace TensRequests
 
 			options.UpdateArgs(request.requestData.args);
 
-			string requestGroupID = options.requestGroupId;
-
-			TensServer.Instance.QueueRequest(request, requestGroupID, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
+			TensServer.Instance.QueueRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
 		}
 
 		/// <summary>
@@ -43,9 +41,7 @@ namespace TensRequests
 			options.cacheTimeOut = 10;
 			options.UpdateArgs(request.requestData.args);
 
-			string requestGroupID = options.requestGroupId;
-
-			TensServer.Instance.QueueRequest(request, requestGroupID, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
+			TensServer.Instance.QueueRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
 		}
 
 		/// <summary>
@@ -62,9 +58,7 @@ namespace TensRequests
 
 			options.UpdateArgs(request.requestData.args);
 
-			string requestGroupID = options.requestGroupId;
-
-			TensServer.Instance.QueueRequest(request, requestGroupID, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
+			TensServer.Instance.QueueRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
 		}
 		#endregion
 

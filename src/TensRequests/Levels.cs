@@ -23,9 +23,7 @@ namespace TensRequests
 			// the same options.
 			options.UpdateArgs(request.requestData.args);
 
-            string requestGroupID = options.requestGroupId;
-
-			TensServer.Instance.QueueRequest(request, requestGroupID, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
+			TensServer.Instance.QueueRequest(request, options.requestGroupId, errorCallback, successCallback, cacheCallback, options.cacheTimeOut, null);
 		}
 
 		/// <summary>
