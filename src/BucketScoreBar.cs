@@ -48,7 +48,7 @@ public class BucketScoreBar : BucketBase {
             return TIME_STAMP_STARTED_KEY;
         }
         if (fullKey.StartsWith(GAME_TIME_KEY)) {
-            return GAME_TIME_KEY; ;
+            return GAME_TIME_KEY;
         }
         return base.CutLegacyKey(fullKey);
     }

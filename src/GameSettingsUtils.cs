@@ -71,8 +71,7 @@ public class GameSettingsUtils : MonoSingleton<GameSettingsUtils>
 	public static float GetShifterBlockSpeed()
 	{
 		TensServerObjects.TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
-		float pushBlockSpeed = gameSettings.shifterCellPushSpeed;
-		return pushBlockSpeed;
+		return gameSettings.shifterCellPushSpeed;
 	}
 
 	/// <summary>

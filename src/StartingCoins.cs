@@ -38,8 +38,8 @@ public class StartingCoins : MonoSingleton<StartingCoins>
 	
 	private void AwardFreeCoins()
 	{
-		bool gift = SaveDataManager.GetBool("bank_currency_gift_registration", false);
-		if (!gift)
+		bool alreadyGifted = SaveDataManager.GetBool("bank_currency_gift_registration", false);
+		if (!alreadyGifted)
 		{
 			TensServerObjects.TensGameSettings gameSettings = TensGameSettingsManager.Instance.GetGameSettings();
 			int coinsToGift = gameSettings.softCurrencySettings.giftedCoins;

@@ -186,11 +186,11 @@ public class TensBootstrap : Core.Bootstrap
             DeviceSettingsManager.Instance.Settings.RequestStoragePermision(TextManager.Get("Android.StoragePermissionTitle"), TextManager.Get("Android.StoragePermissionBody"), TextManager.Get("Android.Okay"));
         }
 
-        int numberOfGamesPlayed = SaveDataManager.GetInt("sessions_played", 0);
-        SaveDataManager.SetInt("sessions_played", numberOfGamesPlayed + 1);
+        int sessionsPlayed = SaveDataManager.GetInt("sessions_played", 0);
+        SaveDataManager.SetInt("sessions_played", sessionsPlayed + 1);
 
-        int numberOfGamesPlayedThisVersion = SaveDataManager.GetInt("sessions_played_this_version", 0);
-        SaveDataManager.SetInt("sessions_played_this_version", numberOfGamesPlayedThisVersion + 1);
+        int sessionsPlayedThisVersion = SaveDataManager.GetInt("sessions_played_this_version", 0);
+        SaveDataManager.SetInt("sessions_played_this_version", sessionsPlayedThisVersion + 1);
 
         int xmasCompetitionSessionsSinceStats = SaveDataManager.GetInt( "xmas_competition_sessions_since_stats", 0 );
         SaveDataManager.SetInt( "xmas_competition_sessions_since_stats", xmasCompetitionSessionsSinceStats + 1 );
@@ -214,7 +214,7 @@ public class TensBootstrap : Core.Bootstrap
         }
         else
         {
-			MonoSingleton<LevelManager>.Instance.SetCurrentLevel(-1);
+			MonoSingleton<LevelManager>.Instance.SetCurrentLevel((int)LevelManager.Mode.ENDLESS_NORMAL);
             TensScreenManager.PushScreen( TensScreenManager.Screen.GAMEPLAY_SCREEN, false );
         }
     }
