@@ -91,9 +91,9 @@ public class ChallengeScreen : UI.Screen
         m_chunkWorldSizeY = (corners[1].y - corners[0].y) * s_canvas.transform.localScale.y;
         // Integer division means levels beyond the last full group of 10 get no chunk.
         int nChunks = m_levels.Length / LEVELS_PER_CHUNK;
-        // CONTROL_VALUE marks the correction as not yet computed. worldTopRight.y*2 is the visible world
-        // height when the camera is centered on y 0. The correction is how much taller a chunk is
-        // than that height, and it sets where chunks are recycled in Scroll.
+        // CONTROL_VALUE marks the correction as not yet computed. worldTopRight.y*2 is the visible
+        // world height when the camera is centered on y 0. The correction is how much taller a
+        // chunk is than that height, and it sets where chunks are recycled in Scroll.
         if (m_screenCorrection == CONTROL_VALUE)
         {
             Vector2 viewportTopRight = new Vector2(1f, 1f);
